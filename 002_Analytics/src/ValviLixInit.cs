@@ -73,6 +73,7 @@ public class ValviLixInit : MonoSingleton<ValviLixInit>
 		nextBufferSwapRunTime = Time.time + BUFFER_SWAP_FREQUENCY;
 
 		bufferSwapBackgroundWorker.DoWork += BufferSwapBackgroundWorker_DoWork;
+		LogEmitter.Emitted += LogEmitted;
 	}
 		
 	public void LogAnalyticsRecord (IAnalyticsRecord record)

@@ -1,0 +1,7 @@
+namespace ValviLix.Analytics
+{
+	public interface IAnalyticsLogger
+	{
+		void Log (IAnalyticsRecord record);
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the PlayFab service's error answer.
+namespace PlayFab
+{
+	public class PlayFabError
+	{
+		public string ErrorMessage;
+	}
+}

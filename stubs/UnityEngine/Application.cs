@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.Application: where the game keeps its files.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		/// <summary>A folder on this machine; a run or a test may point it elsewhere.</summary>
+		public static string persistentDataPath { get; set; } =
+			Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Valleza");
+	}
+}

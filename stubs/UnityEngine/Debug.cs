@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.Debug: the engine's log, written to the console.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static void Log (object message)
+		{
+			Console.WriteLine (message);
+		}
+	}
+}

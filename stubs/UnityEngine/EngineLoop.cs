@@ -1,0 +1,53 @@
+// Stand-in for the engine's player loop: runs the frames of every live GameObject. The host drives it.
+using System.Diagnostics;
+using System.Threading;
+
+namespace UnityEngine
+{
+	public static class EngineLoop
+	{
+		/// <summary>One frame: time moves on by deltaTime, then each enabled behaviour runs.</summary>
+		public static void Step (float deltaTime)
+		{
+			Time.Advance (deltaTime);
+			foreach (GameObject go in GameObject.All.ToArray ()) {
+				if (go.destroyed || !go.activeSelf) {
+					continue;
+				}
+				foreach (Component component in go.components.ToArray ()) {
+					MonoBehaviour behaviour = component as MonoBehaviour;
+					if (behaviour != null && !behaviour.destroyed && behaviour.enabled) {
+						behaviour.RunFrame ();
+					}
+				}
+			}
+		}
+
+		/// <summary>Runs frames at a fixed rate in real time for the given number of seconds.</summary>
+		public static void Run (float seconds, int framesPerSecond)
+		{
+			float frame = 1f / framesPerSecond;
+			Stopwatch clock = Stopwatch.StartNew ();
+			for (int i = 1; i <= seconds * framesPerSecond; i++) {
+				Step (frame);
+				int wait = (int)(i * frame * 1000 - clock.ElapsedMilliseconds);
+				if (wait > 0) {
+					Thread.Sleep (wait);
+				}
+			}
+		}
+
+		/// <summary>Ends every object and sets time back to zero, as a new start of the engine would.</summary>
+		public static void Reset ()
+		{
+			foreach (GameObject go in GameObject.All) {
+				go.destroyed = true;
+				foreach (Component component in go.components) {
+					component.destroyed = true;
+				}
+			}
+			GameObject.All.Clear ();
+			Time.Reset ();
+		}
+	}
+}

@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine.MonoBehaviour: Awake, Start, Update and coroutines as the engine calls them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		private static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo> ();
+
+		private readonly List<Coroutine> coroutines = new List<Coroutine> ();
+		private bool started;
+
+		public Coroutine StartCoroutine (IEnumerator routine)
+		{
+			Coroutine coroutine = new Coroutine (routine);
+			coroutine.Advance ();
+			if (!coroutine.done) {
+				coroutines.Add (coroutine);
+			}
+			return coroutine;
+		}
+
+		public void StopAllCoroutines ()
+		{
+			coroutines.Clear ();
+		}
+
+		/// <summary>Start before the first Update, then Update, then the coroutines that are ready.</summary>
+		internal void RunFrame ()
+		{
+			if (!started) {
+				started = true;
+				IEnumerator start = Invoke ("Start") as IEnumerator;
+				if (start != null) {
+					StartCoroutine (start);
+				}
+			}
+			if (destroyed || !enabled) {
+				return;
+			}
+			Invoke ("Update");
+			foreach (Coroutine coroutine in coroutines.ToArray ()) {
+				if (coroutine.Ready ()) {
+					coroutine.Advance ();
+				}
+			}
+			coroutines.RemoveAll (c => c.done);
+		}
+
+		/// <summary>Calls a message method of this behaviour, whatever its access, as the engine does.</summary>
+		internal object Invoke (string message)
+		{
+			MethodInfo method = FindMessage (GetType (), message);
+			return method == null ? null : method.Invoke (this, null);
+		}
+
+		private static MethodInfo FindMessage (Type type, string message)
+		{
+			string key = type.FullName + "." + message;
+			MethodInfo method;
+			lock (messages) {
+				if (!messages.TryGetValue (key, out method)) {
+					for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType) {
+						method = t.GetMethod (message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+					}
+					messages [key] = method;
+				}
+			}
+			return method;
+		}
+	}
+}
