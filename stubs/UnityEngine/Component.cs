@@ -1,4 +1,6 @@
 // Stand-in for UnityEngine.Component: a part of a GameObject.
+using System;
+
 namespace UnityEngine
 {
 	public class Component : Object
@@ -9,9 +11,34 @@ namespace UnityEngine
 			get { return gameObject.transform; }
 		}
 
+		public string tag {
+			get { return gameObject.tag; }
+			set { gameObject.tag = value; }
+		}
+
 		public T GetComponent<T> () where T : Component
 		{
 			return gameObject.GetComponent<T> ();
+		}
+
+		public Component GetComponent (Type type)
+		{
+			return gameObject.GetComponent (type);
+		}
+
+		public T GetComponentInChildren<T> () where T : Component
+		{
+			return gameObject.GetComponentInChildren<T> ();
+		}
+
+		public T[] GetComponentsInChildren<T> () where T : Component
+		{
+			return gameObject.GetComponentsInChildren<T> ();
+		}
+
+		public T[] GetComponentsInChildren<T> (bool includeInactive) where T : Component
+		{
+			return gameObject.GetComponentsInChildren<T> (includeInactive);
 		}
 	}
 }

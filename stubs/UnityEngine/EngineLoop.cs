@@ -11,7 +11,7 @@ namespace UnityEngine
 		{
 			Time.Advance (deltaTime);
 			foreach (GameObject go in GameObject.All.ToArray ()) {
-				if (go.destroyed || !go.activeSelf) {
+				if (go.destroyed || !go.activeInHierarchy) {
 					continue;
 				}
 				foreach (Component component in go.components.ToArray ()) {
@@ -21,6 +21,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			Object.DestroyPending ();
 		}
 
 		/// <summary>Runs frames at a fixed rate in real time for the given number of seconds.</summary>
@@ -40,6 +41,7 @@ namespace UnityEngine
 		/// <summary>Ends every object and sets time back to zero, as a new start of the engine would.</summary>
 		public static void Reset ()
 		{
+			Object.DestroyPending ();
 			foreach (GameObject go in GameObject.All) {
 				go.destroyed = true;
 				foreach (Component component in go.components) {

@@ -14,6 +14,10 @@ namespace UnityEngine
 
 		public bool activeSelf { get; private set; } = true;
 
+		public int layer { get; set; }
+
+		public string tag { get; set; } = "Untagged";
+
 		public GameObject () : this ("New Game Object")
 		{
 		}
@@ -25,9 +29,22 @@ namespace UnityEngine
 			All.Add (this);
 		}
 
+		public GameObject gameObject {
+			get { return this; }
+		}
+
+		public bool activeInHierarchy {
+			get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+		}
+
 		public void SetActive (bool value)
 		{
 			activeSelf = value;
+		}
+
+		public static GameObject Find (string name)
+		{
+			return All.Find (go => !go.destroyed && go.activeInHierarchy && go.name == name);
 		}
 
 		public T AddComponent<T> () where T : Component
@@ -50,12 +67,56 @@ namespace UnityEngine
 
 		public T GetComponent<T> () where T : Component
 		{
+			return (T)GetComponent (typeof(T));
+		}
+
+		public Component GetComponent (Type type)
+		{
 			foreach (Component component in components) {
-				if (!component.destroyed && component is T) {
-					return (T)component;
+				if (!component.destroyed && type.IsInstanceOfType (component)) {
+					return component;
 				}
 			}
 			return null;
+		}
+
+		public T GetComponentInChildren<T> () where T : Component
+		{
+			return GetComponentInChildren<T> (false);
+		}
+
+		public T GetComponentInChildren<T> (bool includeInactive) where T : Component
+		{
+			T[] found = GetComponentsInChildren<T> (includeInactive);
+			return found.Length > 0 ? found [0] : null;
+		}
+
+		public T[] GetComponentsInChildren<T> () where T : Component
+		{
+			return GetComponentsInChildren<T> (false);
+		}
+
+		/// <summary>This object's components, then its children's, depth first.</summary>
+		public T[] GetComponentsInChildren<T> (bool includeInactive) where T : Component
+		{
+			List<T> found = new List<T> ();
+			Collect (found, includeInactive);
+			return found.ToArray ();
+		}
+
+		private void Collect<T> (List<T> found, bool includeInactive) where T : Component
+		{
+			if (!includeInactive && !activeSelf) {
+				return;
+			}
+			foreach (Component component in components) {
+				if (!component.destroyed && component is T) {
+					found.Add ((T)component);
+				}
+			}
+			foreach (Transform child in transform.children) {
+				child.gameObject.Collect (found, includeInactive);
+			}
 		}
 	}
 }

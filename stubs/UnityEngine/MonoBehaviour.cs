@@ -10,8 +10,15 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo> ();
 
-		private readonly List<Coroutine> coroutines = new List<Coroutine> ();
+		private List<Coroutine> coroutines = new List<Coroutine> ();
 		private bool started;
+
+		/// <summary>A copy made by Instantiate starts afresh: no coroutines, Start still to come.</summary>
+		internal void ResetRuntimeState ()
+		{
+			coroutines = new List<Coroutine> ();
+			started = false;
+		}
 
 		public Coroutine StartCoroutine (IEnumerator routine)
 		{
