@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,11 @@ using UnityEngine;
 public class FApp : MonoBehaviour
 {
 	public static FApp Instance;
+
+	/// <summary>
+	/// The config and the tables read from it are read once a run, however often the engine starts FApp.
+	/// </summary>
+	static bool mConfigRead;
 
 	void Awake ()
 	{
@@ -18,5 +24,27 @@ public class FApp : MonoBehaviour
 	{
 		// Sets the analytics pipeline going: its queues, schedulers and senders.
 		ValviLixInit analytics = MonoSingleton<ValviLixInit>.inst;
+
+		// The queue that destroys and disposes what other threads hand it, on the next frame.
+		FDelayedDestroyQueue.Init ();
+
+		// The settings, then the analytics buckets.
+		if (!mConfigRead) {
+			mConfigRead = true;
+			FConfig.Init (FUtil.LoadTextAsset ("Config"));
+			FBucketer.Init ("Data/Buckets");
+			Debug.Log ("FApp: config read");
+		}
+
+		StartCoroutine (LoadAssets ());
+	}
+
+	/// <summary>
+	/// Downloads the asset bundles that the manifest names; the assets in Resources are there from the start.
+	/// </summary>
+	IEnumerator LoadAssets ()
+	{
+		yield return StartCoroutine (FAssetBundleManager.Init ("Data/AssetBundles"));
+		Debug.Log ("FApp: assets " + FAssetBundleManager.State);
 	}
 }

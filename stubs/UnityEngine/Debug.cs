@@ -9,5 +9,10 @@ namespace UnityEngine
 		{
 			Console.WriteLine (message);
 		}
+
+		public static void LogError (object message)
+		{
+			Console.Error.WriteLine (message);
+		}
 	}
 }

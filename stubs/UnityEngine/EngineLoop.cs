@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		/// <summary>One frame: time moves on by deltaTime, then each enabled behaviour runs.</summary>
+		/// <summary>One frame: time moves on by deltaTime, then each enabled behaviour runs, then each one's LateUpdate.</summary>
 		public static void Step (float deltaTime)
 		{
 			Time.Advance (deltaTime);
@@ -18,6 +18,17 @@ namespace UnityEngine
 					MonoBehaviour behaviour = component as MonoBehaviour;
 					if (behaviour != null && !behaviour.destroyed && behaviour.enabled) {
 						behaviour.RunFrame ();
+					}
+				}
+			}
+			foreach (GameObject go in GameObject.All.ToArray ()) {
+				if (go.destroyed || !go.activeInHierarchy) {
+					continue;
+				}
+				foreach (Component component in go.components.ToArray ()) {
+					MonoBehaviour behaviour = component as MonoBehaviour;
+					if (behaviour != null && !behaviour.destroyed && behaviour.enabled) {
+						behaviour.Invoke ("LateUpdate");
 					}
 				}
 			}

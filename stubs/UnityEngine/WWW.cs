@@ -29,6 +29,21 @@ namespace UnityEngine
 			get { return request.IsCompleted; }
 		}
 
+		public float progress {
+			get { return isDone ? 1f : 0f; }
+		}
+
+		/// <summary>The engine's bundle format cannot be read here, so the download gives no bundle.</summary>
+		public AssetBundle assetBundle {
+			get { return null; }
+		}
+
+		/// <summary>There is no bundle cache here: the bundle is always downloaded.</summary>
+		public static WWW LoadFromCacheOrDownload (string url, Hash128 hash)
+		{
+			return new WWW (url);
+		}
+
 		public override bool keepWaiting {
 			get { return !isDone; }
 		}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Mesh: vertices and triangle indices.
+namespace UnityEngine
+{
+	public class Mesh : Object
+	{
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+
+		public int[] triangles { get; set; } = new int[0];
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.QualitySettings: keeps the quality level and texture limit that the game sets.
+namespace UnityEngine
+{
+	public static class QualitySettings
+	{
+		private static int level;
+
+		public static int masterTextureLimit { get; set; }
+
+		public static int GetQualityLevel ()
+		{
+			return level;
+		}
+
+		public static void SetQualityLevel (int index)
+		{
+			level = index;
+		}
+	}
+}
