@@ -3,6 +3,7 @@ namespace PlayFab
 {
 	public class PlayFabError
 	{
+		public PlayFabErrorCode Error;
 		public string ErrorMessage;
 	}
 }

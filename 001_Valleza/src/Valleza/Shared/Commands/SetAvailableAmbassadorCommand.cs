@@ -1,4 +1,4 @@
-using Valleza.Shared.Data.Ambassador;
+using static Valleza.Shared.Data.Ambassador;
 
 namespace Valleza.Shared.Commands
 {

@@ -1,0 +1,7 @@
+namespace Valleza.Shared.Commands
+{
+    public enum StoreItemCategory
+    {
+        GearPack
+    }
+}

@@ -1,0 +1,12 @@
+namespace Valleza.Shared.Data
+{
+    /// <summary>
+    /// Guild ranks, lowest first.
+    /// </summary>
+    public enum GuildMemberRole
+    {
+        Member,
+        Officer,
+        Leader
+    }
+}

@@ -1,0 +1,8 @@
+namespace Valleza.Shared.Data
+{
+    public enum LeaderboardLookupType
+    {
+        Top,
+        AroundGuild
+    }
+}

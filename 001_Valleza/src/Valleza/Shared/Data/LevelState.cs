@@ -1,0 +1,10 @@
+namespace Valleza.Shared.Data
+{
+    public enum LevelState
+    {
+        Locked,
+        Unlocked,
+        Owned,
+        Occupied
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valleza.Shared.Data
+{
+    public enum LevelUpgradeState
+    {
+        None,
+        UnderConstruction,
+        Building
+    }
+}

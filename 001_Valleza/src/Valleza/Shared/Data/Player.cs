@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+namespace Valleza.Shared.Data
+{
+    /// <summary>
+    /// The player's state as the server keeps it.
+    /// </summary>
+    public class Player
+    {
+        public string PlayerName { get; set; }
+        public Dictionary<string, Level> Levels { get; set; }
+        public List<NamedFVPAttack> NewAttacks { get; set; }
+        public List<NamedFVPAttack> RecentAttacks { get; set; }
+        public List<HumanOpponent> Opponents { get; set; }
+        public GuildReward PendingGuildReward { get; set; }
+        public string PendingGuildRequestID { get; set; }
+        public string PendingGuildName { get; set; }
+
+        /// <summary>
+        /// A campaign level as the player holds it.
+        /// </summary>
+        public class Level
+        {
+            public LevelState State { get; set; }
+            public HumanOpponent OccupyingOpponent { get; set; }
+
+            public bool IsOccupied()
+            {
+                return State == LevelState.Occupied;
+            }
+        }
+
+        /// <summary>
+        /// A hero card the player owns, and where it stands on a battleground.
+        /// </summary>
+        public class Card
+        {
+            public int XP { get; set; }
+            public string BattlegroundDeployment { get; set; }
+            public float BattlegroundX { get; set; }
+            public float BattlegroundZ { get; set; }
+            public int GamesUntilRally { get; set; }
+        }
+    }
+}
