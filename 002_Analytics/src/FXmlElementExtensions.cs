@@ -63,6 +63,16 @@ public static class FXmlElementExtensions
 	}
 
 	/// <summary>
+	/// Sets the attributes given as name, value pairs.
+	/// </summary>
+	public static void AddAttributes (this XmlElement root, object[] attributePairs)
+	{
+		for (int i = 0; attributePairs != null && i + 1 < attributePairs.Length; i += 2) {
+			root.AddAttribute (attributePairs [i].ToString (), attributePairs [i + 1]);
+		}
+	}
+
+	/// <summary>
 	/// Appends a child element with the value as its text (none when null) and the attributes
 	/// given as name, value pairs.
 	/// </summary>
@@ -72,11 +82,7 @@ public static class FXmlElementExtensions
 		if (value != null) {
 			child.InnerText = ToText (value);
 		}
-		if (attributePairs != null) {
-			for (int i = 0; i + 1 < attributePairs.Length; i += 2) {
-				child.AddAttribute (attributePairs [i].ToString (), attributePairs [i + 1]);
-			}
-		}
+		child.AddAttributes (attributePairs);
 		root.AppendChild (child);
 		return child;
 	}
