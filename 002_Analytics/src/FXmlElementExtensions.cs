@@ -79,9 +79,9 @@ public static class FXmlElementExtensions
 	/// <summary>
 	/// Sets the attributes given as name, value pairs.
 	/// </summary>
-	public static void AddAttributes (this XmlElement root, params object[] attributePairs)
+	public static void AddAttributes (this XmlElement root, object[] attributePairs)
 	{
-		for (int i = 0; i + 1 < attributePairs.Length; i += 2) {
+		for (int i = 0; attributePairs != null && i + 1 < attributePairs.Length; i += 2) {
 			root.AddAttribute (attributePairs [i].ToString (), attributePairs [i + 1]);
 		}
 	}
@@ -96,11 +96,7 @@ public static class FXmlElementExtensions
 		if (value != null) {
 			child.InnerText = ToText (value);
 		}
-		if (attributePairs != null) {
-			for (int i = 0; i + 1 < attributePairs.Length; i += 2) {
-				child.AddAttribute (attributePairs [i].ToString (), attributePairs [i + 1]);
-			}
-		}
+		child.AddAttributes (attributePairs);
 		root.AppendChild (child);
 		return child;
 	}
