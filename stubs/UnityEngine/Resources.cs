@@ -8,7 +8,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		/// <summary>The folder that 001_Valleza/Resources is copied to.</summary>
-		public static string Folder {
+		private static string Folder {
 			get { return Path.Combine (AppContext.BaseDirectory, "Resources"); }
 		}
 
