@@ -10,6 +10,7 @@ namespace UnityEngine
 		public static void Step (float deltaTime)
 		{
 			Time.Advance (deltaTime);
+			Input.NextFrame ();
 			foreach (GameObject go in GameObject.All.ToArray ()) {
 				if (go.destroyed || !go.activeInHierarchy) {
 					continue;
@@ -50,6 +51,8 @@ namespace UnityEngine
 			}
 			GameObject.All.Clear ();
 			Time.Reset ();
+			Input.NextFrame ();
+			Input.NextFrame ();
 		}
 	}
 }

@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.TouchPhase: the stages of a finger's touch.
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+}
