@@ -25,6 +25,10 @@ public class FApp : MonoBehaviour
 		// Sets the analytics pipeline going: its queues, schedulers and senders.
 		ValviLixInit analytics = MonoSingleton<ValviLixInit>.inst;
 
+		// The node framework: the screen and its stage, the atlases and the fonts, and the touches.
+		gameObject.AddComponent<Futile> ().Init (1f);
+		Futile.AtlasManager.LoadFontStyles (FUtil.LoadXmlAsset ("Data/FontStyles"));
+
 		// The queue that destroys and disposes what other threads hand it, on the next frame.
 		FDelayedDestroyQueue.Init ();
 

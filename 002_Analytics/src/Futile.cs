@@ -17,12 +17,12 @@ public class Futile : MonoBehaviour
 
 	public event Action SignalUpdate;
 
-	/// <summary>Sets up the screen of the given pixels, seen at the display scale, and a new stage.</summary>
-	public void Init(float pixelWidth, float pixelHeight, float displayScale)
+	/// <summary>Sets up the screen, the device's pixels seen at the display scale, and a new stage.</summary>
+	public void Init(float displayScale)
 	{
 		Instance = this;
 		DisplayScale = displayScale;
-		Screen = new FScreen(pixelWidth, pixelHeight, displayScale);
+		Screen = new FScreen(UnityEngine.Screen.width, UnityEngine.Screen.height, displayScale);
 		AtlasManager = new FAtlasManager();
 		TouchManager = new FTouchManager();
 		stage = new FStage();
