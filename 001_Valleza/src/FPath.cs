@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The waypoints a mover goes through, in order.
+/// </summary>
+public class FPath
+{
+    public List<FPathWaypoint> Waypoints = new List<FPathWaypoint>();
+
+    public void Clear()
+    {
+        Waypoints.Clear();
+    }
+
+    public void AddWaypoint(Vector3 p)
+    {
+        Waypoints.Add(new FPathWaypoint(p));
+    }
+
+    public Vector3 End
+    {
+        get { return Waypoints[Waypoints.Count - 1].Waypoint; }
+    }
+}
