@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using UnityEngine;
 
@@ -13,6 +14,42 @@ public class FApp : MonoBehaviour
 	/// The config and the tables read from it are read once a run, however often the engine starts FApp.
 	/// </summary>
 	static bool mConfigRead;
+
+	// The game's definitions and the player's data.
+	public static FResourceManager ResourceManager;
+	public static FItemTypeManager ItemTypeManager;
+	public static FCardManager CardManager;
+	public static FCivManager CivManager;
+	public static FCampaignManager CampaignManager;
+	public static FUpgradeManager UpgradeManager;
+	public static FBuildManager BuildManager;
+	public static FDefenseManager DefenseManager;
+	public static FLootTableManager LootTableManager;
+	public static FSoundManager SoundManager;
+	public static FVanityManager VanityManager;
+	public static FServerTunedVariableManager ServerTunedVariableManager;
+	public static FPlayerVariables PlayerVariables;
+	public static FPlayerData PlayerData;
+
+	/// <summary>
+	/// The running level; null between levels.
+	/// </summary>
+	public static FWorld World;
+
+	/// <summary>
+	/// The time the server's session started, by the server's clock.
+	/// </summary>
+	public static DateTime InitTime;
+
+	static TimeSpan mUtcOffset;
+
+	/// <summary>
+	/// The time now by the server's clock once the server has set it, else the device's.
+	/// </summary>
+	public static DateTime UtcNow {
+		get { return DateTime.UtcNow + mUtcOffset; }
+		set { mUtcOffset = value - DateTime.UtcNow; }
+	}
 
 	void Awake ()
 	{
@@ -40,7 +77,78 @@ public class FApp : MonoBehaviour
 			Debug.Log ("FApp: config read");
 		}
 
+		// The definitions and the profiles, once a run; then the active profile's player.
+		bool firstStart = ResourceManager == null;
+		if (firstStart) {
+			LoadDefinitions ();
+			FProfileManager.Init ();
+		}
+		ReloadPlayerData ();
+		UpgradeManager.ApplyOwnedUpgrades (PlayerData);
+		if (firstStart) {
+			FTipManager.Init ();
+		}
+
 		StartCoroutine (LoadAssets ());
+	}
+
+	/// <summary>
+	/// Creates the managers and loads each from its file in Resources/Data, in the order they need
+	/// each other.
+	/// </summary>
+	static void LoadDefinitions ()
+	{
+		ResourceManager = FResourceManager.CreateFromXmlFile ("Data/Resources");
+		FCustomizationManager.Init ();
+		ItemTypeManager = FItemTypeManager.CreateFromXmlFile ("Data/ItemTypes");
+		ServerTunedVariableManager = new FServerTunedVariableManager ();
+		CardManager = FCardManager.CreateFromXmlFile ("Data/Cards");
+		CivManager = FCivManager.CreateFromXmlFile ("Data/Civs");
+		LootTableManager = FLootTableManager.CreateFromXmlFile ("Data/LootTables");
+		DefenseManager = FDefenseManager.CreateFromXmlFile ("Data/Defenses");
+		BuildManager = FBuildManager.CreateFromXmlFile ("Data/Buildables", DefenseManager);
+		UpgradeManager = FUpgradeManager.CreateFromXmlFile ("Data/Upgrades");
+		CampaignManager = FCampaignManager.CreateFromXmlFile ("Data/Campaign");
+		SoundManager = FSoundManager.CreateFromXmlFile ("Data/SoundSets");
+		VanityManager = FVanityManager.CreateFromXmlFile ("Data/Vanity");
+		PlayerVariables = FPlayerVariables.CreateFromXmlFile ("Data/PlayerVariables");
+		FAchievementManager.Init ("Data/Achievements");
+		Debug.Log ("FApp: definitions loaded: " + ResourceManager.ResourceTypes.Count + " resources, "
+			+ ItemTypeManager.Types.Count + " item types, " + CardManager.Cards.Count + " cards, "
+			+ CivManager.GetNumberCivs () + " civs, " + CampaignManager.NumberLevels + " campaign levels, "
+			+ UpgradeManager.Upgrades.Count + " upgrades, " + FAchievementManager.Achievements.Count + " achievements");
+	}
+
+	/// <summary>
+	/// Loads the active profile's data, or creates a new player's when there is none, and sets its
+	/// resource caps.
+	/// </summary>
+	public static void ReloadPlayerData ()
+	{
+		string filename = FProfileManager.ActiveProfile.Filename;
+		PlayerData = FPlayerData.Load (filename);
+		bool created = PlayerData == null;
+		if (created) {
+			PlayerData = FPlayerData.Create (filename);
+		}
+		PlayerData.Resources.CalculateMaximums (PlayerData.LevelInfo, PlayerData);
+		Debug.Log ("FApp: player data " + (created ? "created" : "loaded") + " from " + filename + " (player " + PlayerData.PlayerGuid + ")");
+	}
+
+	/// <summary>
+	/// Drops what the last player's data set up: their owned upgrades and customization choices.
+	/// </summary>
+	public static void ResetUpgradeableData ()
+	{
+		FCustomizationManager.ResetPlayerData ();
+		UpgradeManager.Reset ();
+	}
+
+	void Update ()
+	{
+		if (PlayerData != null && (PlayerData.NeedSave || PlayerData.QueuedSave)) {
+			PlayerData.RealSave ();
+		}
 	}
 
 	/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using P31RestKit;
 
 #if UNITY_ANDROID
 using UnityEngine;

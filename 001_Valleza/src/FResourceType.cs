@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using UnityEngine;
-using P31RestKit;
 
 /// <summary>
 /// Per-castle-level stealing fractions for one resource, filled from the Attacker, Defender and

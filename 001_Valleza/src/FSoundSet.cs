@@ -37,7 +37,7 @@ public class FSoundSet
 	{
 		Name = xmlRoot.GetAttribute("Name");
 		
-		FUtil.EnumTryParse(xmlRoot.GetAttribute("SelectType"), out mSelectType);
+		FUtil.EnumTryParse(xmlRoot.GetAttribute("SelectType"), ref mSelectType);
 
 		MinTimeBetweenPlays = xmlRoot.GetAttrib("MinTimeBetweenPlays", MinTimeBetweenPlays);
 		

@@ -11,5 +11,7 @@ namespace Valleza.Shared.Data
         public string DefenseName { get; set; }
         public float X { get; set; }
         public float Z { get; set; }
+        public int XP { get; set; }
+        public System.DateTime LastUpgradeTime { get; set; }
     }
 }

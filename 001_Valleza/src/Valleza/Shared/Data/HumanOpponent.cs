@@ -8,5 +8,17 @@ namespace Valleza.Shared.Data
         public string OpponentId { get; set; }
         public string Level { get; set; }
         public PlayerInfo Player { get; set; }
+
+        /// <summary>
+        /// The opponent's building on a level, with the defenses placed on it.
+        /// </summary>
+        public class OpponentLevel : IBuildableContainer
+        {
+            public string AggregateBuildableType { get; set; }
+            public int BuildableLevel { get; set; }
+            public bool IsBuilding { get; set; }
+            public bool IsUnderConstruction { get; set; }
+            public System.Collections.Generic.List<BattlegroundPlacement> Defenses { get; set; }
+        }
     }
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// The triggers of a running level, which loot is rolled with. The battle fills it in.
+/// </summary>
+public class FTriggerManager
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The kinds of territory upgrade.
+/// </summary>
+public enum LevelUpgradeType
+{
+	GoldMine,
+	Smith
+}
