@@ -19,9 +19,9 @@ public class FSlicedSprite : FSprite
 		SetSprite(elementName, borderSize);
 	}
 
-	public FSlicedSprite(string name, string elementName) : base(name, elementName, 9)
+	public FSlicedSprite(string name, string elementName, float borderSize = -1f) : base(name, elementName, 9)
 	{
-		SetSprite(elementName, -1f);
+		SetSprite(elementName, borderSize);
 	}
 
 	public void SetSprite(string elementName, float borderSize)

@@ -36,6 +36,9 @@ public class FUIButton : FNode
   public bool Enabled { get { return mEnabled; } }
   
   public const float cDefaultReleaseActivationDistance = 40;
+
+  /// <summary>The name that icon sprites shown on buttons and slots are given.</summary>
+  public const string cIconPlaneCategory = "IconPlane";
   
   protected FSlicedSprite mBackground;
   protected FSlicedSprite mBackgroundBorder;
