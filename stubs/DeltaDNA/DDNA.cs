@@ -17,6 +17,15 @@ namespace DeltaDNA
 
 		public string EnvironmentKey { get; set; } = string.Empty;
 
+		public string UserID { get; private set; }
+
+		/// <summary>Starts a new session for the given user.</summary>
+		public void StartSDK (string userID)
+		{
+			UserID = userID;
+			SessionID = Guid.NewGuid ().ToString ();
+		}
+
 		public void RecordEvent (string eventName, EventBuilder eventParams)
 		{
 			lock (RecordedEvents) {

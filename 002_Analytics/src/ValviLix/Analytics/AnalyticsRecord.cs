@@ -16,7 +16,17 @@ namespace ValviLix.Analytics
 
 		public string RecordName { get; private set; }
 
-		public IDictionary<string,object> GetData ()
+		/// <summary>The values by key, to add values of other kinds to.</summary>
+		public Dictionary<string,object> Data {
+			get { return data; }
+		}
+
+		public Dictionary<string,object> GetData ()
+		{
+			return data;
+		}
+
+		IDictionary<string,object> IAnalyticsRecord.GetData ()
 		{
 			return data;
 		}
