@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 
@@ -57,9 +58,32 @@ public static class FXmlElementExtensions
 		return value;
 	}
 
+	/// <summary>
+	/// The child elements, in order.
+	/// </summary>
+	public static IEnumerable<XmlElement> Elements (this XmlElement root)
+	{
+		foreach (XmlNode node in root.ChildNodes) {
+			XmlElement element = node as XmlElement;
+			if (element != null) {
+				yield return element;
+			}
+		}
+	}
+
 	public static void AddAttribute (this XmlElement root, string name, object value)
 	{
 		root.SetAttribute (name, ToText (value));
+	}
+
+	/// <summary>
+	/// Sets the attributes given as name, value pairs.
+	/// </summary>
+	public static void AddAttributes (this XmlElement root, object[] attributePairs)
+	{
+		for (int i = 0; attributePairs != null && i + 1 < attributePairs.Length; i += 2) {
+			root.AddAttribute (attributePairs [i].ToString (), attributePairs [i + 1]);
+		}
 	}
 
 	/// <summary>
@@ -72,11 +96,7 @@ public static class FXmlElementExtensions
 		if (value != null) {
 			child.InnerText = ToText (value);
 		}
-		if (attributePairs != null) {
-			for (int i = 0; i + 1 < attributePairs.Length; i += 2) {
-				child.AddAttribute (attributePairs [i].ToString (), attributePairs [i + 1]);
-			}
-		}
+		child.AddAttributes (attributePairs);
 		root.AppendChild (child);
 		return child;
 	}
