@@ -3,6 +3,28 @@
 /// </summary>
 public class FConfig : FConfigCore {
 	/// <summary>
+	/// The game's server: "titleId;serverUri".
+	/// </summary>
+	public static string VallezaServerString { get; set; }
+
+	/// <summary>
+	/// The server's name, as bug reports give it.
+	/// </summary>
+	public static string VallezaServerName { get; set; }
+
+	/// <summary>
+	/// Seconds a batch of commands may wait for the server's answer; 0 waits for ever.
+	/// </summary>
+	public static int RequestTimeout { get; set; }
+
+	/// <summary>
+	/// Sent with each batch when set, to turn on the server's debugging.
+	/// </summary>
+	public static string ServerDebugKey { get; set; }
+
+	public static bool DisableFacebook { get; set; }
+
+	/// <summary>
 	/// Makes FConfig the class whose settings the config names, then reads the config text into them.
 	/// </summary>
 	public static void Init (string configText) {

@@ -4,12 +4,17 @@ namespace Valleza.Shared.Data
     /// A hero or a defense placed on a battleground: HeroName is set for a hero, DefenseName for a
     /// defense.
     /// </summary>
-    public class BattlegroundPlacement
+    public class BattlegroundPlacement : System.ICloneable
     {
         public string GUID { get; set; }
         public string HeroName { get; set; }
         public string DefenseName { get; set; }
         public float X { get; set; }
         public float Z { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 }
