@@ -4,7 +4,7 @@ namespace Valleza.Shared.Data
     /// A hero or a defense placed on a battleground: HeroName is set for a hero, DefenseName for a
     /// defense.
     /// </summary>
-    public class BattlegroundPlacement
+    public class BattlegroundPlacement : System.ICloneable
     {
         public string GUID { get; set; }
         public string HeroName { get; set; }
@@ -13,5 +13,10 @@ namespace Valleza.Shared.Data
         public float Z { get; set; }
         public int XP { get; set; }
         public System.DateTime LastUpgradeTime { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 }
