@@ -40,6 +40,9 @@ public class FApp : MonoBehaviour
 			Debug.Log ("FApp: config read");
 		}
 
+		// The cache of downloads, kept under the engine's data path.
+		FDownloadManager.Init ();
+
 		StartCoroutine (LoadAssets ());
 	}
 

@@ -667,7 +667,7 @@ public static class FUtil {
     }
 
     //! Compute the SHA 1 hash
-    public static string SHA1HashToString(string str)
+    public static string SHA1HashToString(this string str)
     {
         return SHA1HashToString(StringEncodingUTF8.GetBytes(str));
     }
@@ -845,7 +845,7 @@ public static class FUtil {
     }
 
     //! Extract a string succeeding a prefix string
-    public static string TrimPrefix(string sourceString, string prefix)
+    public static string TrimPrefix(this string sourceString, string prefix)
     {
         int prefixLen = prefix.Length;
         int prefixIdx = sourceString.IndexOf(prefix);

@@ -36,6 +36,28 @@ namespace UnityEngine
 			Object.DestroyPending ();
 		}
 
+		/// <summary>
+		/// The device sends the game to the background (true) or brings it back (false): every behaviour hears of it
+		/// through OnApplicationFocus and OnApplicationPause, in the order the engine calls them.
+		/// </summary>
+		public static void Pause (bool paused)
+		{
+			foreach (GameObject go in GameObject.All.ToArray ()) {
+				foreach (Component component in go.components.ToArray ()) {
+					MonoBehaviour behaviour = component as MonoBehaviour;
+					if (behaviour != null && !behaviour.destroyed) {
+						if (paused) {
+							behaviour.Invoke ("OnApplicationFocus", false);
+							behaviour.Invoke ("OnApplicationPause", true);
+						} else {
+							behaviour.Invoke ("OnApplicationPause", false);
+							behaviour.Invoke ("OnApplicationFocus", true);
+						}
+					}
+				}
+			}
+		}
+
 		/// <summary>Runs frames at a fixed rate in real time for the given number of seconds.</summary>
 		public static void Run (float seconds, int framesPerSecond)
 		{

@@ -60,18 +60,27 @@ namespace UnityEngine
 		/// <summary>Calls a message method of this behaviour, whatever its access, as the engine does.</summary>
 		internal object Invoke (string message)
 		{
-			MethodInfo method = FindMessage (GetType (), message);
+			MethodInfo method = FindMessage (GetType (), message, Type.EmptyTypes);
 			return method == null ? null : method.Invoke (this, null);
 		}
 
-		private static MethodInfo FindMessage (Type type, string message)
+		/// <summary>Calls a message method that takes one bool, as the engine calls OnApplicationPause and OnApplicationFocus.</summary>
+		internal void Invoke (string message, bool value)
 		{
-			string key = type.FullName + "." + message;
+			MethodInfo method = FindMessage (GetType (), message, new Type[] { typeof(bool) });
+			if (method != null) {
+				method.Invoke (this, new object[] { value });
+			}
+		}
+
+		private static MethodInfo FindMessage (Type type, string message, Type[] parameters)
+		{
+			string key = type.FullName + "." + message + "(" + parameters.Length + ")";
 			MethodInfo method;
 			lock (messages) {
 				if (!messages.TryGetValue (key, out method)) {
 					for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType) {
-						method = t.GetMethod (message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+						method = t.GetMethod (message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
 					}
 					messages [key] = method;
 				}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.QualitySettings: keeps the quality level and texture limit that the game sets.
+// Stand-in for UnityEngine.QualitySettings: keeps the quality level, texture limit and anti-aliasing that the game sets.
 namespace UnityEngine
 {
 	public static class QualitySettings
@@ -6,6 +6,8 @@ namespace UnityEngine
 		private static int level;
 
 		public static int masterTextureLimit { get; set; }
+
+		public static int antiAliasing { get; set; }
 
 		public static int GetQualityLevel ()
 		{

@@ -1,4 +1,8 @@
 // Stand-in for UnityEngine.Texture2D: keeps its size and pixels; an image file gives its size from the PNG header and blank pixels.
+// Nothing is drawn, so pixels read from the screen are blank; EncodeToPNG writes the pixels as a real PNG.
+using System.IO;
+using System.IO.Compression;
+
 namespace UnityEngine
 {
 	public class Texture2D : Texture
@@ -37,8 +41,65 @@ namespace UnityEngine
 			pixels = (Color32[])colors.Clone ();
 		}
 
-		public void Apply (bool updateMipmaps, bool makeNoLongerReadable)
+		public void Apply (bool updateMipmaps = true, bool makeNoLongerReadable = false)
 		{
+		}
+
+		/// <summary>Nothing is drawn here, so the screen's pixels are blank.</summary>
+		public void ReadPixels (Rect source, int destX, int destY, bool recalculateMipMaps)
+		{
+			for (int y = 0; y < (int)source.height; y++) {
+				for (int x = 0; x < (int)source.width; x++) {
+					if (destX + x < width && destY + y < height) {
+						pixels [(destY + y) * width + destX + x] = new Color32 (0, 0, 0, 255);
+					}
+				}
+			}
+		}
+
+		/// <summary>The pixels as a PNG file: 8-bit RGBA, rows from the top, unfiltered.</summary>
+		public byte[] EncodeToPNG ()
+		{
+			MemoryStream raw = new MemoryStream ();
+			using (ZLibStream zlib = new ZLibStream (raw, CompressionLevel.Optimal, true)) {
+				for (int y = height - 1; y >= 0; y--) {
+					zlib.WriteByte (0);
+					for (int x = 0; x < width; x++) {
+						Color32 c = pixels [y * width + x];
+						zlib.Write (new byte[] { c.r, c.g, c.b, c.a }, 0, 4);
+					}
+				}
+			}
+			MemoryStream png = new MemoryStream ();
+			png.Write (new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			WriteChunk (png, "IHDR", new byte[] { (byte)(width >> 24), (byte)(width >> 16), (byte)(width >> 8), (byte)width, (byte)(height >> 24), (byte)(height >> 16), (byte)(height >> 8), (byte)height, 8, 6, 0, 0, 0 });
+			WriteChunk (png, "IDAT", raw.ToArray ());
+			WriteChunk (png, "IEND", new byte[0]);
+			return png.ToArray ();
+		}
+
+		private static void WriteChunk (Stream png, string type, byte[] data)
+		{
+			byte[] typeAndData = new byte[4 + data.Length];
+			for (int i = 0; i < 4; i++) {
+				typeAndData [i] = (byte)type [i];
+			}
+			data.CopyTo (typeAndData, 4);
+			WriteInt (png, data.Length);
+			png.Write (typeAndData, 0, typeAndData.Length);
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in typeAndData) {
+				crc ^= b;
+				for (int k = 0; k < 8; k++) {
+					crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+				}
+			}
+			WriteInt (png, (int)~crc);
+		}
+
+		private static void WriteInt (Stream stream, int value)
+		{
+			stream.Write (new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }, 0, 4);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW: a real HTTP request, done in the background and polled by the game.
+// Stand-in for UnityEngine.WWW: a real HTTP request, or a read of a file:// address, done in the background and polled by the game.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,7 +70,17 @@ namespace UnityEngine
 					}
 				}
 			}
-			request = Fetch (message);
+			request = url.StartsWith ("file://") ? Read (url.Substring ("file://".Length)) : Fetch (message);
+		}
+
+		private async Task Read (string path)
+		{
+			try {
+				bytes = await System.IO.File.ReadAllBytesAsync (path, cancel.Token).ConfigureAwait (false);
+				text = System.Text.Encoding.UTF8.GetString (bytes);
+			} catch (Exception e) {
+				error = e.Message;
+			}
 		}
 
 		private async Task Fetch (HttpRequestMessage message)
