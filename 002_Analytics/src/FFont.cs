@@ -91,11 +91,11 @@ public class FFont
 	/// <summary>
 	/// Lays the text out in lines, from the top down, each starting at x 0. Lines break at each
 	/// newline and, when the params wrap, between words that would pass the clip width (divided by
-	/// wrapScale). While the label can still shrink, every line is kept, so it can measure what
-	/// overflows; once it cannot, lines below the clip height and glyphs past the clip width are
-	/// dropped. A glyph that the font lacks is left out, or with blankMissingGlyphs takes a space.
+	/// wrapScale). With willClip, glyphs past the clip width and lines below the clip height are
+	/// dropped; each line's bounds still measure all of its text, so the label sees what
+	/// overflows. A glyph that the font lacks is left out, or with blankMissingGlyphs takes a space.
 	/// </summary>
-	public List<FLetterQuadLine> GetQuadInfoForText(string text, FTextParams textParams, bool canShrink, float wrapScale, bool blankMissingGlyphs)
+	public List<FLetterQuadLine> GetQuadInfoForText(string text, FTextParams textParams, bool willClip, float wrapScale, bool blankMissingGlyphs)
 	{
 		List<FLetterQuadLine> lines = new List<FLetterQuadLine>();
 		if(text == null) return lines;
@@ -142,20 +142,13 @@ public class FFont
 			EndLine(lines, line, pen);
 		}
 
-		if(!canShrink)
+		if(willClip)
 		{
-			if(textParams.ClipHeight > 0)
+			int fit = textParams.ClipHeight > 0 ? Mathf.Max(1, Mathf.FloorToInt(textParams.ClipHeight / LineHeight)) : lines.Count;
+			for(int i = 0; i < lines.Count; i++)
 			{
-				int fit = Mathf.Max(1, Mathf.FloorToInt(textParams.ClipHeight / LineHeight));
-				if(lines.Count > fit) lines.RemoveRange(fit, lines.Count - fit);
-			}
-			if(textParams.ClipWidth > 0)
-			{
-				foreach(FLetterQuadLine line in lines)
-				{
-					line.quads.RemoveAll(quad => quad.rect.xMax > textParams.ClipWidth);
-					line.bounds.width = Mathf.Min(line.bounds.width, textParams.ClipWidth);
-				}
+				if(i >= fit) lines[i].quads.Clear();
+				else if(textParams.ClipWidth > 0) lines[i].quads.RemoveAll(quad => quad.rect.xMax > textParams.ClipWidth);
 			}
 		}
 		return lines;
