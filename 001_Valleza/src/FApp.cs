@@ -77,6 +77,9 @@ public class FApp : MonoBehaviour
 			Debug.Log ("FApp: config read");
 		}
 
+		// The cache of downloads, kept under the engine's data path.
+		FDownloadManager.Init ();
+
 		// The definitions and the profiles, once a run; then the active profile's player.
 		bool firstStart = ResourceManager == null;
 		if (firstStart) {
