@@ -25,6 +25,16 @@ public class FConfig : FConfigCore {
 	public static bool DisableFacebook { get; set; }
 
 	/// <summary>
+	/// Real shadows are drawn, so the models' own shadow planes are hidden.
+	/// </summary>
+	public static bool EnableShadows { get; set; }
+
+	/// <summary>
+	/// The FPS graph draws in colours that colour-blind players can tell apart.
+	/// </summary>
+	public static bool ColorBlindFPSGraph { get; set; }
+
+	/// <summary>
 	/// Makes FConfig the class whose settings the config names, then reads the config text into them.
 	/// </summary>
 	public static void Init (string configText) {

@@ -49,6 +49,12 @@ public class FPlayerData
 	public HashSet<string> UpgradesUnlocked = new HashSet<string> ();
 	public HashSet<string> UpgradesOwned = new HashSet<string> ();
 
+	/// <summary>
+	/// The civ the player last played, and the cards equipped for each level and civ ("Level.Civ").
+	/// </summary>
+	public string LastCivPlayed { get; set; }
+	public Dictionary<string, List<string>> EquippedCards = new Dictionary<string, List<string>> ();
+
 	public int TipIndex { get; set; }
 	public DateTime LifeRegenTime { get; set; }
 	public bool IsSeafearer { get; set; }
@@ -256,6 +262,28 @@ public class FPlayerData
 	public int GetCardXP (string name)
 	{
 		return CardsUnlocked.Get (name);
+	}
+
+	/// <summary>
+	/// What the card costs to play at the level its XP has reached.
+	/// </summary>
+	public int GetCardCost (string name)
+	{
+		FCard card = FApp.CardManager.GetCard (name);
+		if (card == null || card.NumLevels == 0) {
+			return 0;
+		}
+		return card.GetCostForLevel (card.GetLevelForXP (GetCardXP (name)));
+	}
+
+	public void SetEquippedCards (string levelName, string civ, Dictionary<int, FCard> cards)
+	{
+		List<string> names = new List<string> ();
+		foreach (KeyValuePair<int, FCard> slot in cards) {
+			names.Add (slot.Value != null ? slot.Value.Name : string.Empty);
+		}
+		EquippedCards [levelName + "." + civ] = names;
+		LastCivPlayed = civ;
 	}
 
 	/// <summary>

@@ -1,5 +1,3 @@
-using ValviLix.Noodl2;
-using Valleza.Shared.GDF;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

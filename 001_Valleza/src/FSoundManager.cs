@@ -49,4 +49,16 @@ public class FSoundManager
 		}
 		return soundSet.PlayAtPoint (Vector3.zero, volume * EffectVolume, pitch, looping, selfDestruct);
 	}
+
+	/// <summary>
+	/// Plays the set at the point at the effects volume; null for an unknown set.
+	/// </summary>
+	public FAudioHelper PlaySoundSetAtPoint (string name, Vector3 position, float volume = 1f, float pitch = 1f, bool looping = false, bool selfDestruct = true)
+	{
+		FSoundSet soundSet = GetSoundSet (name);
+		if (soundSet == null) {
+			return null;
+		}
+		return soundSet.PlayAtPoint (position, volume * EffectVolume, pitch, looping, selfDestruct);
+	}
 }

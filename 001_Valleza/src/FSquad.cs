@@ -210,6 +210,23 @@ public class FSquad
         return false;
     }
 
+    public bool IsFull()
+    {
+        return Type.MaxUnits > 0 && Units.Count >= Type.MaxUnits;
+    }
+
+    /// <summary>
+    /// Places left for units, less those the squad is training (but for the ignored action).
+    /// </summary>
+    public int GetNumberAvailableSlots(int ignoreActionID)
+    {
+        if (Type.MaxUnits <= 0)
+        {
+            return int.MaxValue;
+        }
+        return Type.MaxUnits - Units.Count - AI.GetNumberTrainingItems(ignoreActionID);
+    }
+
     public bool IsWorkingOnSquad(FSquad squad)
     {
         return squad != null && AI.GetTargetSquad() == squad;

@@ -40,7 +40,7 @@ public class FSquadActionCollect : FSquadAction
         mTarget = target;
         mRange = range;
         mMoveType = moveType;
-        ResourceID = FApp.ResourceManager.GetResourceID(target.Type.ResourceType);
+        ResourceID = FUtil.Valid(target.Type.ResourceType) ? FApp.ResourceManager.GetID(target.Type.ResourceType) : -1;
         FItemType tool = mSquad.GetPrimaryTool(target, FPowerEntry.Actions.Collect.ToString());
         mCollectTimer = tool != null ? tool.AttackDelay : 0f;
         mSquad.CollectTargetType = target.Type;

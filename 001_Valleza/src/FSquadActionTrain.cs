@@ -24,6 +24,7 @@ public class FSquadActionTrain : FSquadAction
     public FResearch ResearchType { get { return mResearch; } }
     public List<FItemType> TrainTypes { get { return mTrainTypes; } }
     public int NumberTrainItems { get { return mTrainTypes.Count; } }
+    public float RemainingTime { get { return mTimer; } }
     public override bool RequiresControl { get { return false; } }
 
     public FSquadActionTrain() : base(FSquadAction.Types.Train) { }

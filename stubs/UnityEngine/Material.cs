@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material: keeps the render queue and texture offsets that the game sets; nothing is drawn.
+// Stand-in for UnityEngine.Material: keeps the render queue, texture, colours and texture offsets that the game sets; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,16 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, Vector2> textureOffsets = new Dictionary<string, Vector2> ();
 
+		private readonly Dictionary<string, Color> colors = new Dictionary<string, Color> ();
+
 		public int renderQueue { get; set; }
+
+		public Texture mainTexture { get; set; }
+
+		public void SetColor (string name, Color value)
+		{
+			colors [name] = value;
+		}
 
 		public void SetTextureOffset (string name, Vector2 value)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: the game's assets, read from the Resources folder copied beside the build.
+// Stand-in for UnityEngine.Resources: the game's assets, read from the Resources folder copied beside the build; a prefab is a blank placeholder object.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,8 +18,22 @@ namespace UnityEngine
 			return Load (path, typeof(Object));
 		}
 
+		private static readonly Dictionary<string, GameObject> placeholders = new Dictionary<string, GameObject> ();
+
+		/// <summary>
+		/// The art is not here: a prefab asked for is a blank placeholder object of that name, the
+		/// same one each time it is asked for.
+		/// </summary>
 		public static Object Load (string path, Type systemTypeInstance)
 		{
+			if (systemTypeInstance == typeof(GameObject)) {
+				GameObject placeholder;
+				if (!placeholders.TryGetValue (path, out placeholder) || placeholder.destroyed) {
+					placeholder = new GameObject (Path.GetFileName (path));
+					placeholders [path] = placeholder;
+				}
+				return placeholder;
+			}
 			if (!systemTypeInstance.IsAssignableFrom (typeof(TextAsset))) {
 				return null;
 			}
