@@ -30,6 +30,7 @@ public class FApp : MonoBehaviour
 	public static FServerTunedVariableManager ServerTunedVariableManager;
 	public static FPlayerVariables PlayerVariables;
 	public static FPlayerData PlayerData;
+	public static FStoreManager StoreManager;
 
 	/// <summary>
 	/// The running level; null between levels.
@@ -91,6 +92,10 @@ public class FApp : MonoBehaviour
 		if (firstStart) {
 			FTipManager.Init ();
 		}
+
+		// The store: the app store's packs and the game's store items.
+		FIAPManager.Init ("Data/IAPPacks");
+		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
 
 		StartCoroutine (LoadAssets ());
 	}

@@ -49,6 +49,11 @@ public class FPlayerData
 	public HashSet<string> UpgradesUnlocked = new HashSet<string> ();
 	public HashSet<string> UpgradesOwned = new HashSet<string> ();
 
+	/// <summary>
+	/// The app store packs bought once and kept.
+	/// </summary>
+	public HashSet<string> NonConsumableIAPsPurchased = new HashSet<string> ();
+
 	public int TipIndex { get; set; }
 	public DateTime LifeRegenTime { get; set; }
 	public bool IsSeafearer { get; set; }
@@ -145,6 +150,9 @@ public class FPlayerData
 			case "Civ":
 				CivsUnlocked.Add (name);
 				break;
+			case "IAP":
+				NonConsumableIAPsPurchased.Add (name);
+				break;
 			case "Upgrade":
 				UpgradesUnlocked.Add (name);
 				if (e.GetAttrib ("Owned", false)) {
@@ -193,6 +201,9 @@ public class FPlayerData
 		}
 		foreach (string civ in CivsUnlocked) {
 			root.AddChild ("Civ", null, new object[] { "Name", civ });
+		}
+		foreach (string pack in NonConsumableIAPsPurchased) {
+			root.AddChild ("IAP", null, new object[] { "Name", pack });
 		}
 		foreach (string upgrade in UpgradesUnlocked) {
 			root.AddChild ("Upgrade", null, new object[] { "Name", upgrade, "Owned", UpgradesOwned.Contains (upgrade) });
@@ -362,6 +373,11 @@ public class FPlayerData
 	#endregion Levels
 
 	#region Civs and upgrades
+
+	public bool HasPurchasedNonConsumableIAP (string name)
+	{
+		return NonConsumableIAPsPurchased.Contains (name);
+	}
 
 	public bool IsCivUnlocked (string name)
 	{
