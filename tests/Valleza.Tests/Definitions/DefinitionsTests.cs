@@ -72,13 +72,13 @@ namespace Valleza.Tests.Definitions
 			Assert.Equal (tip.ID, FApp.PlayerData.TipIndex);
 			Assert.Contains ("Win battles to level up your cards.", tips);
 			Assert.Equal (3, tips.Count);
-			Assert.False (FAchievementManager.IsComplete ("UnlockArcher"));
+			Assert.Equal (FAchievement.cIDCollector1, FAchievementManager.GetAchievement ("Collector1").ID);
 			Assert.Equal ("knight_hello", FApp.SoundManager.GetSoundSet ("KnightVoice").Entries [0].Clip);
 			Assert.Equal (2, FApp.PlayerVariables.GetPlayerLevel (150));
 		}
 
 		[Fact]
-		public void A_won_levels_effects_unlock_the_next_level_a_card_and_a_civ_and_card_loot_is_rolled ()
+		public void A_won_levels_effects_unlock_the_next_level_a_card_a_civ_and_a_unit_and_card_loot_is_rolled ()
 		{
 			Engine.Restart ();
 			Engine.StartApp ();
@@ -93,6 +93,8 @@ namespace Valleza.Tests.Definitions
 			Assert.Equal (2, FApp.PlayerData.GetCardXP ("Archer"));
 			Assert.True (FApp.CardManager.GetCard ("Archer").IsNew ());
 			Assert.True (FApp.CivManager.GetCiv ("Bandits").IsUnlocked ());
+			Assert.True (FApp.ItemTypeManager.GetDefaultType ("Archer").Unlocked);
+			Assert.True (FAchievementManager.IsComplete ("UnlockArcher"));
 			Assert.True (FApp.CampaignManager.GetLevel ("Ridge").IsLevelUnlocked (human));
 
 			List<FCard> rolled = FApp.CardManager.RollCards (FApp.UpgradeManager.UpgradedPlayer, FApp.PlayerData,
