@@ -1,7 +1,7 @@
 using System.Xml;
 
 /// <summary>
-/// A pack that the player buys in the app store: what it gives, its store ID and its price in dollars,
+/// A pack that the player buys in the app store: what it gives, its store ID and its price in US cents,
 /// and the price in the player's currency once the store has given it.
 /// </summary>
 public class FIAPPack
@@ -24,7 +24,7 @@ public class FIAPPack
 	/// </summary>
 	public bool SinglePurchase { get; protected set; }
 
-	public float USDCost { get; protected set; }
+	public int USDCost { get; protected set; }
 
 	public float Cost { get; set; }
 
@@ -54,10 +54,10 @@ public class FIAPPack
 		pack.Item = element.GetAttrib ("Item", Items.Gems);
 		pack.ItemCount = element.GetAttrib ("ItemCount", 0);
 		pack.SinglePurchase = element.GetAttrib ("SinglePurchase", false);
-		pack.USDCost = element.GetAttrib ("USDCost", 0f);
-		pack.Cost = pack.USDCost;
+		pack.USDCost = element.GetAttrib ("USDCost", 0);
+		pack.Cost = pack.USDCost / 100f;
 		pack.ISOCurrencyCode = "USD";
-		pack.ExternalCostString = "$" + pack.USDCost.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture);
+		pack.ExternalCostString = "$" + pack.Cost.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		pack.mVisibleName = element.GetAttrib ("VisibleName", pack.Name);
 		return pack;
 	}

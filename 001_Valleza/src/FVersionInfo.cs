@@ -12,6 +12,11 @@ public static class FVersionInfo
 
 	public static string Branch { get; set; }
 
+	/// <summary>
+	/// The app's public key for Google Play billing, which the build is given; there is none here.
+	/// </summary>
+	public static string GooglePlayPublicKey { get; set; }
+
 	public static string GetVersionString ()
 	{
 		return mVersionString;
