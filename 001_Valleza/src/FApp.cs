@@ -10,6 +10,11 @@ public class FApp : MonoBehaviour
 	public static FApp Instance;
 
 	/// <summary>
+	/// The game's pages, on Futile's stage.
+	/// </summary>
+	public static FHUD HUD;
+
+	/// <summary>
 	/// The config and the tables read from it are read once a run, however often the engine starts FApp.
 	/// </summary>
 	static bool mConfigRead;
@@ -28,6 +33,11 @@ public class FApp : MonoBehaviour
 		// The node framework: the screen and its stage, the atlases and the fonts, and the touches.
 		gameObject.AddComponent<Futile> ().Init (1f);
 		Futile.AtlasManager.LoadFontStyles (FUtil.LoadXmlAsset ("Data/FontStyles"));
+
+		// The HUD, which shows the loading page while the game loads.
+		HUD = new FHUD ();
+		Futile.stage.AddChild (HUD);
+		//XX HUD.PushPage (HUD.PageLoading);
 
 		// The queue that destroys and disposes what other threads hand it, on the next frame.
 		FDelayedDestroyQueue.Init ();
@@ -50,5 +60,6 @@ public class FApp : MonoBehaviour
 	{
 		yield return StartCoroutine (FAssetBundleManager.Init ("Data/AssetBundles"));
 		Debug.Log ("FApp: assets " + FAssetBundleManager.State);
+		//XX HUD.PopPage (HUD.PageLoading);
 	}
 }

@@ -227,6 +227,15 @@ public class FNode
 		if(node.HasConstraints()) node.HandleResize();
 	}
 
+	/// <summary>Adds the node among the children at the index, so it is drawn behind those after it.</summary>
+	public void AddChildAtIndex(FNode node, int index)
+	{
+		AddChild(node);
+		mChildNodes.Remove(node);
+		mChildNodes.Insert(Mathf.Clamp(index, 0, mChildNodes.Count), node);
+		if(mStage != null) mStage.HandleFacetsChanged();
+	}
+
 	public void RemoveChild(FNode node)
 	{
 		if(node.mContainer != this) return;

@@ -24,6 +24,11 @@ public class FSlicedSprite : FSprite
 		SetSprite(elementName, -1f);
 	}
 
+	public FSlicedSprite(string name, string elementName, float borderSize) : base(name, elementName, 9)
+	{
+		SetSprite(elementName, borderSize);
+	}
+
 	public void SetSprite(string elementName, float borderSize)
 	{
 		SetSprite(elementName);

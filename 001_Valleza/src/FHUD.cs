@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The game's screens over the world, on Futile's stage: it holds the pages, and puts them on and
+/// takes them off. A page that darkens the pages below it goes over them; any other page takes their
+/// place. It also names the HUD's font styles and sizes.
+/// </summary>
+public class FHUD : FNode
+{
+	public const string DefaultFontStyle = "Default";
+	public const string DefaultTitleFontStyle = "Title";
+	public const string DefaultStrokeFontStyle = "Stroke";
+	public const string DefaultStrokeTitleFontStyle = "StrokeTitle";
+	public const string DefaultButtonFontStyle = "Button";
+	public const string DefaultButtonBGImage = "ButtonBG.png";
+	public const float DefaultButtonPtSize = 32f;
+	public const float DefaultButtonHeight = 80f;
+	public const float BodyFontSize = 24f;
+	public const float LargeFontSize = 32f;
+	public const float DefaultStrokeFontSize = 16f;
+	public const float Margin = 10f;
+	public const float DefaultErrorMessageDuration = 3f;
+
+	public FHUD ()
+		: base ("HUD")
+	{
+		AddSimpleConstraintX (Futile.Screen.Width, null, Sides.Center, Sides.Center, 0);
+		AddSimpleConstraintY (Futile.Screen.Height, null, Sides.Middle, Sides.Middle, 0);
+		//XX PageLoading = new FPageLoading ();
+		//XX PageGameOver = new FPageGameOver ("GameOver");
+	}
+
+	//XX public FPageLoading PageLoading { get; set; }
+
+	//XX public FPageGameOver PageGameOver { get; set; }
+
+	/// <summary>
+	/// Phones are the long, narrow screens; tablets are nearer square.
+	/// </summary>
+	public static bool isPhone ()
+	{
+		float longSide = Mathf.Max (Futile.Screen.PixelWidth, Futile.Screen.PixelHeight);
+		float shortSide = Mathf.Min (Futile.Screen.PixelWidth, Futile.Screen.PixelHeight);
+		return longSide > shortSide * 1.5f;
+	}
+
+	/// <summary>
+	/// The pages on the HUD, the lowest first.
+	/// </summary>
+	public List<FUIPage> Pages
+	{
+		get {
+			List<FUIPage> pages = new List<FUIPage> ();
+			for (int i = 0; i < mChildNodes.Count; i++) {
+				FUIPage page = mChildNodes [i] as FUIPage;
+				if (page != null) {
+					pages.Add (page);
+				}
+			}
+			return pages;
+		}
+	}
+
+	/// <summary>
+	/// Puts the page on top. Unless it darkens the pages below, they leave.
+	/// </summary>
+	public void PushPage (FUIPage page)
+	{
+		if (!page.DarkenLowerPages) {
+			foreach (FUIPage other in Pages) {
+				if (other != page) {
+					PopPage (other);
+				}
+			}
+		}
+		ShowPage (page, mChildNodes.Count);
+	}
+
+	/// <summary>
+	/// Puts the page just under the page above, in place of the pages that were under it.
+	/// </summary>
+	public void PushPageUnder (FUIPage page, FUIPage above)
+	{
+		int index = mChildNodes.IndexOf (above);
+		if (index < 0) {
+			PushPage (page);
+			return;
+		}
+		for (int i = 0; i < index; i++) {
+			FUIPage other = mChildNodes [i] as FUIPage;
+			if (other != null && other != page) {
+				PopPage (other);
+			}
+		}
+		if (page.Container == this) {
+			page.RemoveFromContainer ();
+		}
+		ShowPage (page, mChildNodes.IndexOf (above));
+	}
+
+	/// <summary>
+	/// Takes the page off, through its transition out when it has one.
+	/// </summary>
+	public void PopPage (FUIPage page)
+	{
+		if (page.Container == this && !page.TransitionOut ()) {
+			page.RemoveFromContainer ();
+		}
+	}
+
+	protected void ShowPage (FUIPage page, int index)
+	{
+		if (!page.Initialized) {
+			page.Initialize ();
+		}
+		if (page.Container == this) {
+			page.RemoveFromContainer ();
+			index = Mathf.Min (index, mChildNodes.Count);
+		}
+		AddChildAtIndex (page, index);
+	}
+
+	/// <summary>
+	/// Opens a dialog with the message and an OK button, over the parent page when it is on the HUD,
+	/// else on top.
+	/// </summary>
+	public FPageOkDialog OpenOkDialog (string title, string message, FUIPage parentPage, FPageOkDialog.Styles style = FPageOkDialog.Styles.Normal, FUIPage.TransitionStyles transitionStyle = FUIPage.TransitionStyles.Fade, FPageOkDialog.AndroidBackButtonType androidButtonType = FPageOkDialog.AndroidBackButtonType.Button0)
+	{
+		FPageOkDialog dialog = new FPageOkDialog ("OkDialog");
+		dialog.TransitionStyle = transitionStyle;
+		dialog.BackButtonType = androidButtonType;
+		dialog.Initialize ();
+		dialog.SetText (title, message, true);
+		int index = (parentPage != null && parentPage.Container == this) ? mChildNodes.IndexOf (parentPage) + 1 : mChildNodes.Count;
+		ShowPage (dialog, index);
+		return dialog;
+	}
+
+	/// <summary>
+	/// Opens a dialog with the message that stays until it is closed; it shows its button only when
+	/// asked.
+	/// </summary>
+	public FPageOkDialog OpenWaitDialog (string title, string message, FUIPage parentPage, FPageOkDialog.Styles style, FUIPage.TransitionStyles transitionStyle, bool showButton)
+	{
+		FPageOkDialog dialog = OpenOkDialog (title, message, parentPage, style, transitionStyle);
+		dialog.SetText (title, message, showButton);
+		return dialog;
+	}
+
+	/// <summary>
+	/// Nothing in the game starts rain over the HUD, so there is none to stop.
+	/// </summary>
+	public void StopRain ()
+	{
+	}
+
+	/// <summary>
+	/// Nothing in the game starts a victory firework over the HUD, so there is none to stop.
+	/// </summary>
+	public void StopVictoryFirework ()
+	{
+	}
+}

@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Valleza.Tests.Framework;
+using Xunit;
+
+namespace Valleza.Tests.HUD
+{
+	/// <summary>
+	/// The HUD's pages and widgets, on the HUD that FApp's start puts on the stage.
+	/// </summary>
+	public class HUDTests
+	{
+		static void Tap (Vector2 stagePoint)
+		{
+			FrameworkTests.Touch (TouchPhase.Began, stagePoint);
+			FrameworkTests.Touch (TouchPhase.Ended, stagePoint);
+		}
+
+		[Fact]
+		public void An_ok_dialog_opens_over_the_page_and_its_OK_button_closes_it ()
+		{
+			FrameworkTests.StartStage ();
+			FUIPage page = new FUIPage ("Page");
+			FApp.HUD.PushPage (page);
+			FPageOkDialog dialog = FApp.HUD.OpenOkDialog ("Pick Your Ambassador", "Choose one", page);
+			Engine.RunUntil (Time.time + 0.5f, 0.05f);
+			Assert.Equal (new List<FUIPage> { page, dialog }, FApp.HUD.Pages);
+
+			Tap (new Vector2 (0, -100));
+			Engine.RunUntil (Time.time + 0.5f, 0.05f);
+
+			Assert.Equal (new List<FUIPage> { page }, FApp.HUD.Pages);
+		}
+
+		[Fact]
+		public void A_wait_dialog_has_no_button_and_stays_until_closed ()
+		{
+			FrameworkTests.StartStage ();
+			FPageOkDialog dialog = FApp.HUD.OpenWaitDialog ("Connecting", "Connecting", null, FPageOkDialog.Styles.Normal, FUIPage.TransitionStyles.Top, false);
+			dialog.TurnOnSpinner ();
+			Engine.RunUntil (Time.time + 0.5f, 0.05f);
+			Tap (new Vector2 (0, -100));
+			Engine.RunUntil (Time.time + 0.5f, 0.05f);
+			Assert.True (dialog.On);
+
+			dialog.Close ();
+			Engine.RunUntil (Time.time + 0.5f, 0.05f);
+			Assert.False (dialog.On);
+		}
+
+		[Fact]
+		public void A_page_that_does_not_darken_replaces_the_pages_and_one_pushed_under_replaces_those_below ()
+		{
+			FrameworkTests.StartStage ();
+			FUIPage first = new FUIPage ("First");
+			FUIPage second = new FUIPage ("Second");
+			FUIPage overlay = new FUIPage ("Overlay") { DarkenLowerPages = true };
+			FApp.HUD.PushPage (first);
+			FApp.HUD.PushPage (overlay);
+			Assert.Equal (new List<FUIPage> { first, overlay }, FApp.HUD.Pages);
+
+			FApp.HUD.PushPageUnder (second, overlay);
+			Assert.Equal (new List<FUIPage> { second, overlay }, FApp.HUD.Pages);
+
+			FApp.HUD.PushPage (first);
+			Assert.Equal (new List<FUIPage> { first }, FApp.HUD.Pages);
+		}
+
+		[Fact]
+		public void The_toggle_button_flips_on_release_and_shows_the_matching_foreground ()
+		{
+			FrameworkTests.StartStage ();
+			FUIToggleButton toggle = new FUIToggleButton ("Sound");
+			toggle.SetBackground ("ButtonBG.png", 100, 60, string.Empty);
+			toggle.SetForeground ("SoundOn.png");
+			toggle.SetForegroundUnchecked ("SoundOff.png");
+			Futile.stage.AddChild (toggle);
+			Assert.True (toggle.Checked);
+
+			Tap (Vector2.zero);
+			Assert.False (toggle.Checked);
+			Assert.False (toggle.GetForeground ().Visible);
+
+			Tap (Vector2.zero);
+			Assert.True (toggle.Checked);
+			Assert.True (toggle.GetForeground ().Visible);
+		}
+
+		[Fact]
+		public void Objective_panels_in_a_list_grow_with_their_details_and_stack_down_the_list ()
+		{
+			FrameworkTests.StartStage ();
+			FUIScrollList list = new FUIScrollList ("Objectives");
+			list.Initialize (new Vector2 (300, 100), new Vector2 (300, 40));
+			Futile.stage.AddChild (list);
+			FObjectiveEventDetailsPanel alert = new FObjectiveEventDetailsPanel ();
+			alert.Init (new Vector2 (300, 40));
+			alert.SetData (new FObjectiveEventDetailsData (FObjectiveEventDetailsData.EventTypes.Alert, "Under attack", new List<string> { "The keep is burning", "Defend it" }), true);
+			FObjectiveEventDetailsPanel plain = new FObjectiveEventDetailsPanel ();
+			plain.Init (new Vector2 (300, 40));
+			plain.SetData (new FObjectiveEventDetailsData (FObjectiveEventDetailsData.EventTypes.Objective, "Build a farm", new List<string> ()), false);
+			list.AddItem (alert);
+			list.AddItem (plain);
+			list.LayoutVertical (new Vector2 (300, 100), new Vector2 (300, 40));
+
+			Assert.True (alert.ItemSize.y > 40);
+			Assert.Equal (40, plain.ItemSize.y);
+			Assert.Equal (alert.y - (alert.ItemSize.y + plain.ItemSize.y) / 2, plain.y, 3);
+			// The content is taller than the list, so it scrolls, no further than its end.
+			list.SetScrollPosition (new Vector2 (0, 1000));
+			Assert.Equal (alert.ItemSize.y + 40 - 100, list.ScrollPosition.y, 3);
+		}
+	}
+}
