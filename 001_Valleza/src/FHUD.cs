@@ -27,11 +27,11 @@ public class FHUD : FNode
 	{
 		AddSimpleConstraintX (Futile.Screen.Width, null, Sides.Center, Sides.Center, 0);
 		AddSimpleConstraintY (Futile.Screen.Height, null, Sides.Middle, Sides.Middle, 0);
-		//XX PageLoading = new FPageLoading ();
+		PageLoading = new FPageLoading ();
 		//XX PageGameOver = new FPageGameOver ("GameOver");
 	}
 
-	//XX public FPageLoading PageLoading { get; set; }
+	public FPageLoading PageLoading { get; set; }
 
 	//XX public FPageGameOver PageGameOver { get; set; }
 

@@ -20,6 +20,10 @@ public class FUIPage : FNode
 
 	protected float mTransitionRestY;
 
+	protected GoTween mTransitionInTween;
+
+	protected bool mTransitionOutPending;
+
 	protected FSprite mLetterboxTopBar;
 
 	protected FSprite mLetterboxBottomBar;
@@ -80,24 +84,29 @@ public class FUIPage : FNode
 	public void TransitionIn (FNode dialog)
 	{
 		mTransitionNode = dialog;
+		mTransitionOutPending = false;
 		Go.killAllTweensWithTarget (dialog);
 		if (TransitionStyle == TransitionStyles.Top) {
 			mTransitionRestY = dialog.y;
 			dialog.y = mTransitionRestY + Futile.Screen.Height;
-			Go.to (dialog, TransitionDialogInTime, new GoTweenConfig ().floatProp ("y", mTransitionRestY).onComplete (OnCompleteTransitionIn));
+			mTransitionInTween = Go.to (dialog, TransitionDialogInTime, new GoTweenConfig ().floatProp ("y", mTransitionRestY).onComplete (OnCompleteTransitionIn));
 		} else {
 			dialog.Alpha = 0;
-			Go.to (dialog, TransitionDialogInTime, new GoTweenConfig ().floatProp ("Alpha", 1f).onComplete (OnCompleteTransitionIn));
+			mTransitionInTween = Go.to (dialog, TransitionDialogInTime, new GoTweenConfig ().floatProp ("Alpha", 1f).onComplete (OnCompleteTransitionIn));
 		}
 	}
 
 	/// <summary>
-	/// Takes the dialog out with the page's style; OnCompleteTransitionOut takes the page off the HUD.
+	/// Takes the dialog out with the page's style, once it is all the way in; OnCompleteTransitionOut
+	/// takes the page off the HUD.
 	/// </summary>
 	public void TransitionOut (FNode dialog)
 	{
 		mTransitionNode = dialog;
-		Go.killAllTweensWithTarget (dialog);
+		if (mTransitionInTween != null && !mTransitionInTween.isComplete) {
+			mTransitionOutPending = true;
+			return;
+		}
 		if (TransitionStyle == TransitionStyles.Top) {
 			Go.to (dialog, TransitionDialogOutTime, new GoTweenConfig ().floatProp ("y", mTransitionRestY + Futile.Screen.Height).onComplete (OnCompleteTransitionOut));
 		} else {
@@ -115,6 +124,10 @@ public class FUIPage : FNode
 
 	protected virtual void OnCompleteTransitionIn (AbstractGoTween tween)
 	{
+		if (mTransitionOutPending) {
+			mTransitionOutPending = false;
+			TransitionOut (mTransitionNode);
+		}
 	}
 
 	/// <summary>

@@ -19,12 +19,7 @@ public class FSlicedSprite : FSprite
 		SetSprite(elementName, borderSize);
 	}
 
-	public FSlicedSprite(string name, string elementName) : base(name, elementName, 9)
-	{
-		SetSprite(elementName, -1f);
-	}
-
-	public FSlicedSprite(string name, string elementName, float borderSize) : base(name, elementName, 9)
+	public FSlicedSprite(string name, string elementName, float borderSize = -1f) : base(name, elementName, 9)
 	{
 		SetSprite(elementName, borderSize);
 	}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Valleza.Tests.Framework;
 using Xunit;
@@ -16,10 +17,46 @@ namespace Valleza.Tests.HUD
 			FrameworkTests.Touch (TouchPhase.Ended, stagePoint);
 		}
 
+		/// <summary>Starts the app and waits until the loading page has left the HUD.</summary>
+		static void StartHUD ()
+		{
+			FrameworkTests.StartStage ();
+			Engine.RunUntil (() => !FApp.HUD.PageLoading.On);
+		}
+
+		static T Field<T> (object owner, string name)
+		{
+			return (T)owner.GetType ().GetField (name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue (owner);
+		}
+
+		[Fact]
+		public void The_loading_page_fades_in_at_the_start_leaves_when_the_assets_are_in_and_shows_a_tip_the_next_time ()
+		{
+			Engine.Restart ();
+			Engine.StartApp ();
+			FPageLoading loading = FApp.HUD.PageLoading;
+			Assert.Equal (new List<FUIPage> { loading }, FApp.HUD.Pages);
+			FNode dialog = Field<FNode> (loading, "mDialog");
+			Assert.True (dialog.Alpha < 1);
+			bool covered = false, gone = false;
+			loading.HandleLoadTransitionComplete += () => covered = dialog.Alpha == 1;
+			loading.HandleTransitionOutComplete += () => gone = true;
+			Engine.RunUntil (() => gone);
+			Assert.True (covered);
+			Assert.False (loading.On);
+			Assert.False (Field<FLabel> (loading, "mScrollText").Visible);
+
+			FApp.HUD.PushPage (loading);
+
+			FLabel tip = Field<FLabel> (loading, "mScrollText");
+			Assert.True (tip.Visible);
+			Assert.Contains (tip.Text, new[] { "Send workers to gather gold and bricks.", "Win battles to level up your cards.", "Warehouses on your battlegrounds hold more gold." });
+		}
+
 		[Fact]
 		public void An_ok_dialog_opens_over_the_page_and_its_OK_button_closes_it ()
 		{
-			FrameworkTests.StartStage ();
+			StartHUD ();
 			FUIPage page = new FUIPage ("Page");
 			FApp.HUD.PushPage (page);
 			FPageOkDialog dialog = FApp.HUD.OpenOkDialog ("Pick Your Ambassador", "Choose one", page);
@@ -35,7 +72,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void A_wait_dialog_has_no_button_and_stays_until_closed ()
 		{
-			FrameworkTests.StartStage ();
+			StartHUD ();
 			FPageOkDialog dialog = FApp.HUD.OpenWaitDialog ("Connecting", "Connecting", null, FPageOkDialog.Styles.Normal, FUIPage.TransitionStyles.Top, false);
 			dialog.TurnOnSpinner ();
 			Engine.RunUntil (Time.time + 0.5f, 0.05f);
@@ -51,7 +88,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void A_page_that_does_not_darken_replaces_the_pages_and_one_pushed_under_replaces_those_below ()
 		{
-			FrameworkTests.StartStage ();
+			StartHUD ();
 			FUIPage first = new FUIPage ("First");
 			FUIPage second = new FUIPage ("Second");
 			FUIPage overlay = new FUIPage ("Overlay") { DarkenLowerPages = true };
@@ -69,7 +106,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void The_toggle_button_flips_on_release_and_shows_the_matching_foreground ()
 		{
-			FrameworkTests.StartStage ();
+			StartHUD ();
 			FUIToggleButton toggle = new FUIToggleButton ("Sound");
 			toggle.SetBackground ("ButtonBG.png", 100, 60, string.Empty);
 			toggle.SetForeground ("SoundOn.png");
@@ -89,7 +126,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void Objective_panels_in_a_list_grow_with_their_details_and_stack_down_the_list ()
 		{
-			FrameworkTests.StartStage ();
+			StartHUD ();
 			FUIScrollList list = new FUIScrollList ("Objectives");
 			list.Initialize (new Vector2 (300, 100), new Vector2 (300, 40));
 			Futile.stage.AddChild (list);
