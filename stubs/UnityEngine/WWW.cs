@@ -81,6 +81,8 @@ namespace UnityEngine
 					foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers.Concat (response.Content.Headers)) {
 						received [header.Key.ToUpperInvariant ()] = string.Join (", ", header.Value);
 					}
+					// The engine gives the status line as a header of its own.
+					received ["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
 					responseHeaders = received;
 					bytes = await response.Content.ReadAsByteArrayAsync ().ConfigureAwait (false);
 					text = System.Text.Encoding.UTF8.GetString (bytes);

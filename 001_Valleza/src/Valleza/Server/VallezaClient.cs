@@ -608,6 +608,12 @@ namespace Valleza.Server
 
 				return type;
 			}
+
+			public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
+			{
+				assemblyName = serializedType.Assembly.FullName;
+				typeName = serializedType.FullName;
+			}
 		}
 
 		public class IgnoreDataMemberContractResolver : DefaultContractResolver

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Valleza.Shared.Commands;
 using Valleza.Server.Data;
 using Valleza.Shared.Data;
-using Valleza.Shared.Data.Player;
+using static Valleza.Shared.Data.Player;
 using Valleza.Analytics;
 using Valleza.Analytics.Events;
 

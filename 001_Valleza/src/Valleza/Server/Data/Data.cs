@@ -6,7 +6,7 @@ using PlayFab.ClientModels;
 using Valleza.Shared;
 using Random = UnityEngine.Random;
 using Valleza.Shared.Data.Battleground;
-using Valleza.Shared.Data.Player;
+using static Valleza.Shared.Data.Player;
 
 namespace Valleza.Server.Data
 {
