@@ -35,6 +35,7 @@ public class FApp : MonoBehaviour
 	public static FServerTunedVariableManager ServerTunedVariableManager;
 	public static FPlayerVariables PlayerVariables;
 	public static FPlayerData PlayerData;
+	public static FStoreManager StoreManager;
 
 	/// <summary>
 	/// The running level; null between levels.
@@ -96,6 +97,10 @@ public class FApp : MonoBehaviour
 		if (firstStart) {
 			FTipManager.Init ();
 		}
+
+		// The store: the app store's packs and the game's store items.
+		FIAPManager.Init ("Data/IAPPacks");
+		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
 
 		// The HUD, which shows the loading page while the assets load.
 		HUD = new FHUD ();
