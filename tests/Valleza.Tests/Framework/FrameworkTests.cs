@@ -9,11 +9,12 @@ namespace Valleza.Tests.Framework
 	/// </summary>
 	public class FrameworkTests
 	{
+		/// <summary>Starts the app and waits until the loading page, which takes the touches, has left.</summary>
 		public static void StartStage ()
 		{
 			Engine.Restart ();
 			Engine.StartApp ();
-			EngineLoop.Step (0.02f);
+			Engine.RunUntil (() => !FApp.HUD.PageLoading.On, 0.02f);
 		}
 
 		/// <summary>Feeds one touch of the first finger at a stage point, then runs a frame.</summary>

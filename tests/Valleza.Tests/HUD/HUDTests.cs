@@ -17,13 +17,6 @@ namespace Valleza.Tests.HUD
 			FrameworkTests.Touch (TouchPhase.Ended, stagePoint);
 		}
 
-		/// <summary>Starts the app and waits until the loading page has left the HUD.</summary>
-		static void StartHUD ()
-		{
-			FrameworkTests.StartStage ();
-			Engine.RunUntil (() => !FApp.HUD.PageLoading.On);
-		}
-
 		static T Field<T> (object owner, string name)
 		{
 			return (T)owner.GetType ().GetField (name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue (owner);
@@ -56,7 +49,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void An_ok_dialog_opens_over_the_page_and_its_OK_button_closes_it ()
 		{
-			StartHUD ();
+			FrameworkTests.StartStage ();
 			FUIPage page = new FUIPage ("Page");
 			FApp.HUD.PushPage (page);
 			FPageOkDialog dialog = FApp.HUD.OpenOkDialog ("Pick Your Ambassador", "Choose one", page);
@@ -72,7 +65,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void A_wait_dialog_has_no_button_and_stays_until_closed ()
 		{
-			StartHUD ();
+			FrameworkTests.StartStage ();
 			FPageOkDialog dialog = FApp.HUD.OpenWaitDialog ("Connecting", "Connecting", null, FPageOkDialog.Styles.Normal, FUIPage.TransitionStyles.Top, false);
 			dialog.TurnOnSpinner ();
 			Engine.RunUntil (Time.time + 0.5f, 0.05f);
@@ -88,7 +81,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void A_page_that_does_not_darken_replaces_the_pages_and_one_pushed_under_replaces_those_below ()
 		{
-			StartHUD ();
+			FrameworkTests.StartStage ();
 			FUIPage first = new FUIPage ("First");
 			FUIPage second = new FUIPage ("Second");
 			FUIPage overlay = new FUIPage ("Overlay") { DarkenLowerPages = true };
@@ -106,7 +99,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void The_toggle_button_flips_on_release_and_shows_the_matching_foreground ()
 		{
-			StartHUD ();
+			FrameworkTests.StartStage ();
 			FUIToggleButton toggle = new FUIToggleButton ("Sound");
 			toggle.SetBackground ("ButtonBG.png", 100, 60, string.Empty);
 			toggle.SetForeground ("SoundOn.png");
@@ -126,7 +119,7 @@ namespace Valleza.Tests.HUD
 		[Fact]
 		public void Objective_panels_in_a_list_grow_with_their_details_and_stack_down_the_list ()
 		{
-			StartHUD ();
+			FrameworkTests.StartStage ();
 			FUIScrollList list = new FUIScrollList ("Objectives");
 			list.Initialize (new Vector2 (300, 100), new Vector2 (300, 40));
 			Futile.stage.AddChild (list);
