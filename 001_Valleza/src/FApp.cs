@@ -11,6 +11,11 @@ public class FApp : MonoBehaviour
 	public static FApp Instance;
 
 	/// <summary>
+	/// The game's pages, on Futile's stage.
+	/// </summary>
+	public static FHUD HUD;
+
+	/// <summary>
 	/// The config and the tables read from it are read once a run, however often the engine starts FApp.
 	/// </summary>
 	static bool mConfigRead;
@@ -97,6 +102,11 @@ public class FApp : MonoBehaviour
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
 
+		// The HUD, which shows the loading page while the assets load.
+		HUD = new FHUD ();
+		Futile.stage.AddChild (HUD);
+		HUD.PushPage (HUD.PageLoading);
+
 		StartCoroutine (LoadAssets ());
 	}
 
@@ -166,5 +176,6 @@ public class FApp : MonoBehaviour
 	{
 		yield return StartCoroutine (FAssetBundleManager.Init ("Data/AssetBundles"));
 		Debug.Log ("FApp: assets " + FAssetBundleManager.State);
+		HUD.PopPage (HUD.PageLoading);
 	}
 }
