@@ -131,6 +131,7 @@ public class FApp : MonoBehaviour
 		VanityManager = FVanityManager.CreateFromXmlFile ("Data/Vanity");
 		PlayerVariables = FPlayerVariables.CreateFromXmlFile ("Data/PlayerVariables");
 		FAchievementManager.Init ("Data/Achievements");
+		FAnimDefManager.Init ();
 		Debug.Log ("FApp: definitions loaded: " + ResourceManager.ResourceTypes.Count + " resources, "
 			+ ItemTypeManager.Types.Count + " item types, " + CardManager.Cards.Count + " cards, "
 			+ CivManager.GetNumberCivs () + " civs, " + CampaignManager.NumberLevels + " campaign levels, "

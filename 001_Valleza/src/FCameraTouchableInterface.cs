@@ -9,6 +9,19 @@ using UnityEngine;
 public class FCameraTouchableInterface : FSingleTouchableInterface
 {
     /// <summary>
+    /// How a squad stands to the human player, in the order a tap may prefer them.
+    /// </summary>
+    public enum SquadRelationships
+    {
+        SelfSquad,
+        SelfBuilding,
+        AllySquad,
+        AllyBuilding,
+        EnemySquad,
+        EnemyBuilding
+    }
+
+    /// <summary>
     /// How far, in pixels, a finger may move and still tap.
     /// </summary>
     public const float cTapDistance = 10f;
@@ -95,6 +108,61 @@ public class FCameraTouchableInterface : FSingleTouchableInterface
 
     public void HandleAdditionalTouch(FTouch touch)
     {
+    }
+
+    /// <summary>
+    /// For each relation in turn, the squad of that relation seen nearest the screen pixel within
+    /// the tap radius, or null when there is none; null for all when nothing is there.
+    /// </summary>
+    protected void GetSquadAtScreenPos(Vector3 screenPos, SquadRelationships[] relations, out List<FSquad> squadPriorities)
+    {
+        squadPriorities = null;
+        FWorld world = FApp.World;
+        if (world == null || relations == null)
+        {
+            return;
+        }
+        List<FSquad> nearest = new List<FSquad>();
+        List<float> distances = new List<float>();
+        foreach (SquadRelationships relation in relations)
+        {
+            nearest.Add(null);
+            distances.Add(FWorld.cTapRadius);
+        }
+        foreach (FUnit unit in world.Units)
+        {
+            if (!unit.Alive || unit.Squad == null || !unit.Squad.Alive)
+            {
+                continue;
+            }
+            Vector3 pixel = mCamera.WorldToScreenPoint(unit.Position);
+            float distance = new Vector2(pixel.x - screenPos.x, pixel.y - screenPos.y).magnitude;
+            int index = System.Array.IndexOf(relations, GetRelationship(unit.Squad));
+            if (index >= 0 && distance <= distances[index])
+            {
+                distances[index] = distance;
+                nearest[index] = unit.Squad;
+            }
+        }
+        if (nearest.Exists(s => s != null))
+        {
+            squadPriorities = nearest;
+        }
+    }
+
+    protected SquadRelationships GetRelationship(FSquad squad)
+    {
+        FPlayer player = FApp.World.ControlPlayer;
+        bool building = squad.IsType(FApp.ItemTypeManager.AbstractTypeIDs.Building);
+        if (player != null && squad.Player == player)
+        {
+            return building ? SquadRelationships.SelfBuilding : SquadRelationships.SelfSquad;
+        }
+        if (player != null && player.IsAlly(squad.PlayerID))
+        {
+            return building ? SquadRelationships.AllyBuilding : SquadRelationships.AllySquad;
+        }
+        return building ? SquadRelationships.EnemyBuilding : SquadRelationships.EnemySquad;
     }
 
     protected virtual void TapHandler(Vector3 screenPos)

@@ -176,11 +176,11 @@ public class FSquad
     }
 
     /// <summary>
-    /// A squad may be attacked when its type has hit points.
+    /// A squad may be attacked when its type, or the type of one of its units, has hit points.
     /// </summary>
     public bool IsAttackableType()
     {
-        return Type.Attackable;
+        return Type.Attackable || Units.Exists(u => u.Unit.Type.Attackable);
     }
 
     public bool CanAttack()

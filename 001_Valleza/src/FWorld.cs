@@ -55,7 +55,6 @@ public class FWorld : MonoBehaviour
 	public List<FSquad> Squads = new List<FSquad> ();
 	public List<FUnit> Units = new List<FUnit> ();
 	public List<FSquad> SelectedSquads = new List<FSquad> ();
-	public FWorldTouchableInterface Touchable { get; protected set; }
 	public Camera WorldCamera { get; protected set; }
 
 	public float GameTime { get; protected set; }
@@ -148,8 +147,6 @@ public class FWorld : MonoBehaviour
 			CreateSquad (type, player, position, facing);
 		}
 
-		Touchable = new FWorldTouchableInterface (WorldCamera);
-		Futile.TouchManager.AddSingleTouchTarget (Touchable);
 	}
 
 	/// <summary>
@@ -157,10 +154,6 @@ public class FWorld : MonoBehaviour
 	/// </summary>
 	public void EndLevel ()
 	{
-		if (Touchable != null) {
-			Futile.TouchManager.RemoveSingleTouchTarget (Touchable);
-			Touchable = null;
-		}
 		foreach (FUnit unit in Units) {
 			unit.Release ();
 		}
@@ -264,12 +257,6 @@ public class FWorld : MonoBehaviour
 			SelectedSquads.Add (newSquad);
 		}
 		SelectedSquads.Remove (squad);
-		if (playEffect) {
-			FImpactEffect effect = FImpactEffectManager.GetImpactEffect ("Upgrade");
-			if (effect != null) {
-				effect.SpawnAtPosition (newSquad.Position);
-			}
-		}
 		foreach (FSquadUnitEntry entry in squad.Units) {
 			entry.Unit.FinishDeath ();
 		}
@@ -588,13 +575,6 @@ public class FWorld : MonoBehaviour
 		WorldCamera.transform.position = mCameraPos;
 	}
 
-	public void CenterCameraOnSquad (FSquad squad)
-	{
-		if (Touchable != null) {
-			Touchable.CenterCameraOnSquad (squad);
-		}
-	}
-
 	public void ShakeCamera (float duration, float frequency, float magnitude)
 	{
 		mShakeTime = duration;
@@ -604,9 +584,6 @@ public class FWorld : MonoBehaviour
 
 	protected void UpdateCamera (float deltaTime)
 	{
-		if (Touchable != null) {
-			Touchable.Update (deltaTime);
-		}
 		if (mShakeTime <= 0f) {
 			return;
 		}
