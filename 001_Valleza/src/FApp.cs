@@ -170,6 +170,33 @@ public class FApp : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The game goes to the background: the player's data is written now, as the device may end the game
+	/// there.
+	/// </summary>
+	public static void WillResignActive ()
+	{
+		if (PlayerData != null) {
+			PlayerData.Save (true);
+		}
+	}
+
+	/// <summary>
+	/// The native side saved the app's settings: they are read again.
+	/// </summary>
+	public static void ConfigSaved ()
+	{
+		FConfig.Init (FUtil.LoadTextAsset ("Config"));
+	}
+
+	/// <summary>
+	/// Logs a named event, with no data, in the analytics pipeline.
+	/// </summary>
+	public static void TrackEvent (string name)
+	{
+		MonoSingleton<ValviLixInit>.inst.LogAnalyticsRecord (new ValviLix.Analytics.AnalyticsRecord (name));
+	}
+
+	/// <summary>
 	/// Downloads the asset bundles that the manifest names; the assets in Resources are there from the start.
 	/// </summary>
 	IEnumerator LoadAssets ()

@@ -25,6 +25,11 @@ public class FConfig : FConfigCore {
 	public static bool DisableFacebook { get; set; }
 
 	/// <summary>
+	/// Screenshots get a file of their own, named by the time they were taken, rather than one reused file.
+	/// </summary>
+	public static bool TimestampScreenshots { get; set; }
+
+	/// <summary>
 	/// Makes FConfig the class whose settings the config names, then reads the config text into them.
 	/// </summary>
 	public static void Init (string configText) {

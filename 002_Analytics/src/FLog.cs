@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,5 +10,12 @@ public static class FLog {
 	/// </summary>
 	public static void FinalUnityLog (string str) {
 		Debug.Log (str);
+	}
+
+	/// <summary>
+	/// Adds the game's log files to a list, such as a bug report's attachments. The log goes to the
+	/// engine's log, which keeps no file here, so there is none to add.
+	/// </summary>
+	public static void AddFilenameList (List<string> filenames) {
 	}
 }
