@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using DeltaDNA;
+using Valleza.Analytics.Interface;
 using Valleza.Analytics.Objects;
 
 namespace Valleza.Analytics.Events{

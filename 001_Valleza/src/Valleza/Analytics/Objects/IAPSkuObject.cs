@@ -8,10 +8,10 @@ namespace Valleza.Analytics.Objects
     /// </summary>
     public class IAPSkuObject
     {
-        public void SetData(string currencyName, int usdCost, string pricingTier, string purchaseCurrencyCode, int quantity, string sku, bool isConsumable, string storeConfirmationTime, string displayName, bool attemptDidSucceed, bool didTryToValidate, bool didValidateSuccessfully, string iapReceipt, string iapTransactionData, string errorData, AnalyticsRecord record)
+        public void SetData(string currencyName, float usdCost, string pricingTier, string purchaseCurrencyCode, int quantity, string sku, bool isConsumable, string storeConfirmationTime, string displayName, bool attemptDidSucceed, bool didTryToValidate, bool didValidateSuccessfully, string iapReceipt, string iapTransactionData, string errorData, AnalyticsRecord record)
         {
             record.Add("currency_name", currencyName);
-            record.Add("usd_cost", usdCost);
+            record.Add("usd_cost", (double)usdCost);
             record.Add("pricing_tier", pricingTier);
             record.Add("purchase_currency_code", purchaseCurrencyCode);
             record.Add("quantity", quantity);
