@@ -101,6 +101,7 @@ public class FApp : MonoBehaviour
 		// The store: the app store's packs and the game's store items.
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
+		FStorekit.Init ();
 
 		// The HUD, which shows the loading page while the assets load.
 		HUD = new FHUD ();
