@@ -1,5 +1,4 @@
 using System;
-using Valleza.Data;
 using Valleza.Server.Data;
 using UnityEngine;
 

@@ -28,10 +28,13 @@ public class FHUD : FNode
 		AddSimpleConstraintX (Futile.Screen.Width, null, Sides.Center, Sides.Center, 0);
 		AddSimpleConstraintY (Futile.Screen.Height, null, Sides.Middle, Sides.Middle, 0);
 		PageLoading = new FPageLoading ();
+		PagePickAmbassador = new FPagePickAmbassador ("PickAmbassador");
 		//XX PageGameOver = new FPageGameOver ("GameOver");
 	}
 
 	public FPageLoading PageLoading { get; set; }
+
+	public FPagePickAmbassador PagePickAmbassador { get; set; }
 
 	//XX public FPageGameOver PageGameOver { get; set; }
 

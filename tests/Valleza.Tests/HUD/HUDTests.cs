@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Valleza.Server.Data;
 using Valleza.Tests.Framework;
 using Xunit;
 
@@ -139,6 +140,31 @@ namespace Valleza.Tests.HUD
 			// The content is taller than the list, so it scrolls, no further than its end.
 			list.SetScrollPosition (new Vector2 (0, 1000));
 			Assert.Equal (alert.ItemSize.y + 40 - 100, list.ScrollPosition.y, 3);
+		}
+
+		[Fact]
+		public void An_ambassador_slot_shows_the_card_level_and_player_and_a_tap_picks_it_and_closes_the_picker ()
+		{
+			FrameworkTests.StartStage ();
+			FPagePickAmbassador picker = FApp.HUD.PagePickAmbassador;
+			FApp.HUD.PushPage (picker);
+			FAvailableAmbassador ambassador = FAvailableAmbassador.CreateFromServer (new Valleza.Shared.Data.AvailableAmbassador {
+				Player = new Valleza.Shared.Data.PlayerInfo { PlayFabId = "P1", Username = "Lancelot" },
+				CardName = "Knight",
+				XP = 6,
+			});
+			FAvailableAmbassador picked = null;
+			FAmbassadorSlot slot = new FAmbassadorSlot ();
+			Assert.True (slot.Initialize (ambassador, new Vector2 (500, 120), a => picked = a));
+			picker.AddChild (slot);
+
+			Assert.Equal ("Lancelot", Field<FLabel> (slot, "mName").Text);
+			Assert.Equal (FApp.CardManager.GetCard ("Knight").GetLevelForXP (6).ToString (), Field<FLabel> (Field<FUIVisualText> (slot, "mLevel"), "mLabel").Text);
+			Tap (new Vector2 (0, 0));
+			Engine.RunUntil (Time.time + 0.5f, 0.05f);
+
+			Assert.Same (ambassador, picked);
+			Assert.False (picker.On);
 		}
 	}
 }
