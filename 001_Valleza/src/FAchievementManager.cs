@@ -41,6 +41,17 @@ public static class FAchievementManager
 	}
 
 	/// <summary>
+	/// Moves the Guardian achievements on by the defensive battles won.
+	/// </summary>
+	public static void CheckDefensiveBattles ()
+	{
+		float won = FStat.DefensiveBattlesWon.Value;
+		SetProgress (FAchievement.cIDGuardian1, won / FAchievement.cGoalGuardian1 * FAchievement.cMaxProgress);
+		SetProgress (FAchievement.cIDGuardian2, won / FAchievement.cGoalGuardian2 * FAchievement.cMaxProgress);
+		SetProgress (FAchievement.cIDGuardian3, won / FAchievement.cGoalGuardian3 * FAchievement.cMaxProgress);
+	}
+
+	/// <summary>
 	/// Sets the progress, kept between 0 and 100, of an achievement the file names; others are
 	/// ignored.
 	/// </summary>

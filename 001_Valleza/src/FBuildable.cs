@@ -16,6 +16,20 @@ public class FBuildable
 		public FDefense Defense { get; set; }
 	}
 
+	/// <summary>
+	/// A research a guild can make in the building, in tiers; a tier's potion lasts Duration seconds.
+	/// </summary>
+	public class BuildingResearch
+	{
+		public class Tier
+		{
+			public float Duration { get; set; }
+		}
+
+		public string Name { get; set; }
+		public List<Tier> Tiers { get; set; }
+	}
+
 	protected List<int> mGlobalStorage = new List<int> ();
 	protected List<List<LevelDefense>> mDefenses = new List<List<LevelDefense>> ();
 

@@ -31,6 +31,11 @@ public class FLevelInfo : IBuildableContainer
 	public int BuildableLevel { get; set; }
 	public List<BattlegroundPlacement> Defenses = new List<BattlegroundPlacement> ();
 
+	/// <summary>
+	/// The defenses an attacker destroyed, until they are rebuilt.
+	/// </summary>
+	public List<BattlegroundPlacement> DestroyedDefenses = new List<BattlegroundPlacement> ();
+
 	public bool IsBuilding {
 		get { return UpgradeState == LevelUpgradeState.Building; }
 	}

@@ -38,4 +38,15 @@ public class FLootTableManager
 	{
 		return mTables.Get (name);
 	}
+
+	/// <summary>
+	/// Gives won loot to the player's data, when the context's player is the human one (or none is
+	/// named).
+	/// </summary>
+	public void ApplyWinLoot (FLootContext context, Valleza.Server.Data.FMatchLootCollection loot)
+	{
+		if (context.Player == null || context.Player.IsHuman) {
+			FApp.PlayerData.ApplyMatchLoot (loot);
+		}
+	}
 }

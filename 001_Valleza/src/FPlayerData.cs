@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using Valleza.Server.Data;
 
 /// <summary>
 /// The player's saved progress: resources, inventory, cards, levels, civs, upgrades, timers and
@@ -34,9 +35,9 @@ public class FPlayerData
 	public int InventoryUpgradesPurchased { get; set; }
 
 	/// <summary>
-	/// The XP of each unlocked card by name.
+	/// Each unlocked card by name: its XP and where it stands on a battleground.
 	/// </summary>
-	public Dictionary<string, int> CardsUnlocked = new Dictionary<string, int> ();
+	public Dictionary<string, FPlayerCard> CardsUnlocked = new Dictionary<string, FPlayerCard> ();
 	public HashSet<string> NewCards = new HashSet<string> ();
 	public int NumCardSlotsUnlocked { get; protected set; }
 	public int AmbassadorSlotsUnlocked { get; protected set; }
@@ -53,6 +54,29 @@ public class FPlayerData
 	/// The app store packs bought once and kept.
 	/// </summary>
 	public HashSet<string> NonConsumableIAPsPurchased = new HashSet<string> ();
+
+	/// <summary>
+	/// When each loyalty pack ("Daily", "Weekly", "Monthly") was first bought.
+	/// </summary>
+	public Dictionary<string, DateTime> LoyaltyTimers = new Dictionary<string, DateTime> ();
+
+	/// <summary>
+	/// Until when the player may not give again to a guild building's research, by level name, and
+	/// to the guild's dock load, by recipe name.
+	/// </summary>
+	public Dictionary<string, DateTime> GuildDonationTimers = new Dictionary<string, DateTime> ();
+	public Dictionary<string, DateTime> GuildDockLoadTimers = new Dictionary<string, DateTime> ();
+
+	public Dictionary<string, bool> TutorialFlags = new Dictionary<string, bool> ();
+	public Dictionary<string, int> UnopenedPacks = new Dictionary<string, int> ();
+	public DateTime LastTributeCollectionTime { get; set; }
+	public DateTime LastRewardedAdDate { get; set; }
+	public int RewardedAdsWatched { get; set; }
+
+	/// <summary>
+	/// The DeltaDNA test group the server put the player in.
+	/// </summary>
+	public string DeltaDnaABTestGroup { get; protected set; }
 
 	public int TipIndex { get; set; }
 	public DateTime LifeRegenTime { get; set; }
@@ -88,7 +112,7 @@ public class FPlayerData
 		}
 		foreach (FCard card in FApp.CardManager.Cards.Values) {
 			if (card.StartsUnlocked) {
-				data.CardsUnlocked [card.Name] = 1;
+				data.CardsUnlocked [card.Name] = new FPlayerCard () { XP = 1 };
 			}
 		}
 		data.NeedSave = true;
@@ -126,6 +150,10 @@ public class FPlayerData
 		InventoryUpgradesPurchased = root.GetAttrib ("InventoryUpgradesPurchased", 0);
 		IsSeafearer = root.GetAttrib ("IsSeafearer", false);
 		LifeRegenTime = XmlConvert.ToDateTime (root.GetAttrib ("LifeRegenTime", XmlConvert.ToString (DateTime.MinValue, XmlDateTimeSerializationMode.Utc)), XmlDateTimeSerializationMode.Utc);
+		LastTributeCollectionTime = ReadTime (root, "LastTributeCollectionTime");
+		LastRewardedAdDate = ReadTime (root, "LastRewardedAdDate");
+		RewardedAdsWatched = root.GetAttrib ("RewardedAdsWatched", 0);
+		DeltaDnaABTestGroup = root.GetAttrib ("DeltaDnaABTestGroup", (string)null);
 		XmlElement resources = root.GetChild ("Resources");
 		if (resources != null) {
 			Resources = FResourceBucket.ParseXML (resources);
@@ -138,7 +166,12 @@ public class FPlayerData
 			string name = e.GetAttrib ("Name", string.Empty);
 			switch (e.Name) {
 			case "Card":
-				CardsUnlocked [name] = e.GetAttrib ("XP", 0);
+				CardsUnlocked [name] = new FPlayerCard () {
+					XP = e.GetAttrib ("XP", 0),
+					BattlegroundDeployment = e.GetAttrib ("BattlegroundDeployment", (string)null),
+					BattlegroundX = e.GetAttrib ("BattlegroundX", 0f),
+					BattlegroundZ = e.GetAttrib ("BattlegroundZ", 0f)
+				};
 				if (e.GetAttrib ("New", false)) {
 					NewCards.Add (name);
 				}
@@ -163,6 +196,15 @@ public class FPlayerData
 				Inventory [name] = e.GetAttrib ("Count", 0);
 				ProtectedInventory [name] = e.GetAttrib ("Protected", 0);
 				break;
+			case "Timer":
+				TimersOfKind (e.GetAttrib ("Kind", string.Empty)) [name] = ReadTime (e, "Time");
+				break;
+			case "Tutorial":
+				TutorialFlags [name] = e.GetAttrib ("State", false);
+				break;
+			case "Pack":
+				UnopenedPacks [name] = e.GetAttrib ("Count", 0);
+				break;
 			case "Consumable":
 				FConsumableInfo consumable = new FConsumableInfo ();
 				consumable.Load (e);
@@ -184,7 +226,13 @@ public class FPlayerData
 			"AmbassadorSlotsUnlocked", AmbassadorSlotsUnlocked,
 			"InventoryUpgradesPurchased", InventoryUpgradesPurchased,
 			"IsSeafearer", IsSeafearer,
-			"LifeRegenTime", XmlConvert.ToString (LifeRegenTime, XmlDateTimeSerializationMode.Utc));
+			"LifeRegenTime", XmlConvert.ToString (LifeRegenTime, XmlDateTimeSerializationMode.Utc),
+			"LastTributeCollectionTime", XmlConvert.ToString (LastTributeCollectionTime, XmlDateTimeSerializationMode.Utc),
+			"LastRewardedAdDate", XmlConvert.ToString (LastRewardedAdDate, XmlDateTimeSerializationMode.Utc),
+			"RewardedAdsWatched", RewardedAdsWatched);
+		if (DeltaDnaABTestGroup != null) {
+			root.AddAttribute ("DeltaDnaABTestGroup", DeltaDnaABTestGroup);
+		}
 		XmlElement resources = root.AddChild ("Resources");
 		for (int i = 0; i < FApp.ResourceManager.ResourceTypes.Count; i++) {
 			string name = FApp.ResourceManager.ResourceTypes [i].Name;
@@ -193,8 +241,22 @@ public class FPlayerData
 				resources.AddAttribute (name + "Max", Resources.GetMaximum (i));
 			}
 		}
-		foreach (KeyValuePair<string, int> card in CardsUnlocked) {
-			root.AddChild ("Card", null, new object[] { "Name", card.Key, "XP", card.Value, "New", NewCards.Contains (card.Key) });
+		foreach (KeyValuePair<string, FPlayerCard> card in CardsUnlocked) {
+			XmlElement e = root.AddChild ("Card", null, new object[] { "Name", card.Key, "XP", card.Value.XP, "New", NewCards.Contains (card.Key), "BattlegroundX", card.Value.BattlegroundX, "BattlegroundZ", card.Value.BattlegroundZ });
+			if (card.Value.BattlegroundDeployment != null) {
+				e.AddAttribute ("BattlegroundDeployment", card.Value.BattlegroundDeployment);
+			}
+		}
+		foreach (string kind in new string[] { "Loyalty", "GuildDonation", "GuildDockLoad" }) {
+			foreach (KeyValuePair<string, DateTime> timer in TimersOfKind (kind)) {
+				root.AddChild ("Timer", null, new object[] { "Kind", kind, "Name", timer.Key, "Time", XmlConvert.ToString (timer.Value, XmlDateTimeSerializationMode.Utc) });
+			}
+		}
+		foreach (KeyValuePair<string, bool> flag in TutorialFlags) {
+			root.AddChild ("Tutorial", null, new object[] { "Name", flag.Key, "State", flag.Value });
+		}
+		foreach (KeyValuePair<string, int> pack in UnopenedPacks) {
+			root.AddChild ("Pack", null, new object[] { "Name", pack.Key, "Count", pack.Value });
 		}
 		foreach (FLevelInfo info in LevelInfo.Values) {
 			info.Save (root);
@@ -257,6 +319,67 @@ public class FPlayerData
 		}
 	}
 
+	protected static DateTime ReadTime (XmlElement e, string name)
+	{
+		return XmlConvert.ToDateTime (e.GetAttrib (name, XmlConvert.ToString (DateTime.MinValue, XmlDateTimeSerializationMode.Utc)), XmlDateTimeSerializationMode.Utc);
+	}
+
+	protected Dictionary<string, DateTime> TimersOfKind (string kind)
+	{
+		switch (kind) {
+		case "GuildDonation":
+			return GuildDonationTimers;
+		case "GuildDockLoad":
+			return GuildDockLoadTimers;
+		default:
+			return LoyaltyTimers;
+		}
+	}
+
+	#region Server
+
+	public void SetDeltaDnaABTestGroup (string group)
+	{
+		DeltaDnaABTestGroup = group;
+		NeedSave = true;
+	}
+
+	public void EarnResource (int id, int amount)
+	{
+		Resources.AdjustAmount (id, amount);
+		NeedSave = true;
+	}
+
+	public void EarnResource (FResourceType type, int amount)
+	{
+		EarnResource (type.ID, amount);
+	}
+
+	/// <summary>
+	/// Adds what a match, pack or purchase gave: resources, recipes to the inventory, and cards.
+	/// </summary>
+	public void ApplyMatchLoot (FMatchLootCollection loot)
+	{
+		foreach (KeyValuePair<string, int> resource in loot.resources) {
+			Resources.AdjustAmount (resource.Key, resource.Value);
+		}
+		foreach (KeyValuePair<string, int> recipe in loot.recipes) {
+			Inventory [recipe.Key] = Inventory.Get (recipe.Key) + recipe.Value;
+		}
+		foreach (KeyValuePair<FCard, int> card in loot.cards) {
+			UnlockCard (card.Key.Name, card.Value, null);
+		}
+		NeedSave = true;
+	}
+
+	public void ModifyUnopenedPackCount (string packName, int delta)
+	{
+		UnopenedPacks [packName] = UnopenedPacks.Get (packName) + delta;
+		NeedSave = true;
+	}
+
+	#endregion Server
+
 	#region Cards
 
 	public bool IsCardUnlocked (string name)
@@ -264,9 +387,15 @@ public class FPlayerData
 		return name != null && CardsUnlocked.ContainsKey (name);
 	}
 
+	public FPlayerCard GetCard (string name)
+	{
+		return IsCardUnlocked (name) ? CardsUnlocked [name] : null;
+	}
+
 	public int GetCardXP (string name)
 	{
-		return CardsUnlocked.Get (name);
+		FPlayerCard card = GetCard (name);
+		return card == null ? 0 : card.XP;
 	}
 
 	/// <summary>
@@ -278,7 +407,10 @@ public class FPlayerData
 		if (!IsCardUnlocked (name)) {
 			NewCards.Add (name);
 		}
-		CardsUnlocked [name] = GetCardXP (name) + count;
+		if (!IsCardUnlocked (name)) {
+			CardsUnlocked [name] = new FPlayerCard ();
+		}
+		CardsUnlocked [name].XP += count;
 		if (consumable != null) {
 			Consumables [name] = consumable;
 		}
