@@ -101,6 +101,7 @@ public class FApp : MonoBehaviour
 		// The store: the app store's packs and the game's store items.
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
+		FStorekit.Init ();
 
 		// The HUD, which shows the loading page while the assets load.
 		HUD = new FHUD ();
@@ -167,6 +168,33 @@ public class FApp : MonoBehaviour
 		if (PlayerData != null && (PlayerData.NeedSave || PlayerData.QueuedSave)) {
 			PlayerData.RealSave ();
 		}
+	}
+
+	/// <summary>
+	/// The game goes to the background: the player's data is written now, as the device may end the game
+	/// there.
+	/// </summary>
+	public static void WillResignActive ()
+	{
+		if (PlayerData != null) {
+			PlayerData.Save (true);
+		}
+	}
+
+	/// <summary>
+	/// The native side saved the app's settings: they are read again.
+	/// </summary>
+	public static void ConfigSaved ()
+	{
+		FConfig.Init (FUtil.LoadTextAsset ("Config"));
+	}
+
+	/// <summary>
+	/// Logs a named event, with no data, in the analytics pipeline.
+	/// </summary>
+	public static void TrackEvent (string name)
+	{
+		MonoSingleton<ValviLixInit>.inst.LogAnalyticsRecord (new ValviLix.Analytics.AnalyticsRecord (name));
 	}
 
 	/// <summary>
