@@ -29,14 +29,33 @@ public class FHUD : FNode
 		AddSimpleConstraintY (Futile.Screen.Height, null, Sides.Middle, Sides.Middle, 0);
 		PageLoading = new FPageLoading ();
 		PagePickAmbassador = new FPagePickAmbassador ("PickAmbassador");
-		//XX PageGameOver = new FPageGameOver ("GameOver");
+		PageGame = new FPageGame ("Game");
+		PagePause = new FPagePause ("Pause");
+		PagePauseMini = new FPagePauseMini ("PauseMini");
+		PageDebug = new FPageDebug ("Debug");
+		PageWaitingForAd = new FPageWaitingForAd ("WaitingForAd");
+		PageBattlegroundEditor = new FPageBattlegroundEditor ("BattlegroundEditor");
+		PageInventory = new FPageInventory ("Inventory");
 	}
 
 	public FPageLoading PageLoading { get; set; }
 
 	public FPagePickAmbassador PagePickAmbassador { get; set; }
 
-	//XX public FPageGameOver PageGameOver { get; set; }
+	public FPageGame PageGame { get; set; }
+
+	public FPagePause PagePause { get; set; }
+
+	public FPagePauseMini PagePauseMini { get; set; }
+
+	public FPageDebug PageDebug { get; set; }
+
+	public FPageWaitingForAd PageWaitingForAd { get; set; }
+
+	public FPageBattlegroundEditor PageBattlegroundEditor { get; set; }
+
+	public FPageInventory PageInventory { get; set; }
+
 
 	/// <summary>
 	/// Phones are the long, narrow screens; tablets are nearer square.

@@ -145,6 +145,19 @@ public class FUIPage : FNode
 	}
 
 	/// <summary>
+	/// Hides the page while the screen is captured.
+	/// </summary>
+	public void ScreenShotOn ()
+	{
+		Visible = false;
+	}
+
+	public void ScreenShotOff ()
+	{
+		Visible = true;
+	}
+
+	/// <summary>
 	/// True when the page used the back button.
 	/// </summary>
 	public virtual bool HandleAndroidBackButton ()
