@@ -43,6 +43,11 @@ public class FApp : MonoBehaviour
 	public static FWorld World;
 
 	/// <summary>
+	/// Set once the assets, and with them the atlases, are loaded.
+	/// </summary>
+	public static bool AtlasManagerLoaded;
+
+	/// <summary>
 	/// The time the server's session started, by the server's clock.
 	/// </summary>
 	public static DateTime InitTime;
@@ -205,6 +210,8 @@ public class FApp : MonoBehaviour
 	{
 		yield return StartCoroutine (FAssetBundleManager.Init ("Data/AssetBundles"));
 		Debug.Log ("FApp: assets " + FAssetBundleManager.State);
+		AtlasManagerLoaded = true;
+		FFPSGraph.Enable (FConfig.ShowFPSGraph);
 		HUD.PopPage (HUD.PageLoading);
 	}
 }

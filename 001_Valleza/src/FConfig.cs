@@ -30,6 +30,11 @@ public class FConfig : FConfigCore {
 	public static bool EnableShadows { get; set; }
 
 	/// <summary>
+	/// The frame times are drawn as a graph on the debug page.
+	/// </summary>
+	public static bool ShowFPSGraph { get; set; }
+
+	/// <summary>
 	/// The FPS graph draws in colours that colour-blind players can tell apart.
 	/// </summary>
 	public static bool ColorBlindFPSGraph { get; set; }

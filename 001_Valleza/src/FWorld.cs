@@ -35,7 +35,6 @@ public class FWorld : MonoBehaviour
 	/// </summary>
 	public const float cTapRadius = 32f;
 	public const float cCameraHeight = 40f;
-	public const float cCameraSize = 20f;
 
 	public FRandom Random = new FRandom ();
 	public FTriggerManager Triggers = new FTriggerManager ();
@@ -56,6 +55,7 @@ public class FWorld : MonoBehaviour
 	public List<FUnit> Units = new List<FUnit> ();
 	public List<FSquad> SelectedSquads = new List<FSquad> ();
 	public Camera WorldCamera { get; protected set; }
+	public FWorldTouchableInterface Touchable { get; protected set; }
 
 	public float GameTime { get; protected set; }
 	public float GameSpeed = 1f;
@@ -110,10 +110,11 @@ public class FWorld : MonoBehaviour
 		GameObject cameraObject = new GameObject ("WorldCamera");
 		cameraObject.transform.SetParent (transform, false);
 		WorldCamera = cameraObject.AddComponent<Camera> ();
-		WorldCamera.orthographicSize = cCameraSize;
 		cameraObject.transform.rotation = Quaternion.Euler (90f, 0f, 0f);
 		float west, east, south, north;
 		Terrain.GetTerrainExtents (out west, out east, out south, out north);
+		// The whole map is in view.
+		WorldCamera.orthographicSize = Mathf.Max (north - south, (east - west) * Screen.height / Screen.width) * 0.5f;
 		SetCameraPos (new Vector3 ((west + east) * 0.5f, 0f, (south + north) * 0.5f));
 
 		string[] civs = { level.P1Civ, level.P2Civ, level.P3Civ, level.P4Civ, level.P5Civ, level.P6Civ, level.P7Civ, level.P8Civ };
@@ -147,6 +148,9 @@ public class FWorld : MonoBehaviour
 			CreateSquad (type, player, position, facing);
 		}
 
+		Touchable = new FWorldTouchableInterface (WorldCamera);
+		Futile.TouchManager.AddSingleTouchTarget (Touchable);
+
 	}
 
 	/// <summary>
@@ -154,6 +158,10 @@ public class FWorld : MonoBehaviour
 	/// </summary>
 	public void EndLevel ()
 	{
+		if (Touchable != null) {
+			Futile.TouchManager.RemoveSingleTouchTarget (Touchable);
+			Touchable = null;
+		}
 		foreach (FUnit unit in Units) {
 			unit.Release ();
 		}
@@ -575,6 +583,13 @@ public class FWorld : MonoBehaviour
 		WorldCamera.transform.position = mCameraPos;
 	}
 
+	public void CenterCameraOnSquad (FSquad squad)
+	{
+		if (Touchable != null) {
+			Touchable.CenterCameraOnSquad (squad);
+		}
+	}
+
 	public void ShakeCamera (float duration, float frequency, float magnitude)
 	{
 		mShakeTime = duration;
@@ -584,6 +599,9 @@ public class FWorld : MonoBehaviour
 
 	protected void UpdateCamera (float deltaTime)
 	{
+		if (Touchable != null) {
+			Touchable.Update (deltaTime);
+		}
 		if (mShakeTime <= 0f) {
 			return;
 		}

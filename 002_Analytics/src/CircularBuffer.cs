@@ -1,7 +1,10 @@
+using System.Collections;
+using System.Collections.Generic;
+
 /// <summary>
-/// A fixed number of the latest values put in.
+/// A fixed number of the latest values put in; enumerated from the oldest to the latest.
 /// </summary>
-public class CircularBuffer<T> {
+public class CircularBuffer<T> : IEnumerable<T> {
 	protected T[] mItems;
 	protected int mNext = 0;
 	protected int mSize = 0;
@@ -35,5 +38,15 @@ public class CircularBuffer<T> {
 	/// </summary>
 	public T Peek (int back) {
 		return mItems[(mNext - back + mItems.Length) % mItems.Length];
+	}
+
+	public IEnumerator<T> GetEnumerator () {
+		for (int back = mSize; back >= 1; --back) {
+			yield return Peek (back);
+		}
+	}
+
+	IEnumerator IEnumerable.GetEnumerator () {
+		return GetEnumerator ();
 	}
 }

@@ -52,5 +52,87 @@ namespace Valleza.Tests.World
 			Assert.DoesNotContain (bandits, world.Squads);
 			Assert.True (knights.Units.Exists (u => u.Unit.HitPoints < u.Unit.MaxHitPoints) || knights.Units.Count < 4);
 		}
+
+		static void Tap (FWorld world, Vector3 worldPosition)
+		{
+			Vector3 pixel = world.WorldCamera.WorldToScreenPoint (worldPosition);
+			Input.Feed (new Touch { fingerId = 0, position = pixel, phase = TouchPhase.Began, tapCount = 1 });
+			EngineLoop.Step (0.05f);
+			Input.Feed (new Touch { fingerId = 0, position = pixel, phase = TouchPhase.Ended, tapCount = 1 });
+			EngineLoop.Step (0.05f);
+		}
+
+		[Fact]
+		public void A_tap_on_a_squad_selects_it_and_a_tap_on_the_ground_orders_the_move ()
+		{
+			FWorld world = StartMeadow ();
+			Engine.RunUntil (() => FApp.AtlasManagerLoaded && !FApp.HUD.PageLoading.On);
+			FSquad knights = Squad (world, "KnightSquad");
+
+			Tap (world, knights.Units [0].Unit.Position);
+			Assert.Equal (new List<FSquad> { knights }, world.SelectedSquads);
+
+			Vector3 ground = new Vector3 (30f, 0f, 6f);
+			Tap (world, ground);
+			FSquadAction move = knights.AI.GetActionByType (FSquadAction.Types.Move);
+			Assert.NotNull (move);
+			Assert.True (FWorld.GroundDistance (move.TargetPosition, ground) < 0.5f);
+			Assert.True (move.CommandID >= 0);
+		}
+
+		[Fact]
+		public void An_area_attack_hits_the_units_within_its_radius_only ()
+		{
+			FWorld world = StartMeadow ();
+			FItemType grenade = FApp.ItemTypeManager.GetDefaultType ("Grenade");
+			FSquad bandits = Squad (world, "BanditSquad");
+			FUnit near = bandits.Units [0].Unit;
+			FUnit far = bandits.Units [1].Unit;
+			near.SetPosition (new Vector3 (40f, 0f, 40f), true);
+			far.SetPosition (new Vector3 (40f, 0f, 40f + grenade.DamageAOERadius + 1f), true);
+			FUnit thrower = Squad (world, "KnightSquad").Units [0].Unit;
+
+			world.ApplyTool (grenade, near, null, thrower.Player, thrower, near.Position, 1f);
+
+			Assert.Equal (near.MaxHitPoints - grenade.Damage, near.HitPoints);
+			Assert.Equal (far.MaxHitPoints, far.HitPoints);
+		}
+
+		[Fact]
+		public void A_gatherer_squad_gathers_a_cache_and_brings_its_loot ()
+		{
+			FWorld world = StartMeadow ();
+			FSquad villagers = Squad (world, "VillagerSquad");
+			FSquad cache = Squad (world, "GoldCache");
+			int loot = world.ControlPlayer.Loot.Count;
+
+			Engine.RunUntil (() => villagers.AI.IsCollecting);
+			Assert.Equal (FApp.ItemTypeManager.GetDefaultType ("GoldCache"), villagers.AI.GetCollectingItemType ());
+			Engine.RunUntil (() => !cache.Alive);
+
+			Assert.Equal (loot + 2, world.ControlPlayer.Loot.FindAll (c => c.Name == "Footman").Count);
+			Assert.NotEmpty (world.Flyoffs);
+		}
+
+		[Fact]
+		public void A_formation_gives_each_unit_its_place ()
+		{
+			FWorld world = StartMeadow ();
+			FSquad knights = Squad (world, "KnightSquad");
+			List<Vector3> positions = new List<Vector3> ();
+			List<int> assignments = new List<int> ();
+
+			new FFormation ().Create (knights, positions, assignments);
+
+			// The hero keeps the centre, the melee units take the front of the circle and the archer its back.
+			Assert.Equal (knights.Units.Count, positions.Count);
+			Assert.Equal (4, new HashSet<int> (assignments).Count);
+			Assert.True (FWorld.GroundDistance (positions [assignments [0]], knights.Position) < 0.01f);
+			Assert.False (knights.Units [3].Unit.Type.Melee);
+			Assert.Equal (3, assignments [3]);
+			float archerZ = positions [assignments [3]].z;
+			Assert.True (positions [assignments [1]].z >= archerZ && positions [assignments [2]].z >= archerZ);
+			Assert.True (positions [assignments [1]].z > archerZ || positions [assignments [2]].z > archerZ);
+		}
 	}
 }
