@@ -20,6 +20,7 @@ public class FSquadActionWork : FSquadAction
     protected string mPowerName;
     protected float mRange;
     protected FSquadActionMove mMoveAction;
+    protected bool mTargetNotified;
 
     public States State { get { return mState; } }
     public bool AutoAttack { get; set; }
@@ -46,7 +47,6 @@ public class FSquadActionWork : FSquadAction
         mTarget.Workers.Add(mSquad);
         mActive = true;
         SetState(States.Move);
-        mTarget.AI.NotifyWorker(mSquad);
         return true;
     }
 
@@ -139,6 +139,12 @@ public class FSquadActionWork : FSquadAction
                         break;
                     }
                     mSquad.LastAttackedSquadID = mTarget.ID;
+                    if (!mTargetNotified)
+                    {
+                        // The target is told once the work begins, so an idle one can answer it.
+                        mTargetNotified = true;
+                        mTarget.AI.NotifyWorker(mSquad);
+                    }
                     OrderUnits();
                     break;
                 }

@@ -83,7 +83,7 @@ public class FUnitActionMove : FUnitAction
         toTarget.y = 0f;
         if (toTarget.magnitude <= mRange + FUtil.Epsilon)
         {
-            mResult = Results.Success;
+            Arrive();
             return;
         }
 
@@ -111,7 +111,23 @@ public class FUnitActionMove : FUnitAction
 
         if (mCurrentWaypoint >= mPath.Waypoints.Count)
         {
-            mResult = Results.Success;
+            Arrive();
         }
+    }
+
+    /// <summary>
+    /// A squad move waits at its place while the squad's formation still moves on.
+    /// </summary>
+    protected void Arrive()
+    {
+        if (mSquadAction && mUnit.Squad != null)
+        {
+            FSquadActionMove squadMove = mUnit.Squad.AI.GetActionByType(FSquadAction.Types.Move, 0, true) as FSquadActionMove;
+            if (squadMove != null && squadMove.State == FSquadActionMove.States.Move)
+            {
+                return;
+            }
+        }
+        mResult = Results.Success;
     }
 }

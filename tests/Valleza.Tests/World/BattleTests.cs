@@ -134,5 +134,24 @@ namespace Valleza.Tests.World
 			Assert.True (positions [assignments [1]].z >= archerZ && positions [assignments [2]].z >= archerZ);
 			Assert.True (positions [assignments [1]].z > archerZ || positions [assignments [2]].z > archerZ);
 		}
+
+		[Fact]
+		public void A_flyoff_string_rises_from_its_world_point_and_goes ()
+		{
+			FWorld world = StartMeadow ();
+			Vector3 point = new Vector3 (20f, 0f, 20f);
+
+			world.AddFlyoffString (point, "+1 Footman", Color.white, null);
+			FWorldFlyoffString flyoff = world.Flyoffs [0];
+			Assert.Equal (Futile.stage, flyoff.MainNode.Container);
+			Assert.Equal ((Vector2)world.GetScreenPosition (point), flyoff.MainNode.Position);
+			FNode text = ((List<FNode>)typeof (FNode).GetField ("mChildNodes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (flyoff.MainNode)) [0];
+			Engine.RunUntil (Time.time + 0.6f);
+			Assert.True (text.y > 0f);
+
+			Engine.RunUntil (() => world.Flyoffs.Count == 0);
+			Assert.True (flyoff.Complete);
+			Assert.Null (flyoff.MainNode.Container);
+		}
 	}
 }
