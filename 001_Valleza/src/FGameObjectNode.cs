@@ -22,6 +22,24 @@ public class FGameObjectNode : FNode
         mWrapper = new FGameObjectWrapper(gameObj, clone, basePrefab);
     }
 
+    /// <summary>
+    /// A copy of the prefab at the path, such as an effect; no scene object when there is no such
+    /// prefab.
+    /// </summary>
+    public FGameObjectNode(string prefabName) : base("GameObjectNode")
+    {
+        GameObject prefab = FUtil.LoadPrefab(prefabName);
+        mWrapper = new FGameObjectWrapper(prefab, prefab != null, prefab);
+    }
+
+    /// <summary>
+    /// Destroys the scene object now; the node stays until it is disposed.
+    /// </summary>
+    public void DestroyGameObject()
+    {
+        mWrapper.Dispose();
+    }
+
     public override void RedrawInternal(bool shouldForceDirty, bool shouldUpdateDepth, bool wasMatrixDirty, bool wasAlphaDirty)
     {
         if (GameObj != null)

@@ -258,6 +258,15 @@ public class FNode
 		if(mStage != null) mStage.HandleFacetsChanged();
 	}
 
+	/// <summary>Puts this node last among its siblings, so it is drawn over them.</summary>
+	public void MoveToTop()
+	{
+		if(mContainer == null) return;
+		mContainer.mChildNodes.Remove(this);
+		mContainer.mChildNodes.Add(this);
+		if(mStage != null) mStage.HandleFacetsChanged();
+	}
+
 	public bool HasParentInHierarchy(FNode parent)
 	{
 		for(FNode node = mContainer; node != null; node = node.mContainer)

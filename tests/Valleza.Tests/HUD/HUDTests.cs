@@ -166,5 +166,48 @@ namespace Valleza.Tests.HUD
 			Assert.Same (ambassador, picked);
 			Assert.False (picker.On);
 		}
+
+		[Fact]
+		public void A_swipe_streaks_from_its_start_to_its_end_then_leaves_and_says_so ()
+		{
+			FrameworkTests.StartStage ();
+			FNode board = new FNode ("Board");
+			Futile.stage.AddChild (board);
+			FUISwipe swipe = new FUISwipe ("Swipe");
+			bool complete = false;
+			swipe.CompleteEvent += () => complete = swipe.Container == null;
+			Assert.True (swipe.Start (board, new Vector2 (300, 0), new Vector2 (100, 0), 32, FUISwipe.Styles.Match4, 0.5f));
+			FSprite flame = Field<List<FNode>> (swipe, "mChildNodes") [0] as FSprite;
+			Assert.Equal (new Vector2 (300, 0), swipe.Position);
+			Assert.Equal (180f, flame.Rotation);
+
+			Engine.RunUntil (Time.time + 0.2f, 0.02f);
+			Assert.True (flame.ScaleX > 0.5f && flame.Position == Vector2.zero);
+			Engine.RunUntil (Time.time + 0.1f, 0.02f);
+			// Past half way it has jumped to the far end, 200 to the left, and shrinks there.
+			Assert.Equal (new Vector2 (-200, 0), flame.Position);
+			Assert.Equal (1f, flame.AnchorX);
+			Engine.RunUntil (() => complete, 0.02f);
+			Assert.Empty (Field<List<FNode>> (board, "mChildNodes"));
+		}
+
+		[Fact]
+		public void A_pvp_loot_slot_shows_the_building_the_resource_and_the_signed_amount ()
+		{
+			FrameworkTests.StartStage ();
+			FPvpLootSlot slot = new FPvpLootSlot ("Warehouse", "WarehouseIcon.png", "Resource.Gold", "GoldIcon.png", 120);
+			Futile.stage.AddChild (slot);
+			slot.EnablePopInFX (true);
+
+			Assert.Equal ("Warehouse", Field<FLabel> (slot, "mBuildingNameText").Text);
+			Assert.Equal ("+120", Field<FLabel> (slot, "mAmountText").Text);
+			Assert.Equal (FPvpLootSlot.cLootSlotSize.x, slot.Width, 3);
+			FSprite building = Field<FSprite> (slot, "mBuildingIcon");
+			FSprite resource = Field<FSprite> (slot, "mResourceIcon");
+			Assert.Equal (FPvpLootSlot.cIconSize.x + FPvpLootSlot.cIconSpacing, resource.x - building.x, 3);
+
+			FPvpLootSlot empty = new FPvpLootSlot ("Warehouse", "WarehouseIcon.png", "Resource.Gold", "GoldIcon.png", 0);
+			Assert.Null (Field<FLabel> (empty, "mAmountText"));
+		}
 	}
 }
