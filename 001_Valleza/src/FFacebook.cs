@@ -49,7 +49,7 @@ public class FFacebook
     public static void Log(string str)
     {
 #if (TRACE)
-        Utils.FLog.Log ("Facebook", str);
+        FLog.Log ("Facebook", str);
 #endif
 	}
 

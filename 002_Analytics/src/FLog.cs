@@ -13,6 +13,13 @@ public static class FLog {
 	}
 
 	/// <summary>
+	/// Writes a line of a part's log, named by the part.
+	/// </summary>
+	public static void Log (string category, string str) {
+		Debug.Log (category + ": " + str);
+	}
+
+	/// <summary>
 	/// Adds the game's log files to a list, such as a bug report's attachments. The log goes to the
 	/// engine's log, which keeps no file here, so there is none to add.
 	/// </summary>
