@@ -25,6 +25,16 @@ public class FConfig : FConfigCore {
 	public static bool DisableFacebook { get; set; }
 
 	/// <summary>
+	/// Real shadows are drawn, so the models' own shadow planes are hidden.
+	/// </summary>
+	public static bool EnableShadows { get; set; }
+
+	/// <summary>
+	/// The FPS graph draws in colours that colour-blind players can tell apart.
+	/// </summary>
+	public static bool ColorBlindFPSGraph { get; set; }
+
+	/// <summary>
 	/// Screenshots get a file of their own, named by the time they were taken, rather than one reused file.
 	/// </summary>
 	public static bool TimestampScreenshots { get; set; }

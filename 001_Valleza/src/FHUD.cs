@@ -28,12 +28,34 @@ public class FHUD : FNode
 		AddSimpleConstraintX (Futile.Screen.Width, null, Sides.Center, Sides.Center, 0);
 		AddSimpleConstraintY (Futile.Screen.Height, null, Sides.Middle, Sides.Middle, 0);
 		PageLoading = new FPageLoading ();
-		//XX PageGameOver = new FPageGameOver ("GameOver");
+		PagePickAmbassador = new FPagePickAmbassador ("PickAmbassador");
+		PageGame = new FPageGame ("Game");
+		PagePause = new FPagePause ("Pause");
+		PagePauseMini = new FPagePauseMini ("PauseMini");
+		PageDebug = new FPageDebug ("Debug");
+		PageWaitingForAd = new FPageWaitingForAd ("WaitingForAd");
+		PageBattlegroundEditor = new FPageBattlegroundEditor ("BattlegroundEditor");
+		PageInventory = new FPageInventory ("Inventory");
 	}
 
 	public FPageLoading PageLoading { get; set; }
 
-	//XX public FPageGameOver PageGameOver { get; set; }
+	public FPagePickAmbassador PagePickAmbassador { get; set; }
+
+	public FPageGame PageGame { get; set; }
+
+	public FPagePause PagePause { get; set; }
+
+	public FPagePauseMini PagePauseMini { get; set; }
+
+	public FPageDebug PageDebug { get; set; }
+
+	public FPageWaitingForAd PageWaitingForAd { get; set; }
+
+	public FPageBattlegroundEditor PageBattlegroundEditor { get; set; }
+
+	public FPageInventory PageInventory { get; set; }
+
 
 	/// <summary>
 	/// Phones are the long, narrow screens; tablets are nearer square.
