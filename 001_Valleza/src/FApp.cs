@@ -98,6 +98,11 @@ public class FApp : MonoBehaviour
 			FTipManager.Init ();
 		}
 
+		// The relay for the device's messages: pause, focus, links and the native plug-ins' callbacks; then
+		// the ads.
+		FPluginRelay.Init ();
+		FChartboost.Init ();
+
 		// The store: the app store's packs and the game's store items.
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
@@ -183,6 +188,13 @@ public class FApp : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The game is back from the background.
+	/// </summary>
+	public static void DidBecomeActive ()
+	{
+	}
+
+	/// <summary>
 	/// The native side saved the app's settings: they are read again.
 	/// </summary>
 	public static void ConfigSaved ()
@@ -206,5 +218,8 @@ public class FApp : MonoBehaviour
 		yield return StartCoroutine (FAssetBundleManager.Init ("Data/AssetBundles"));
 		Debug.Log ("FApp: assets " + FAssetBundleManager.State);
 		HUD.PopPage (HUD.PageLoading);
+
+		// The game is ready: links that came in while it started are handled now.
+		FPluginRelay.Instance.AppInitComplete ();
 	}
 }

@@ -46,6 +46,11 @@ public class FWorld : MonoBehaviour
 	public List<string> UnlockedCards = new List<string> ();
 
 	public string Name { get; protected set; }
+
+	/// <summary>
+	/// The level's name as the player sees it.
+	/// </summary>
+	public string LevelName { get { return CampaignLevel.VisibleName (MapType); } }
 	public FCampaignLevel CampaignLevel { get; protected set; }
 	public MapSubtype MapType { get; protected set; }
 	public FTerrain Terrain { get; protected set; }
@@ -498,6 +503,11 @@ public class FWorld : MonoBehaviour
 		if (Finished != null) {
 			Finished (this);
 		}
+	}
+
+	public void PauseGame ()
+	{
+		DoPause (true);
 	}
 
 	public void DoPause (bool pause)

@@ -1,0 +1,86 @@
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+namespace Valleza.Tests.Store
+{
+	/// <summary>
+	/// The plug-in relay that FApp's start sets up: the device's pause, focus and messages reach the game.
+	/// </summary>
+	public class RelayTests
+	{
+		[Fact]
+		public void Pause_and_resume_reach_FApp_and_save_the_players_data ()
+		{
+			Engine.Restart ();
+			Engine.StartApp ();
+			FApp.PlayerData.TipIndex = 7;
+
+			EngineLoop.Pause (true);
+			Assert.Equal (7, FPlayerData.Load (FApp.PlayerData.Filename).TipIndex);
+			Assert.True (FLocalNotifications.Scheduled);
+
+			EngineLoop.Pause (false);
+			Assert.False (FLocalNotifications.Scheduled);
+		}
+
+		[Fact]
+		public void Ads_report_not_available ()
+		{
+			Engine.Restart ();
+			Engine.StartApp ();
+			Assert.False (FChartboost.Available);
+			Assert.False (FChartboost.HasCachedInterstitial ("Default"));
+			Assert.False (FChartboost.HasCachedMoreApps ());
+
+			// The ad service's answer, relayed, takes the waiting page away.
+			FApp.HUD.PushPage (FApp.HUD.PageWaitingForAd);
+			Assert.Contains (FApp.HUD.PageWaitingForAd, FApp.HUD.Pages);
+			FPluginRelay.Instance.ChartboostDidFailToLoadInterstitial ("Default");
+			Engine.RunUntil (() => !FApp.HUD.Pages.Contains (FApp.HUD.PageWaitingForAd));
+		}
+
+		private static string Hash (string text)
+		{
+			using (SHA1 sha = SHA1.Create ()) {
+				StringBuilder hex = new StringBuilder ();
+				foreach (byte b in sha.ComputeHash (Encoding.UTF8.GetBytes (text))) {
+					hex.Append (b.ToString ("x2"));
+				}
+				return hex.ToString ();
+			}
+		}
+
+		[Fact]
+		public void Messages_and_links_reach_the_game_and_item_grants_need_a_good_signature ()
+		{
+			Engine.Restart ();
+			Engine.StartApp ();
+			FPluginRelay relay = FPluginRelay.Instance;
+
+			// The native messages reach the game.
+			relay.SetVersionString ("9.8.7");
+			relay.SetBuildNumber ("42");
+			Assert.Equal ("9.8.7", FVersionInfo.GetVersionString ());
+			Assert.Equal (42, FVersionInfo.CoreBuildNumber);
+
+			// Once the start is done, the game's own links are handled, others opened by the device.
+			relay.HandleCustomURL ("valleza://AskToRate");
+			Assert.StartsWith ("market://details?id=", Application.openedURL);
+			relay.HandleCustomURL ("https://elsewhere.example/page");
+			Assert.Equal ("https://elsewhere.example/page", Application.openedURL);
+
+			// An item grant is applied only when signed for the asked id and the items it lists.
+			float gems = FApp.PlayerData.Resources.GetAmount (FApp.ResourceManager.ResourceIDs.Gems);
+			string items = "<i name=\"GemsSmall\" amount=\"2\" />";
+			string sig = Hash ("ITEM_GRANT_SALT_PLACEHOLDER" + "gift" + "r1" + "GemsSmall2");
+			Assert.False (FPluginRelay.ParseItemResponse ("<grant id=\"gift\" sig=\"" + sig + "\">" + items + "</grant>", "other", "r1"));
+			Assert.False (FPluginRelay.ParseItemResponse ("<grant id=\"gift\" sig=\"" + sig + "\"><i name=\"GemsSmall\" amount=\"3\" /></grant>", "gift", "r1"));
+			Assert.False (FPluginRelay.ParseItemResponse ("not xml", "gift", "r1"));
+			Assert.Equal (gems, FApp.PlayerData.Resources.GetAmount (FApp.ResourceManager.ResourceIDs.Gems));
+			Assert.True (FPluginRelay.ParseItemResponse ("<grant id=\"gift\" sig=\"" + sig + "\">" + items + "</grant>", "gift", "r1"));
+			Assert.Equal (gems + 200, FApp.PlayerData.Resources.GetAmount (FApp.ResourceManager.ResourceIDs.Gems));
+		}
+	}
+}
