@@ -103,6 +103,11 @@ public class FApp : MonoBehaviour
 			FTipManager.Init ();
 		}
 
+		// The relay for the device's messages: pause, focus, links and the native plug-ins' callbacks; then
+		// the ads.
+		FPluginRelay.Init ();
+		FChartboost.Init ();
+
 		// The store: the app store's packs and the game's store items.
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
@@ -188,6 +193,13 @@ public class FApp : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The game is back from the background.
+	/// </summary>
+	public static void DidBecomeActive ()
+	{
+	}
+
+	/// <summary>
 	/// The native side saved the app's settings: they are read again.
 	/// </summary>
 	public static void ConfigSaved ()
@@ -213,5 +225,8 @@ public class FApp : MonoBehaviour
 		AtlasManagerLoaded = true;
 		FFPSGraph.Enable (FConfig.ShowFPSGraph);
 		HUD.PopPage (HUD.PageLoading);
+
+		// The game is ready: links that came in while it started are handled now.
+		FPluginRelay.Instance.AppInitComplete ();
 	}
 }
