@@ -143,6 +143,8 @@ public class FApp : MonoBehaviour
 		PlayerVariables = FPlayerVariables.CreateFromXmlFile ("Data/PlayerVariables");
 		FAchievementManager.Init ("Data/Achievements");
 		FAnimDefManager.Init ();
+		FGOTreeManager.Init ();
+		FImpactEffectManager.Init ();
 		Debug.Log ("FApp: definitions loaded: " + ResourceManager.ResourceTypes.Count + " resources, "
 			+ ItemTypeManager.Types.Count + " item types, " + CardManager.Cards.Count + " cards, "
 			+ CivManager.GetNumberCivs () + " civs, " + CampaignManager.NumberLevels + " campaign levels, "

@@ -58,7 +58,16 @@ public class FUnit : IAnimTagResponder
     /// </summary>
     protected void CreateVisual()
     {
-        mWrapper = new FGameObjectWrapper(new GameObject(LogName));
+        FGOTreeInstance tree = FGOTreeManager.Build(FUtil.Valid(Type.GOTree) ? Type.GOTree : Type.Name, this);
+        if (tree != null && tree.Base != null)
+        {
+            mWrapper = new FGameObjectWrapper(tree.Base, false, tree.BasePrefab);
+            mWrapper.AnimDef = tree.AnimDef;
+        }
+        else
+        {
+            mWrapper = new FGameObjectWrapper(new GameObject(LogName));
+        }
         mWrapper.Unit = this;
         mWrapper.GO.name = LogName;
     }
@@ -232,6 +241,8 @@ public class FUnit : IAnimTagResponder
             case AnimTagTypes.Attack: AI.ProcessAttackTag(); break;
             case AnimTagTypes.Sound: AI.ProcessSoundTag(tag as FAnimTagSound); break;
             case AnimTagTypes.Data: AI.ProcessDataTag(tag as FAnimTagData); break;
+            case AnimTagTypes.Spawn: FImpactEffect.ProcessSpawnTag(tag as FAnimTagSpawn, this); break;
+            case AnimTagTypes.ImpactEffect: FImpactEffect.ProcessImpactEffectTag(tag as FAnimTagImpactEffect, this); break;
         }
     }
 

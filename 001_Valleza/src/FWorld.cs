@@ -238,8 +238,8 @@ public class FWorld : MonoBehaviour
 
 	/// <summary>
 	/// Replaces the squad with one of the new type at its place: the workers on it and, when
-	/// asked, the selection move over, and the new squad keeps the old one's share of hit points
-	/// when keepDamage.
+	/// asked, the selection move over, the new squad keeps the old one's share of hit points
+	/// when keepDamage, and the Upgrade impact effect plays there when playEffect.
 	/// </summary>
 	public bool UpgradeSquad (FSquad squad, FItemType newType, FPlayer player, bool transferWorkers, bool keepSelection, bool keepDamage, bool playEffect, out string reason, out FSquad newSquad)
 	{
@@ -270,6 +270,12 @@ public class FWorld : MonoBehaviour
 			SelectedSquads.Add (newSquad);
 		}
 		SelectedSquads.Remove (squad);
+		if (playEffect) {
+			FImpactEffect effect = FImpactEffectManager.GetImpactEffect ("Upgrade");
+			if (effect != null) {
+				effect.SpawnAtPosition (newSquad.Position);
+			}
+		}
 		foreach (FSquadUnitEntry entry in squad.Units) {
 			entry.Unit.FinishDeath ();
 		}

@@ -117,5 +117,23 @@ namespace Valleza.Tests.World
 			Assert.False (knight.AI.DoIdle (false, 5, false));
 			Assert.True (knight.AI.DoIdle (false, 5, true));
 		}
+
+		[Fact]
+		public void A_unit_strikes_on_the_attack_tag_of_its_attack_animation ()
+		{
+			FWorld world = StartMeadow ();
+			FUnit knight = Squad (world, "KnightSquad").Units [0].Unit;
+			FUnit bandit = Squad (world, "BanditSquad").Units [0].Unit;
+			EngineLoop.Step (0.1f);
+			bandit.Squad.AutoAttackEnabled = false;
+			bandit.SetPosition (knight.Position + new Vector3 (1f, 0f, 0f), true);
+
+			Assert.True (knight.AI.DoAttack (bandit, 0, false, -1, FUnitAction.MoveTypes.Run, new FActionParams ("Attack"), false));
+			// The tag is half way through the 0.8 s attack.
+			Engine.RunUntil (Time.time + 0.3f, 0.05f);
+			Assert.Equal (bandit.MaxHitPoints, bandit.HitPoints);
+			Engine.RunUntil (Time.time + 0.2f, 0.05f);
+			Assert.Equal (bandit.MaxHitPoints - 10f, bandit.HitPoints);
+		}
 	}
 }

@@ -153,5 +153,22 @@ namespace Valleza.Tests.World
 			Assert.True (flyoff.Complete);
 			Assert.Null (flyoff.MainNode.Container);
 		}
+
+		[Fact]
+		public void A_GO_tree_recipe_builds_its_object ()
+		{
+			FWorld world = StartMeadow ();
+			FUnit knight = Squad (world, "KnightSquad").Units [0].Unit;
+			Assert.Equal (FAnimDefManager.GetAnimDef ("TempKnight"), knight.GOWrapper.AnimDef);
+			Assert.Equal (knight.LogName, knight.GO.name);
+
+			FGOTreeInstance tree = FGOTreeManager.Build ("VillagerWater", null);
+			Assert.Equal ("VillagerWater", tree.BasePrefab.name);
+			Assert.NotSame (tree.BasePrefab, tree.Base);
+			Assert.Equal (new Vector2 (0f, -0.25f), tree.AnchorOffset);
+			Assert.Equal (new Vector2 (12f, 12f), tree.CanonicalSize);
+			Assert.Equal (FAnimDefManager.GetAnimDef ("VillagerWater"), tree.AnimDef);
+			Assert.Null (FGOTreeManager.Build ("NoSuchRecipe", null));
+		}
 	}
 }
