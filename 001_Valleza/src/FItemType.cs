@@ -57,7 +57,8 @@ public class FItemType
 	/// <summary>
 	/// How many units a squad of the type holds, trained ones included; no cap when zero.
 	/// </summary>
-	public int MaxUnits { get; set; }
+	public int MaximumSquadSize { get; set; }
+	protected string mButtonBackgroundPrefix;
 	public float TrainTime { get; set; }
 	public FResourceBucket Cost { get; set; }
 	public List<string> Trains = new List<string> ();
@@ -146,7 +147,8 @@ public class FItemType
 		ResourceType = root.GetAttrib ("ResourceType", string.Empty);
 		ResourceSiteType = root.GetAttrib ("ResourceSiteType", string.Empty);
 		AllowQueuedTrains = root.GetAttrib ("AllowQueuedTrains", false);
-		MaxUnits = root.GetAttrib ("MaxUnits", 0);
+		MaximumSquadSize = root.GetAttrib ("MaxUnits", 0);
+		mButtonBackgroundPrefix = root.GetAttrib ("ButtonBackground", "PortraitBgWater");
 		TrainTime = root.GetAttrib ("TrainTime", 5f);
 		Projectile = root.GetAttrib ("Projectile", false);
 		ProjectileLaunchBone = root.GetAttrib ("LaunchBone", string.Empty);
@@ -247,6 +249,14 @@ public class FItemType
 	public bool HasHealPower ()
 	{
 		return HasPower (FPowerEntry.Actions.Heal, null) != null;
+	}
+
+	/// <summary>
+	/// The start of the names of the backgrounds of the type's portrait buttons.
+	/// </summary>
+	public string GetButtonBackgroundPrefix ()
+	{
+		return mButtonBackgroundPrefix;
 	}
 
 	/// <summary>

@@ -44,6 +44,18 @@ public class FPlayer
 	public int Team { get; set; }
 	public Color Color { get; set; }
 	public FCiv Civ { get; set; }
+	/// <summary>
+	/// The age of its civ that the player has reached, from 0.
+	/// </summary>
+	public int Age { get; set; }
+	/// <summary>
+	/// The squad at which the player's heroes first come into the level, when it has one.
+	/// </summary>
+	public FSquad InitialSpawnPointSquad { get; set; }
+	/// <summary>
+	/// The player's heroes that wait to come back, each shown on the badge of its SpawnOrder.
+	/// </summary>
+	public List<FHeroRespawn> HeroRespawns = new List<FHeroRespawn> ();
 	public FResourceBucket Resources { get; protected set; }
 
 	/// <summary>
@@ -69,6 +81,11 @@ public class FPlayer
 	/// The researches open to the player.
 	/// </summary>
 	public List<FResearch> Researches = new List<FResearch> ();
+
+	public FHeroRespawn GetHeroRespawnByBadgeID (int badgeID)
+	{
+		return HeroRespawns.Find (respawn => respawn.SpawnOrder == badgeID);
+	}
 
 	public FResearch GetResearch (string name)
 	{

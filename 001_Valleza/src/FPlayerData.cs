@@ -85,6 +85,10 @@ public class FPlayerData
 	public string DeltaDnaABTestGroup { get; protected set; }
 
 	public int TipIndex { get; set; }
+	/// <summary>
+	/// The most seconds between two taps that make a double tap.
+	/// </summary>
+	public float DoubleTapTimeout { get; set; } = 0.3f;
 	public DateTime LifeRegenTime { get; set; }
 	public bool IsSeafearer { get; set; }
 

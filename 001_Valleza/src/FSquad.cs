@@ -26,6 +26,10 @@ public class FSquad
     public bool Moveable { get { return Type.Moveable; } }
     public bool AutoAttackEnabled = true;
     public int LastAttackedSquadID = -1;
+    /// <summary>
+    /// The HUD badge that shows the squad's hero; -1 when none does.
+    /// </summary>
+    public int BadgeID = -1;
     public int LastHealedSquadID = -1;
     public float HealTimer;
     public FItemType CollectTargetType;
@@ -212,7 +216,7 @@ public class FSquad
 
     public bool IsFull()
     {
-        return Type.MaxUnits > 0 && Units.Count >= Type.MaxUnits;
+        return Type.MaximumSquadSize > 0 && Units.Count >= Type.MaximumSquadSize;
     }
 
     /// <summary>
@@ -220,11 +224,11 @@ public class FSquad
     /// </summary>
     public int GetNumberAvailableSlots(int ignoreActionID)
     {
-        if (Type.MaxUnits <= 0)
+        if (Type.MaximumSquadSize <= 0)
         {
             return int.MaxValue;
         }
-        return Type.MaxUnits - Units.Count - AI.GetNumberTrainingItems(ignoreActionID);
+        return Type.MaximumSquadSize - Units.Count - AI.GetNumberTrainingItems(ignoreActionID);
     }
 
     public bool IsWorkingOnSquad(FSquad squad)
@@ -284,6 +288,19 @@ public class FSquad
     }
 
     // -- Healing, powers and animations --
+
+    /// <summary>
+    /// The share of its hit points that the squad's hero, its first unit, has left; 0 when it has none.
+    /// </summary>
+    public float GetHeroHealth()
+    {
+        FUnit hero = Units.Count > 0 ? Units[0].Unit : null;
+        if (hero == null || hero.MaxHitPoints <= 0f)
+        {
+            return 0f;
+        }
+        return hero.HitPoints / hero.MaxHitPoints;
+    }
 
     public bool IsDamaged()
     {

@@ -101,6 +101,9 @@ public class FWorld : MonoBehaviour
 		FWorld world = go.AddComponent<FWorld> ();
 		FApp.World = world;
 		world.Load (level, mapType, root);
+		if (FApp.HUD != null) {
+			FApp.HUD.PushPage (FApp.HUD.PageGame);
+		}
 		Debug.Log ("FWorld: " + world.Name + " started: " + world.Players.Count + " players, " + world.Squads.Count + " squads, " + world.Units.Count + " units");
 		return world;
 	}
@@ -568,6 +571,33 @@ public class FWorld : MonoBehaviour
 				selected.AI.DoWork (squad, squadCommandID, GetNextCommandID (), string.Empty);
 			}
 		}
+	}
+
+	public void ClearAllSelection (bool fromUI)
+	{
+		SelectedSquads.Clear ();
+	}
+
+	public void SelectSquad (FSquad squad, bool fromUI)
+	{
+		if (!SelectedSquads.Contains (squad)) {
+			SelectedSquads.Add (squad);
+		}
+	}
+
+	/// <summary>
+	/// Records a press on a UI element of the level while the level runs.
+	/// </summary>
+	public void SendConditionalUITelemetry (string elementType, string elementName)
+	{
+		if (Over) {
+			return;
+		}
+		ValviLix.Analytics.AnalyticsRecord record = new ValviLix.Analytics.AnalyticsRecord ("uiInteraction");
+		record.Data ["elementType"] = elementType;
+		record.Data ["elementName"] = elementName;
+		record.Data ["level"] = Name;
+		MonoSingleton<ValviLixInit>.inst.LogAnalyticsRecord (record);
 	}
 
 	/// <summary>

@@ -209,5 +209,32 @@ namespace Valleza.Tests.HUD
 			FPvpLootSlot empty = new FPvpLootSlot ("Warehouse", "WarehouseIcon.png", "Resource.Gold", "GoldIcon.png", 0);
 			Assert.Null (Field<FLabel> (empty, "mAmountText"));
 		}
+
+		[Fact]
+		public void A_hero_badge_on_the_game_page_follows_its_squads_health_and_a_press_selects_the_squad ()
+		{
+			FrameworkTests.StartStage ();
+			FWorld world = FWorld.StartLevel (FApp.CampaignManager.GetLevel ("Meadow"), FWorld.MapSubtype.None);
+			FSquad knights = world.Squads.Find (s => s.Type.Name == "KnightSquad");
+			world.PauseGame ();
+			EngineLoop.Step (0.02f);
+			Assert.Equal (new List<FUIPage> { FApp.HUD.PageGame }, FApp.HUD.Pages);
+			List<FUIHeroBadge> badges = Field<List<FUIHeroBadge>> (FApp.HUD.PageGame, "mHeroBadges");
+			FUIHeroBadge badge = Assert.Single (badges);
+			Assert.Same (knights, badge.Hero);
+			Assert.Equal (badge.ID, knights.BadgeID);
+
+			FUnit hero = knights.Units [0].Unit;
+			hero.TakeDamage (hero.MaxHitPoints / 4, null);
+			EngineLoop.Step (0.02f);
+			Assert.Equal (0.75f, Field<float> (Field<FUIProgressBar> (badge, "mHeroHitpointBar"), "mPercentage"), 3);
+
+			world.ClearAllSelection (false);
+			Vector2 center = badge.Position;
+			Tap (center);
+			Assert.Equal (new List<FSquad> { knights }, world.SelectedSquads);
+			Engine.RunUntil (Time.time + 0.2f, 0.02f);
+			Assert.Equal (1.1f, badge.Scale, 3);
+		}
 	}
 }
