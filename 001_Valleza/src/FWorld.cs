@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
+using Valleza.Server.Data;
 
 /// <summary>
 /// The running level (FApp.World, null between levels): its players, squads and units, terrain
@@ -68,6 +69,11 @@ public class FWorld : MonoBehaviour
 	public OverStates OverState { get; protected set; }
 	public bool Over { get { return OverState != OverStates.None; } }
 	public bool PausedOrOver { get { return Paused || Over; } }
+
+	/// <summary>
+	/// What the human player took from the level once it is over.
+	/// </summary>
+	public FMatchLootCollection Result { get; protected set; }
 
 	/// <summary>
 	/// Raised once when the level is won or lost.
@@ -516,6 +522,13 @@ public class FWorld : MonoBehaviour
 	protected void Finish (OverStates state)
 	{
 		OverState = state;
+		// The human player keeps what its squads gathered, and wins or loses the level's loot.
+		Result = new FMatchLootCollection ();
+		foreach (FCard card in ControlPlayer.Loot) {
+			Result.AddCard (card, 1);
+		}
+		FGameResultResolver.DetermineResult (new FLootContext (ControlPlayer), CampaignLevel, MapType, state == OverStates.Won, true,
+			0, 0, false, false, 0, 0, Random, Result);
 		Debug.Log ("FWorld: " + Name + " " + (state == OverStates.Won ? "won" : "lost") + " at " + GameTime.ToString ("0.0") + "s");
 		if (Finished != null) {
 			Finished (this);
