@@ -36,6 +36,7 @@ public class FHUD : FNode
 		PageWaitingForAd = new FPageWaitingForAd ("WaitingForAd");
 		PageBattlegroundEditor = new FPageBattlegroundEditor ("BattlegroundEditor");
 		PageInventory = new FPageInventory ("Inventory");
+		PageCelebrateHeroUpgrade = new FPageCelebrateHeroUpgrade ("CelebrateHeroUpgrade");
 	}
 
 	public FPageLoading PageLoading { get; set; }
@@ -55,6 +56,8 @@ public class FHUD : FNode
 	public FPageBattlegroundEditor PageBattlegroundEditor { get; set; }
 
 	public FPageInventory PageInventory { get; set; }
+
+	public FPageCelebrateHeroUpgrade PageCelebrateHeroUpgrade { get; set; }
 
 
 	/// <summary>

@@ -449,6 +449,32 @@ public class FPlayerData
 		NeedSave = true;
 	}
 
+	/// <summary>
+	/// The cards chosen to rally to the next raid.
+	/// </summary>
+	public HashSet<string> RallyingCards = new HashSet<string> ();
+
+	public bool IsCardRallying (string name)
+	{
+		return RallyingCards.Contains (name);
+	}
+
+	/// <summary>
+	/// The player outside a level, as the menus show the cards: with this data's card XP.
+	/// </summary>
+	public FPlayer HumanPlayer
+	{
+		get {
+			if (mHumanPlayer == null) {
+				mHumanPlayer = new FPlayerHuman ();
+				mHumanPlayer.Initialize ();
+			}
+			return mHumanPlayer;
+		}
+	}
+
+	protected FPlayer mHumanPlayer;
+
 	public bool IsCardNew (string name)
 	{
 		return name != null && NewCards.Contains (name);

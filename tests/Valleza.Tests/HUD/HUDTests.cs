@@ -236,5 +236,36 @@ namespace Valleza.Tests.HUD
 			Engine.RunUntil (Time.time + 0.2f, 0.02f);
 			Assert.Equal (1.1f, badge.Scale, 3);
 		}
+
+		[Fact]
+		public void A_card_slot_in_a_list_shows_its_card_at_the_players_level_flags_a_rallying_card_and_reports_a_tap ()
+		{
+			FrameworkTests.StartStage ();
+			FCard knight = FApp.CardManager.GetCard ("Knight");
+			FApp.PlayerData.UnlockCard ("Knight", 6, null);
+			FApp.PlayerData.RallyingCards.Add ("Knight");
+			FUIScrollList list = new FUIScrollList ("Cards");
+			list.Initialize (new Vector2 (400, 200), FCardDisplay.cDisplaySize);
+			Futile.stage.AddChild (list);
+			FCardDisplay tapped = null;
+			FCardSlotPanel panel = new FCardSlotPanel ();
+			panel.Init (null, (FCardDisplay card, out Vector2 pos) => { pos = Vector2.zero; tapped = card; return true; }, null, list, 0);
+			panel.SetCardData (knight, true);
+			panel.ShowRallyFlag (true);
+			list.AddItem (panel);
+			list.LayoutHorizontal (new Vector2 (400, 200), FCardDisplay.cDisplaySize);
+
+			Assert.Same (knight, panel.Card.Card);
+			Assert.Equal (knight.GetLevel (FApp.PlayerData.HumanPlayer).ToString (), Field<FLabel> (panel.Card, "mLevel").Text);
+			Assert.True (Field<FSprite> (panel, "mRallyFlag").OnStage);
+			EngineLoop.Step (0.02f);
+			Tap (panel.Position);
+			Assert.Same (panel.Card, tapped);
+
+			FApp.PlayerData.RallyingCards.Clear ();
+			panel.SetCardData (knight, true);
+			panel.ShowRallyFlag (true);
+			Assert.Null (Field<FSprite> (panel, "mRallyFlag"));
+		}
 	}
 }
