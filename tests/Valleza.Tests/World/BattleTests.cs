@@ -173,5 +173,21 @@ namespace Valleza.Tests.World
 			Assert.Equal (FAnimDefManager.GetAnimDef ("VillagerWater"), tree.AnimDef);
 			Assert.Null (FGOTreeManager.Build ("NoSuchRecipe", null));
 		}
+
+		[Fact]
+		public void Birds_fly_to_a_cruise_height_and_wander_over_the_map ()
+		{
+			FWorld world = StartMeadow ();
+			FSquad crows = Squad (world, "Crows");
+			Vector3 start = crows.Position;
+
+			Engine.RunUntil (Time.time + 10f);
+
+			Assert.True (crows.Position.y >= FSquadActionBird.cMinHeight - 0.01f);
+			Assert.True (FWorld.GroundDistance (crows.Position, start) > 1f);
+			Assert.Equal (crows.Position.y, crows.Units [0].Unit.Position.y);
+			int anim = crows.Units [0].Unit.GOWrapper.GetCurrentAnimTypeID ();
+			Assert.True (anim == FAnimDefManager.GetAnimTypeID ("Glide") || anim == FAnimDefManager.GetAnimTypeID ("Flap"));
+		}
 	}
 }
