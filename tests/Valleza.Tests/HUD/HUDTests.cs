@@ -267,5 +267,27 @@ namespace Valleza.Tests.HUD
 			panel.ShowRallyFlag (true);
 			Assert.Null (Field<FSprite> (panel, "mRallyFlag"));
 		}
+
+		[Fact]
+		public void A_reward_row_shows_its_icon_and_text_and_drops_its_second_icon ()
+		{
+			FrameworkTests.StartStage ();
+			FRewardDisplayItem row = new FRewardDisplayItem ();
+			row.Initialize (new Vector2 (400, 80), "GoldIcon.png", "120 Gold", "GoldInner.png");
+			row.SetSecondIcon ("RallyFlag.png", 60);
+			Futile.stage.AddChild (row);
+			row.SetSize (400, 80);
+			row.ResizeChildren ();
+
+			FSprite icon = Field<FSprite> (row, "mRewardIcon");
+			FLabel text = Field<FLabel> (row, "mRewardText");
+			Assert.Equal ("120 Gold", text.Text);
+			Assert.Equal (-200 + 20 + 35, icon.x, 3);
+			Assert.Equal (icon.Position, Field<FSprite> (row, "mRewardInner").Position);
+			Assert.True (Field<FSprite> (row, "mSecondIcon").OnStage);
+
+			row.RemoveSecondIcon ();
+			Assert.Null (Field<FSprite> (row, "mSecondIcon"));
+		}
 	}
 }
