@@ -37,6 +37,7 @@ public class FHUD : FNode
 		PageBattlegroundEditor = new FPageBattlegroundEditor ("BattlegroundEditor");
 		PageInventory = new FPageInventory ("Inventory");
 		PageCelebrateHeroUpgrade = new FPageCelebrateHeroUpgrade ("CelebrateHeroUpgrade");
+		PageStoryPopup = new FPageStoryPopup ("StoryPopup");
 	}
 
 	public FPageLoading PageLoading { get; set; }
@@ -58,6 +59,8 @@ public class FHUD : FNode
 	public FPageInventory PageInventory { get; set; }
 
 	public FPageCelebrateHeroUpgrade PageCelebrateHeroUpgrade { get; set; }
+
+	public FPageStoryPopup PageStoryPopup { get; set; }
 
 
 	/// <summary>
