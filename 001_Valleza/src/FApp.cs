@@ -117,6 +117,7 @@ public class FApp : MonoBehaviour
 		HUD = new FHUD ();
 		Futile.stage.AddChild (HUD);
 		HUD.PushPage (HUD.PageLoading);
+		Debug.Log ("FApp: HUD on the stage, loading page shown");
 
 		StartCoroutine (LoadAssets ());
 	}
@@ -227,6 +228,7 @@ public class FApp : MonoBehaviour
 		AtlasManagerLoaded = true;
 		FFPSGraph.Enable (FConfig.ShowFPSGraph);
 		HUD.PopPage (HUD.PageLoading);
+		Debug.Log ("FApp: loading page leaves");
 
 		// The game is ready: links that came in while it started are handled now.
 		FPluginRelay.Instance.AppInitComplete ();

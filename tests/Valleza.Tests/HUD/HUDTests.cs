@@ -289,5 +289,32 @@ namespace Valleza.Tests.HUD
 			row.RemoveSecondIcon ();
 			Assert.Null (Field<FSprite> (row, "mSecondIcon"));
 		}
+
+		[Fact]
+		public void A_progress_bar_takes_the_colour_between_its_points_and_its_midground_falls_behind_a_loss ()
+		{
+			FrameworkTests.StartStage ();
+			FUIProgressBar bar = new FUIProgressBar ("Bar");
+			bar.SetData ("BlackSquare.png", new Vector2 (72, 8), "WhiteSquare.png", new Vector2 (68, 4), "WhiteSquare.png", new Vector2 (68, 4));
+			bar.AddForegroundPoint (0.3f, Color.red);
+			bar.AddForegroundPoint (1f, Color.green);
+			Futile.stage.AddChild (bar);
+			bar.SetPercentage (1f, true);
+			FSlicedSprite foreground = Field<FSlicedSprite> (bar, "mForeground");
+			Assert.Equal (Color.green, foreground.Color);
+
+			bar.SetPercentage (0.65f, false);
+			Assert.Equal (0.5f, foreground.Color.r, 3);
+			Assert.Equal (0.5f, foreground.Color.g, 3);
+			Assert.Equal (68 * 0.65f, foreground.Width, 3);
+			Assert.Equal (1f, bar.MidgroundPercentage);
+			Engine.RunUntil (Time.time + FUIProgressBar.cMidgroundFallTime + 0.1f, 0.02f);
+			Assert.Equal (0.65f, bar.MidgroundPercentage, 3);
+
+			bar.SetPercentage (0.1f, false);
+			Assert.Equal (Color.red, foreground.Color);
+			bar.SetPercentage (0.9f, false);
+			Assert.Equal (0.9f, bar.MidgroundPercentage);
+		}
 	}
 }
