@@ -36,6 +36,10 @@ public class FApp : MonoBehaviour
 	public static FPlayerVariables PlayerVariables;
 	public static FPlayerData PlayerData;
 	public static FStoreManager StoreManager;
+	/// <summary>
+	/// The guild season that the server session reports.
+	/// </summary>
+	public static FGuildRewardManager GuildRewardManager = new FGuildRewardManager ();
 
 	/// <summary>
 	/// The running level; null between levels.
@@ -118,6 +122,7 @@ public class FApp : MonoBehaviour
 		Futile.stage.AddChild (HUD);
 		HUD.PushPage (HUD.PageLoading);
 		Debug.Log ("FApp: HUD on the stage, loading page shown");
+		Valleza.Server.FServer.HUDAvailable ();
 
 		StartCoroutine (LoadAssets ());
 	}

@@ -38,6 +38,7 @@ public class FHUD : FNode
 		PageInventory = new FPageInventory ("Inventory");
 		PageCelebrateHeroUpgrade = new FPageCelebrateHeroUpgrade ("CelebrateHeroUpgrade");
 		PageStoryPopup = new FPageStoryPopup ("StoryPopup");
+		PageMetaMap = new FPageMetaMap ("MetaMap");
 	}
 
 	public FPageLoading PageLoading { get; set; }
@@ -61,6 +62,13 @@ public class FHUD : FNode
 	public FPageCelebrateHeroUpgrade PageCelebrateHeroUpgrade { get; set; }
 
 	public FPageStoryPopup PageStoryPopup { get; set; }
+
+	public FPageMetaMap PageMetaMap { get; set; }
+
+	/// <summary>
+	/// Made by the server session when it first needs it.
+	/// </summary>
+	public FPageMainMenu PageMainMenu { get; set; }
 
 
 	/// <summary>

@@ -15,6 +15,11 @@ public class FPlayer
 		World
 	}
 
+	/// <summary>
+	/// How many cards a player takes into a level.
+	/// </summary>
+	public static readonly int cDefaultNumCards = FPlayerData.DefaultNumberOfCardSlots;
+
 	public Types Type { get; set; }
 
 	public bool IsHuman {

@@ -316,5 +316,67 @@ namespace Valleza.Tests.HUD
 			bar.SetPercentage (0.9f, false);
 			Assert.Equal (0.9f, bar.MidgroundPercentage);
 		}
+
+		[Fact]
+		public void A_lost_connection_brings_back_the_main_menu_with_play_off_and_a_dialog_saying_why ()
+		{
+			FrameworkTests.StartStage ();
+			FApp.HUD.PushPage (FApp.HUD.PageGame);
+
+			Valleza.Server.FServer.RestartGame (Valleza.Server.FServer.ConnectionLostReason.NoConnection);
+
+			List<FUIPage> pages = FApp.HUD.Pages;
+			Assert.Equal (2, pages.Count);
+			Assert.Same (FApp.HUD.PageMainMenu, pages [0]);
+			Assert.IsType<FPageOkDialog> (pages [1]);
+			Assert.False (Field<FUIButton> (FApp.HUD.PageMainMenu, "mPlayButton").Enabled);
+
+			Valleza.Server.FServer.RestartGame (Valleza.Server.FServer.ConnectionLostReason.ReestablishRequested, true);
+			Engine.RunUntil (() => FApp.HUD.Pages.Count == 1);
+			Assert.Same (FApp.HUD.PageMainMenu, FApp.HUD.Pages [0]);
+		}
+
+		[Fact]
+		public void Focusing_the_map_on_a_level_behind_the_loading_page_takes_the_loading_page_off_when_done ()
+		{
+			FrameworkTests.StartStage ();
+			FPageLoading loading = FApp.HUD.PageLoading;
+			FApp.HUD.PushPage (loading);
+			FApp.HUD.PushPageUnder (FApp.HUD.PageMetaMap, loading);
+			int refreshes = 0;
+			FApp.HUD.PageMetaMap.RefreshEvent += () => refreshes++;
+
+			FApp.HUD.PageMetaMap.FocusOnLevel (FApp.CampaignManager.GetLevel ("Meadow"), false, false, 0.45f, true, false);
+			Engine.RunUntil (Time.time + 0.3f, 0.05f);
+			Assert.True (loading.On);
+			Engine.RunUntil (() => !loading.On);
+
+			Assert.Equal (1, refreshes);
+			Assert.Equal (new List<FUIPage> { FApp.HUD.PageMetaMap }, FApp.HUD.Pages);
+		}
+
+		[Fact]
+		public void The_card_selection_shows_the_equipped_cards_greys_the_locked_slots_and_its_ambassador_card_opens_a_dialog ()
+		{
+			FrameworkTests.StartStage ();
+			Valleza.Server.FServer.Init ();
+			FPlayer player = FApp.PlayerData.HumanPlayer;
+			player.EquippedCards [0] = FApp.CardManager.GetCard ("Knight");
+			FCardSelection selection = new FCardSelection ();
+			selection.Init (null, null, player, new Vector2 (800, 240));
+			Futile.stage.AddChild (selection);
+			EngineLoop.Step (0.02f);
+
+			Assert.Same (player.EquippedCards [0], selection.GetSlotDisplay (0).Card);
+			Assert.Null (selection.GetSlotDisplay (1).Card);
+			int unlocked = FApp.PlayerData.NumCardSlotsUnlocked;
+			Assert.Equal (Color.grey, selection.GetSlotDisplay (unlocked).Color);
+			int empty;
+			Assert.Equal (unlocked > 1, selection.FindEmptySlot (out empty));
+
+			Vector2 outPos;
+			selection.AmbassadorCardTapped (null, out outPos);
+			Assert.IsType<FPageOkDialog> (FApp.HUD.Pages [FApp.HUD.Pages.Count - 1]);
+		}
 	}
 }
