@@ -161,6 +161,14 @@ public class FApp : MonoBehaviour
 	/// Loads the active profile's data, or creates a new player's when there is none, and sets its
 	/// resource caps.
 	/// </summary>
+	/// <summary>
+	/// The campaign level of the running world; null between levels.
+	/// </summary>
+	public static FCampaignLevel GetCurrentWorldLevel ()
+	{
+		return World != null ? World.CampaignLevel : null;
+	}
+
 	public static void ReloadPlayerData ()
 	{
 		string filename = FProfileManager.ActiveProfile.Filename;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Xml;
 
 /// <summary>
@@ -7,6 +8,24 @@ using System.Xml;
 public class FCampaignLevel : FCampaignLevelBase
 {
 	public const string cLevelFolder = "Data/Levels/";
+
+	/// <summary>
+	/// The level's story, in sets that the territory chooses from.
+	/// </summary>
+	public List<FStoryEventSet> StoryEventSets = new List<FStoryEventSet> ();
+
+	/// <summary>
+	/// What the game-over page tells of a win on the level; empty when the strings have nothing.
+	/// </summary>
+	public string VictoryText (FWorld.MapSubtype mapType)
+	{
+		return FLoc.GetStringOrNull ("Level." + GetFilename (mapType) + ".Victory") ?? string.Empty;
+	}
+
+	public string DefeatText (FWorld.MapSubtype mapType)
+	{
+		return FLoc.GetStringOrNull ("Level." + GetFilename (mapType) + ".Defeat") ?? string.Empty;
+	}
 
 	/// <summary>
 	/// The file of the FVP variant when there is one and it is asked for, else the level's own.

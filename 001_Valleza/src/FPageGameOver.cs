@@ -1,7 +1,7 @@
 using Valleza.Analytics;
 using Valleza.Analytics.Events;
 using Valleza.Server.Data;
-using Valleza.Shared.Data.Player;
+using static Valleza.Shared.Data.Player;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -157,7 +157,7 @@ public class FPageGameOver : FUIPage {
 		// Recomputed on every layout, so the page follows the current world's finish state. A
 		// missing world counts as a defeat.
 		InWinState = false;
-		if (null != FApp.World && FApp.World.GameFinishState == FWorld.OverStates.Win) {
+		if (null != FApp.World && FApp.World.OverState == FWorld.OverStates.Won) {
 			InWinState = true;
 		}
 

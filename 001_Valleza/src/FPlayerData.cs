@@ -89,6 +89,14 @@ public class FPlayerData
 	/// The most seconds between two taps that make a double tap.
 	/// </summary>
 	public float DoubleTapTimeout { get; set; } = 0.3f;
+	/// <summary>
+	/// Whether the player won the last level played.
+	/// </summary>
+	public bool WonLastAttempt { get; set; }
+	/// <summary>
+	/// The raid waiting at the boat, which the map shows after a level; none here.
+	/// </summary>
+	public string BoatFVPLevel { get; set; }
 	public DateTime LifeRegenTime { get; set; }
 	public bool IsSeafearer { get; set; }
 

@@ -19,7 +19,8 @@ public class FWorld : MonoBehaviour
 		Repel,
 		Town,
 		Story,
-		BattlegroundEdit
+		BattlegroundEdit,
+		Challenge
 	}
 
 	public enum OverStates
@@ -60,6 +61,10 @@ public class FWorld : MonoBehaviour
 	public List<FSquad> Squads = new List<FSquad> ();
 	public List<FUnit> Units = new List<FUnit> ();
 	public List<FSquad> SelectedSquads = new List<FSquad> ();
+	/// <summary>
+	/// What the human player achieved in a raid on another player's level.
+	/// </summary>
+	public FPvpObjectives PvpObjectives = new FPvpObjectives ();
 	public Camera WorldCamera { get; protected set; }
 	public FWorldTouchableInterface Touchable { get; protected set; }
 

@@ -8,6 +8,10 @@ namespace Valleza.Shared.Data
         public string OpponentId { get; set; }
         public string Level { get; set; }
         public PlayerInfo Player { get; set; }
+        /// <summary>
+        /// The recipe a raid on the opponent wins.
+        /// </summary>
+        public string StealRecipe { get; set; }
 
         /// <summary>
         /// The opponent's building on a level, with the defenses placed on it.

@@ -40,6 +40,21 @@ namespace Valleza.Shared.Data
             public float BattlegroundX { get; set; }
             public float BattlegroundZ { get; set; }
             public int GamesUntilRally { get; set; }
+
+            /// <summary>
+            /// What the cards rallying to a raid add: each a tenth more medals and resources, and,
+            /// for one chance in three a card on the roll the seed gives, the recipe stolen once more.
+            /// </summary>
+            public static void GetRallyBonuses(int numRallyCards, int seed, int medals, string stealRecipe, int resources, out int estimatedMedals, out FRecipe bonusRecipe, out int estimatedBonusMedals)
+            {
+                estimatedMedals = medals + medals * numRallyCards / 10;
+                estimatedBonusMedals = resources + resources * numRallyCards / 10;
+                bonusRecipe = null;
+                if (!string.IsNullOrEmpty(stealRecipe) && new System.Random(seed).Next(3) < numRallyCards)
+                {
+                    bonusRecipe = new FRecipe(stealRecipe, FRecipe.RecipeRarity.Common);
+                }
+            }
         }
     }
 }
