@@ -36,12 +36,20 @@ public class FBuildable
 	public string Name { get; set; }
 	public string BuildingType { get; set; }
 	public string ResourceType { get; set; }
+	public string Icon { get; set; }
+
+	/// <summary>
+	/// The rating a battleground of the building shows before one is worked out from its defenses.
+	/// </summary>
+	public int DefaultBattlegroundScore { get; set; }
 
 	public bool LoadXml (XmlElement root, FDefenseManager defenses)
 	{
 		Name = root.GetAttrib ("Name", string.Empty);
 		BuildingType = root.GetAttrib ("BuildingType", string.Empty);
 		ResourceType = root.GetAttrib ("ResourceType", string.Empty);
+		Icon = root.GetAttrib ("Icon", string.Empty);
+		DefaultBattlegroundScore = root.GetAttrib ("DefaultBattlegroundScore", 0);
 		foreach (XmlElement level in root.SelectNodes ("Level")) {
 			mGlobalStorage.Add (level.GetAttrib ("Storage", 0));
 			List<LevelDefense> levelDefenses = new List<LevelDefense> ();
@@ -80,5 +88,10 @@ public class FBuildable
 		}
 		storage = mGlobalStorage [level];
 		return true;
+	}
+
+	public string GetIcon ()
+	{
+		return Icon;
 	}
 }

@@ -51,4 +51,48 @@ public class FCampaignLevel : FCampaignLevelBase
 	{
 		return FLoc.GetString ("Level." + GetFilename (mapType) + ".VisibleName");
 	}
+
+	/// <summary>
+	/// The player owns the level once it has won it WinsToOwn times.
+	/// </summary>
+	public bool Owned {
+		get { return FApp.PlayerData.GetLevelWins (AlternateKey) >= WinsToOwn; }
+	}
+
+	/// <summary>
+	/// Another player holds the level, as the server tells.
+	/// </summary>
+	public bool Occupied {
+		get { return Valleza.Server.FServer.Player != null && Valleza.Server.FServer.Player.GetLevelOccupier (AlternateKey) != null; }
+	}
+
+	public string IntroText (FWorld.MapSubtype mapType)
+	{
+		return FLoc.GetString ("Level." + GetFilename (mapType) + ".Intro", false);
+	}
+
+	/// <summary>
+	/// What the player must still do before the level unlocks: the fail text of each requirement
+	/// it does not pass, a line each.
+	/// </summary>
+	public string GetLockedDetails (FPlayer player)
+	{
+		string details = string.Empty;
+		foreach (FLootRequirement requirement in mRequirements) {
+			if (!requirement.Evaluate (new FLootContext (player))) {
+				details += requirement.GetFailString () + "\n";
+			}
+		}
+		return details;
+	}
+
+	/// <summary>
+	/// The castle level from which the level unlocks, at or above the one given; no level names
+	/// one here, so it is int.MaxValue and the territory shows the levels to own instead.
+	/// </summary>
+	public bool UnlocksAt (int fromCastleLevel, out int castleLevel)
+	{
+		castleLevel = int.MaxValue;
+		return false;
+	}
 }

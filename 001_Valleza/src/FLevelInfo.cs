@@ -29,6 +29,11 @@ public class FLevelInfo : IBuildableContainer
 	public int Wins { get; set; }
 	public string AggregateBuildableType { get; set; }
 	public int BuildableLevel { get; set; }
+
+	/// <summary>
+	/// The name shown as the level's occupier when the server names none.
+	/// </summary>
+	public string FakeOccupier { get; set; }
 	public List<BattlegroundPlacement> Defenses = new List<BattlegroundPlacement> ();
 
 	/// <summary>
@@ -59,6 +64,7 @@ public class FLevelInfo : IBuildableContainer
 			"Wins", Wins,
 			"AggregateBuildableType", AggregateBuildableType,
 			"BuildableLevel", BuildableLevel,
+			"FakeOccupier", FakeOccupier ?? string.Empty,
 		});
 	}
 
@@ -70,6 +76,24 @@ public class FLevelInfo : IBuildableContainer
 		info.Wins = root.GetAttrib ("Wins", 0);
 		info.AggregateBuildableType = root.GetAttrib ("AggregateBuildableType", string.Empty);
 		info.BuildableLevel = root.GetAttrib ("BuildableLevel", 0);
+		info.FakeOccupier = root.GetAttrib ("FakeOccupier", string.Empty);
 		return info;
+	}
+
+	/// <summary>
+	/// The battleground's rating: one for each defense placed, and the card level of the hero on it.
+	/// </summary>
+	public int GetBattlegroundScore (string levelName, Dictionary<string, Valleza.Server.Data.FPlayerCard> cardsUnlocked)
+	{
+		int score = 0;
+		foreach (BattlegroundPlacement placement in Defenses) {
+			score++;
+			FCard hero = FUtil.Valid (placement.HeroName) ? FApp.CardManager.GetCard (placement.HeroName) : null;
+			Valleza.Server.Data.FPlayerCard card;
+			if (hero != null && cardsUnlocked.TryGetValue (placement.HeroName, out card)) {
+				score += hero.GetLevelForXP (card.XP);
+			}
+		}
+		return score;
 	}
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Valleza.Data;
 using Valleza.Server;
 using Valleza.Server.Data;
 using UnityEngine;

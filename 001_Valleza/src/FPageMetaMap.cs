@@ -1,12 +1,61 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The world map of the campaign's levels. It moves its focus to a level, and tells the map's
-/// nodes when what they show has changed.
+/// nodes when what they show has changed. The map (Data/WorldMap) is built when the page first
+/// shows: each level's model on it carries the level's territory.
 /// </summary>
 public class FPageMetaMap : FUIPage
 {
 	public event System.Action RefreshEvent;
+
+	protected FWorldMap mWorldMap;
+	protected Dictionary<string, FMapTerritory> mTerritories = new Dictionary<string, FMapTerritory> ();
+
+	public FWorldMap WorldMap {
+		get { return mWorldMap; }
+	}
+
+	public override void HandleAddedToStage ()
+	{
+		if (mWorldMap == null) {
+			mWorldMap = new FWorldMap ();
+			mWorldMap.LoadXml (this, FUtil.LoadXmlAsset ("Data/WorldMap"));
+			AddChild (mWorldMap);
+		}
+		base.HandleAddedToStage ();
+	}
+
+	public void AddTerritory (FMapTerritory territory)
+	{
+		mTerritories [territory.LevelName] = territory;
+	}
+
+	/// <summary>
+	/// The territory of the level with that name or key; null when the map has none.
+	/// </summary>
+	public FMapTerritory GetTerritory (string levelName)
+	{
+		FMapTerritory territory;
+		if (levelName != null && mTerritories.TryGetValue (levelName, out territory)) {
+			return territory;
+		}
+		FCampaignLevel level = FApp.CampaignManager.GetLevel (levelName);
+		return level != null && mTerritories.TryGetValue (level.AlternateKey, out territory) ? territory : null;
+	}
+
+	/// <summary>
+	/// Closes the open popups of the territories but the one given, and but the popup given.
+	/// </summary>
+	public void DisableInfoPopups (FMapTerritory exceptTerritory, FNode exceptPopup)
+	{
+		foreach (FMapTerritory territory in mTerritories.Values) {
+			if (territory != exceptTerritory && territory.Popup != exceptPopup) {
+				territory.DisablePopupOld ();
+			}
+		}
+	}
 
 	public FPageMetaMap (string name)
 		: base (name)

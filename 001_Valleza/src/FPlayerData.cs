@@ -113,8 +113,8 @@ public class FPlayerData
 	}
 
 	/// <summary>
-	/// A new player: the starting resources and caps of the player variables, and the civs and cards
-	/// that start unlocked.
+	/// A new player: the starting resources and caps of the player variables, and the civs, cards
+	/// and campaign levels that start unlocked.
 	/// </summary>
 	public static FPlayerData Create (string filename)
 	{
@@ -131,6 +131,13 @@ public class FPlayerData
 		foreach (FCard card in FApp.CardManager.Cards.Values) {
 			if (card.StartsUnlocked) {
 				data.CardsUnlocked [card.Name] = new FPlayerCard () { XP = 1 };
+			}
+		}
+		foreach (FRegion region in FApp.CampaignManager.Regions) {
+			foreach (FCampaignLevel level in region.Levels) {
+				if (level.StartsUnlocked) {
+					data.GetLevelInfo (level.AlternateKey).State = FLevelInfo.LevelStates.Unlocked;
+				}
 			}
 		}
 		data.NeedSave = true;

@@ -211,7 +211,7 @@ public class FNode
 	public bool OnStage { get { return mOnStage; } }
 	public int Depth { get { return mDepth; } }
 
-	public void AddChild(FNode node)
+	public virtual void AddChild(FNode node)
 	{
 		if(node.mContainer != null) node.RemoveFromContainer();
 
@@ -617,6 +617,8 @@ public class FNode
 		if(!string.IsNullOrEmpty(name)) Name = name;
 		x = xmlNode.GetAttrib("X", x);
 		y = xmlNode.GetAttrib("Y", y);
+		Width = xmlNode.GetAttrib("Width", Width);
+		Height = xmlNode.GetAttrib("Height", Height);
 		return true;
 	}
 

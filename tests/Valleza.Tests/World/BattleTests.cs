@@ -189,5 +189,33 @@ namespace Valleza.Tests.World
 			int anim = crows.Units [0].Unit.GOWrapper.GetCurrentAnimTypeID ();
 			Assert.True (anim == FAnimDefManager.GetAnimTypeID ("Glide") || anim == FAnimDefManager.GetAnimTypeID ("Flap"));
 		}
+
+		static void TapNode (FNode node)
+		{
+			FMatrix matrix = node.ScreenConcatenatedMatrix;
+			Valleza.Tests.Framework.FrameworkTests.Touch (TouchPhase.Began, new Vector2 (matrix.tx, matrix.ty));
+			Valleza.Tests.Framework.FrameworkTests.Touch (TouchPhase.Ended, new Vector2 (matrix.tx, matrix.ty));
+		}
+
+		[Fact]
+		public void A_level_started_from_its_territory_on_the_world_map_runs_its_battle_to_the_end ()
+		{
+			Engine.Restart ();
+			Engine.StartApp ();
+			Engine.RunUntil (() => FApp.AtlasManagerLoaded && !FApp.HUD.PageLoading.On);
+			FApp.HUD.PushPage (FApp.HUD.PageMetaMap);
+			EngineLoop.Step (0.1f);
+			FMapTerritory meadow = FApp.HUD.PageMetaMap.GetTerritory ("Meadow");
+
+			TapNode (meadow);
+			Assert.NotNull (meadow.Popup);
+			TapNode ((FUIButton)typeof (FMapTerritory).GetField ("mPopupButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (meadow));
+
+			Assert.NotNull (FApp.World);
+			Assert.Equal ("Meadow", FApp.World.Name);
+			Assert.Null (meadow.Popup);
+			Engine.RunUntil (() => FApp.World.Over, 0.1f, 60);
+			Assert.Equal (FWorld.OverStates.Won, FApp.World.OverState);
+		}
 	}
 }

@@ -11,6 +11,11 @@ namespace Valleza.Server.Data
         public string CandidateId => HumanOpponent.OpponentId;
         public string Level => HumanOpponent.Level;
 
+        /// <summary>
+        /// What beating the opponent wins, by name and count, as the server tells it.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, int> WinLoot { get; protected set; } = new System.Collections.Generic.Dictionary<string, int>();
+
         public static FCandidateOpponent Create(HumanOpponent opponent)
         {
             return opponent == null ? null : new FCandidateOpponent() { HumanOpponent = opponent };
