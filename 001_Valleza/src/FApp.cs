@@ -111,6 +111,7 @@ public class FApp : MonoBehaviour
 		// the ads.
 		FPluginRelay.Init ();
 		FChartboost.Init ();
+		FFacebook.Init (FConfig.FacebookAppID);
 
 		// The store: the app store's packs and the game's store items.
 		FIAPManager.Init ("Data/IAPPacks");
@@ -209,10 +210,12 @@ public class FApp : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The game is back from the background.
+	/// The game is back from the background: the server session may have lapsed meanwhile, so the
+	/// server takes it up again from the main menu.
 	/// </summary>
 	public static void DidBecomeActive ()
 	{
+		Valleza.Server.FServer.Resume ();
 	}
 
 	/// <summary>

@@ -25,6 +25,11 @@ public class FConfig : FConfigCore {
 	public static bool DisableFacebook { get; set; }
 
 	/// <summary>
+	/// The game's app on Facebook; none is set here.
+	/// </summary>
+	public static string FacebookAppID { get; set; }
+
+	/// <summary>
 	/// Real shadows are drawn, so the models' own shadow planes are hidden.
 	/// </summary>
 	public static bool EnableShadows { get; set; }

@@ -21,15 +21,20 @@ namespace Valleza.Tests.Store
 			Assert.Equal (7, FPlayerData.Load (FApp.PlayerData.Filename).TipIndex);
 			Assert.True (FLocalNotifications.Scheduled);
 
+			// Back again, the server takes up its session from the main menu.
 			EngineLoop.Pause (false);
 			Assert.False (FLocalNotifications.Scheduled);
+			Assert.Equal (Valleza.Server.FServer.EstablishState.Failed, Valleza.Server.FServer.CurrentEstablishState);
+			Assert.Contains (FApp.HUD.PageMainMenu, FApp.HUD.Pages);
 		}
 
 		[Fact]
-		public void Ads_report_not_available ()
+		public void Facebook_and_ads_report_not_available ()
 		{
 			Engine.Restart ();
 			Engine.StartApp ();
+			Assert.False (FFacebook.IsLoggedIn ());
+			Assert.Equal (string.Empty, FFacebook.AccessToken);
 			Assert.False (FChartboost.Available);
 			Assert.False (FChartboost.HasCachedInterstitial ("Default"));
 			Assert.False (FChartboost.HasCachedMoreApps ());
