@@ -462,6 +462,22 @@ public class FPlayerData
 	/// </summary>
 	public HashSet<string> RallyingCards = new HashSet<string> ();
 
+	/// <summary>
+	/// Takes one of the recipe out of the inventory, or the vault, and saves; false when there is
+	/// none to sell.
+	/// </summary>
+	public bool HandleSellRecipe (string recipeName, bool isProtected)
+	{
+		Dictionary<string, int> inventory = isProtected ? ProtectedInventory : Inventory;
+		int count;
+		if (!inventory.TryGetValue (recipeName, out count) || count <= 0) {
+			return false;
+		}
+		inventory [recipeName] = count - 1;
+		Save (false);
+		return true;
+	}
+
 	public bool IsCardRallying (string name)
 	{
 		return RallyingCards.Contains (name);

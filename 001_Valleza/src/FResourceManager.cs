@@ -75,6 +75,18 @@ public class FResourceManager
 		return mResourceTypes [id];
 	}
 
+	/// <summary>
+	/// The resource's icon, or its small icon; empty for an unknown resource.
+	/// </summary>
+	public string GetResourceIcon (int id, bool mini)
+	{
+		FResourceType type = GetType (id);
+		if (type == null) {
+			return string.Empty;
+		}
+		return mini ? type.MiniIcon : type.Icon;
+	}
+
 	public FResourceType GetType (string name)
 	{
 		return mResourceTypes.Find (t => t.Name == name);

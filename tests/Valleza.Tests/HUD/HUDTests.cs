@@ -378,5 +378,35 @@ namespace Valleza.Tests.HUD
 			selection.AmbassadorCardTapped (null, out outPos);
 			Assert.IsType<FPageOkDialog> (FApp.HUD.Pages [FApp.HUD.Pages.Count - 1]);
 		}
+
+		[Fact]
+		public void Inventory_slots_show_the_recipe_and_its_count_mark_new_gains_and_the_vault_and_sort_by_count ()
+		{
+			FrameworkTests.StartStage ();
+			FApp.PlayerData.Inventory ["Iron"] = 3;
+			FApp.PlayerData.InventoryGains ["Iron"] = 1;
+			FApp.PlayerData.ProtectedInventory ["Iron"] = 5;
+			FRecipe iron = new FRecipe ("Iron", FRecipe.RecipeRarity.Common);
+			FInventorySlotItem slot = new FInventorySlotItem ();
+			slot.Initialize (iron, new Vector2 (100, 140), false);
+			slot.UpdateRecipeDisplayText ();
+			FInventorySlotItem vault = new FInventorySlotItem ();
+			vault.Initialize (iron, new Vector2 (100, 140), true);
+			vault.UpdateRecipeDisplayText ();
+
+			Assert.Equal ("Iron", Field<FLabel> (slot, "mLabel").Text);
+			Assert.Equal ("3", Field<FRecipeDisplay> (slot, "mRecipeDisplay").Text.Text);
+			Assert.True (Field<FLabel> (slot, "mNewLabel").Visible);
+			Assert.False (Field<FSprite> (slot, "mVaultIcon").Visible);
+			Assert.Equal ("5", Field<FRecipeDisplay> (vault, "mRecipeDisplay").Text.Text);
+			Assert.False (Field<FLabel> (vault, "mNewLabel").Visible);
+			Assert.True (Field<FSprite> (vault, "mVaultIcon").Visible);
+
+			List<FInventorySlotItem> slots = new List<FInventorySlotItem> { slot, null, vault };
+			slots.Sort (FInventorySlotItem.CompareCount);
+			Assert.Equal (new List<FInventorySlotItem> { null, vault, slot }, slots);
+			slots.Sort (FInventorySlotItem.CompareAlpha);
+			Assert.Equal (new List<FInventorySlotItem> { null, vault, slot }, slots);
+		}
 	}
 }
