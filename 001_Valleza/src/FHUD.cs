@@ -185,6 +185,14 @@ public class FHUD : FNode
 	}
 
 	/// <summary>
+	/// The icon of the castle level, as an unlock that is still to come shows it when locked.
+	/// </summary>
+	public string GetCastleLevelIcon (int castleLevel, bool locked)
+	{
+		return "CastleLevel" + castleLevel + (locked ? "Locked" : string.Empty) + ".png";
+	}
+
+	/// <summary>
 	/// Nothing in the game starts rain over the HUD, so there is none to stop.
 	/// </summary>
 	public void StopRain ()
