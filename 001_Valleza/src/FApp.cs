@@ -117,6 +117,7 @@ public class FApp : MonoBehaviour
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
 		FStorekit.Init ();
+		Debug.Log ("FApp: relay, ads and Facebook set up; store: " + FIAPManager.Packs.Count + " packs, " + StoreManager.StoreItems.Count + " categories of items");
 
 		// The HUD, which shows the loading page while the assets load.
 		HUD = new FHUD ();
