@@ -217,5 +217,24 @@ namespace Valleza.Tests.World
 			Engine.RunUntil (() => FApp.World.Over, 0.1f, 60);
 			Assert.Equal (FWorld.OverStates.Won, FApp.World.OverState);
 		}
+
+		[Fact]
+		public void A_building_trains_a_squad_for_its_cost_and_time ()
+		{
+			FWorld world = StartMeadow ();
+			FItemType knights = FApp.ItemTypeManager.GetDefaultType ("KnightSquad");
+			FSquad barracks = world.CreateSquad (FApp.ItemTypeManager.GetDefaultType ("Barracks"), world.ControlPlayer, new Vector3 (20f, 0f, 20f), Vector3.forward);
+			int before = world.GetPlayerSquads (world.ControlPlayer).FindAll (s => s.Type == knights).Count;
+
+			Assert.False (barracks.AI.DoTrain (knights, null));
+			world.ControlPlayer.Resources.SetAmount ("Gold", 150f);
+			Assert.True (barracks.AI.DoTrain (knights, null));
+			Assert.Equal (50f, world.ControlPlayer.Resources.GetAmount ("Gold"));
+			Assert.True (barracks.AI.IsTraining);
+
+			Engine.RunUntil (Time.time + knights.TrainTime + 0.2f);
+			Assert.False (barracks.AI.IsTraining);
+			Assert.Equal (before + 1, world.GetPlayerSquads (world.ControlPlayer).FindAll (s => s.Type == knights).Count);
+		}
 	}
 }
