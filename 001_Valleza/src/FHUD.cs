@@ -72,14 +72,6 @@ public class FHUD : FNode
 
 
 	/// <summary>
-	/// The icon of a castle level, in its small form when asked.
-	/// </summary>
-	public string GetCastleLevelIcon (int castleLevel, bool small)
-	{
-		return "CastleLevel" + castleLevel + (small ? "Small" : string.Empty) + ".png";
-	}
-
-	/// <summary>
 	/// Phones are the long, narrow screens; tablets are nearer square.
 	/// </summary>
 	public static bool isPhone ()
