@@ -39,6 +39,7 @@ public class FHUD : FNode
 		PageCelebrateHeroUpgrade = new FPageCelebrateHeroUpgrade ("CelebrateHeroUpgrade");
 		PageStoryPopup = new FPageStoryPopup ("StoryPopup");
 		PageMetaMap = new FPageMetaMap ("MetaMap");
+		PageGameOver = new FPageGameOver ("GameOver");
 	}
 
 	public FPageLoading PageLoading { get; set; }
@@ -64,6 +65,8 @@ public class FHUD : FNode
 	public FPageStoryPopup PageStoryPopup { get; set; }
 
 	public FPageMetaMap PageMetaMap { get; set; }
+
+	public FPageGameOver PageGameOver { get; set; }
 
 	/// <summary>
 	/// Made by the server session when it first needs it.
@@ -103,6 +106,9 @@ public class FHUD : FNode
 	/// </summary>
 	public void PushPage (FUIPage page)
 	{
+		if (!page.Initialized) {
+			page.Initialize ();
+		}
 		if (!page.DarkenLowerPages) {
 			foreach (FUIPage other in Pages) {
 				if (other != page) {
@@ -123,9 +129,8 @@ public class FHUD : FNode
 			PushPage (page);
 			return;
 		}
-		for (int i = 0; i < index; i++) {
-			FUIPage other = mChildNodes [i] as FUIPage;
-			if (other != null && other != page) {
+		foreach (FUIPage other in Pages.GetRange (0, Pages.IndexOf (above))) {
+			if (other != page) {
 				PopPage (other);
 			}
 		}

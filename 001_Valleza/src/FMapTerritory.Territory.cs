@@ -40,6 +40,10 @@ public partial class FMapTerritory
 	protected FImpactEffect mObjectHighlight;
 	protected FGameObjectWrapper mObjectHighlightWrapper;
 	protected float mParticleDelayDecayTime;
+	/// <summary>
+	/// The index of the level's story set that the territory shows; -1 for none.
+	/// </summary>
+	public int mStoryEventToShow = -1;
 
 	public string LevelName {
 		get { return mLevelName; }

@@ -35,6 +35,11 @@ public class FPageMetaMap : FUIPage
 	/// <summary>
 	/// The territory of the level with that name or key; null when the map has none.
 	/// </summary>
+	public FMapTerritory GetTerritory (FCampaignLevel level)
+	{
+		return level != null ? GetTerritory (level.AlternateKey) : null;
+	}
+
 	public FMapTerritory GetTerritory (string levelName)
 	{
 		FMapTerritory territory;

@@ -535,6 +535,12 @@ public class FWorld : MonoBehaviour
 		FGameResultResolver.DetermineResult (new FLootContext (ControlPlayer), CampaignLevel, MapType, state == OverStates.Won, true,
 			0, 0, false, false, 0, 0, Random, Result);
 		Debug.Log ("FWorld: " + Name + " " + (state == OverStates.Won ? "won" : "lost") + " at " + GameTime.ToString ("0.0") + "s");
+		// The game-over page shows the result over the game page.
+		FApp.PlayerData.WonLastAttempt = state == OverStates.Won;
+		if (FApp.HUD != null) {
+			FApp.HUD.PageGameOver.SetEarnedRewards (Result, new List<FPvpRewardInfo> (), new List<FPvpLootInfo> ());
+			FApp.HUD.PushPage (FApp.HUD.PageGameOver);
+		}
 		if (Finished != null) {
 			Finished (this);
 		}

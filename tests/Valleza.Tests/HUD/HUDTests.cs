@@ -86,12 +86,14 @@ namespace Valleza.Tests.HUD
 			FUIPage first = new FUIPage ("First");
 			FUIPage second = new FUIPage ("Second");
 			FUIPage overlay = new FUIPage ("Overlay") { DarkenLowerPages = true };
+			FUIPage dialog = new FUIPage ("Dialog") { DarkenLowerPages = true };
 			FApp.HUD.PushPage (first);
 			FApp.HUD.PushPage (overlay);
-			Assert.Equal (new List<FUIPage> { first, overlay }, FApp.HUD.Pages);
+			FApp.HUD.PushPage (dialog);
+			Assert.Equal (new List<FUIPage> { first, overlay, dialog }, FApp.HUD.Pages);
 
-			FApp.HUD.PushPageUnder (second, overlay);
-			Assert.Equal (new List<FUIPage> { second, overlay }, FApp.HUD.Pages);
+			FApp.HUD.PushPageUnder (second, dialog);
+			Assert.Equal (new List<FUIPage> { second, dialog }, FApp.HUD.Pages);
 
 			FApp.HUD.PushPage (first);
 			Assert.Equal (new List<FUIPage> { first }, FApp.HUD.Pages);
@@ -407,6 +409,61 @@ namespace Valleza.Tests.HUD
 			Assert.Equal (new List<FInventorySlotItem> { null, vault, slot }, slots);
 			slots.Sort (FInventorySlotItem.CompareAlpha);
 			Assert.Equal (new List<FInventorySlotItem> { null, vault, slot }, slots);
+		}
+
+		static FPageGameOver FinishMeadow (bool win)
+		{
+			FrameworkTests.StartStage ();
+			FWorld world = FWorld.StartLevel (FApp.CampaignManager.GetLevel ("Meadow"), FWorld.MapSubtype.None);
+			foreach (FSquad squad in world.Squads.FindAll (s => s.IsAttackableType () && (win ? s.Player != world.ControlPlayer : s.Player == world.ControlPlayer))) {
+				squad.Kill (null, null);
+			}
+			// The first win of the Meadow wins a Knight card, shown when the card is new to the player.
+			FApp.CardManager.GetCard ("Knight").SetNew (win);
+			Engine.RunUntil (() => world.Over);
+			EngineLoop.Step (0.02f);
+			return FApp.HUD.PageGameOver;
+		}
+
+		[Fact]
+		public void A_won_battle_ends_on_the_game_over_page_with_the_victory_title_and_the_card_won_and_Continue_leads_to_the_map ()
+		{
+			FPageGameOver page = FinishMeadow (true);
+			Assert.True (page.On);
+			Assert.True (FApp.PlayerData.WonLastAttempt);
+			Assert.Equal ("Victory!", Field<FLabel> (page, "mTitleText").Text);
+			Assert.False (Field<FNode> (page, "mObjectivesFrame").OnStage);
+			FUIScrollList items = Field<FUIScrollList> (page, "mItems");
+			Assert.Equal (1, items.GetNumItems ());
+			Assert.Same (FApp.CardManager.GetCard ("Knight"), Field<FCardDisplay> (items.GetItem (0), "mCardDisplay").Card);
+			Assert.True (FApp.HUD.PageCelebrateHeroUpgrade.HasCards ());
+
+			// Once the items are in, the new hero is celebrated over the page, until its own Continue.
+			Engine.RunUntil (Time.time + 3f, 0.05f);
+			Assert.True (FApp.HUD.PageCelebrateHeroUpgrade.On);
+			FUIButton button = Field<FUIButton> (page, "mContinueButton");
+			Tap (button.Position);
+			Engine.RunUntil (() => !FApp.HUD.PageCelebrateHeroUpgrade.On);
+			Assert.True (page.On);
+			Tap (button.Position);
+			Engine.RunUntil (() => !page.On && !FApp.HUD.PageLoading.On);
+
+			Assert.Equal (new List<FUIPage> { FApp.HUD.PageMetaMap }, FApp.HUD.Pages);
+			Assert.Same (FApp.CampaignManager.GetLevel ("Meadow"), FApp.HUD.PageMetaMap.FocusedLevel);
+		}
+
+		[Fact]
+		public void A_lost_battle_ends_on_the_game_over_page_with_the_defeat_title_and_nothing_won ()
+		{
+			FPageGameOver page = FinishMeadow (false);
+			Assert.True (page.On);
+			Assert.False (FApp.PlayerData.WonLastAttempt);
+			Assert.Equal ("Defeat", Field<FLabel> (page, "mTitleText").Text);
+			Assert.Equal ("Your army has fallen.", Field<FLabel> (page, "mDescriptionText").Text);
+			Assert.Equal (0, Field<FUIScrollList> (page, "mItems").GetNumItems ());
+			FLabel nothing = Field<FLabel> (page, "mNoResourcesText");
+			Assert.True (nothing.OnStage);
+			Assert.Equal ("Nothing won this time", nothing.Text);
 		}
 	}
 }
