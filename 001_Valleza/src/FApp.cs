@@ -117,6 +117,12 @@ public class FApp : MonoBehaviour
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
 		FStorekit.Init ();
 
+		// The session with the game's server: signs in, then fetches the player's context.
+		Valleza.Server.FServer.EstablishedSession -= LogSession;
+		Valleza.Server.FServer.EstablishedSession += LogSession;
+		Valleza.Server.FServer.Init ();
+		Valleza.Server.FServer.Startup ();
+
 		// The HUD, which shows the loading page while the assets load.
 		HUD = new FHUD ();
 		Futile.stage.AddChild (HUD);
@@ -125,6 +131,11 @@ public class FApp : MonoBehaviour
 		Valleza.Server.FServer.HUDAvailable ();
 
 		StartCoroutine (LoadAssets ());
+	}
+
+	static void LogSession ()
+	{
+		Debug.Log ("FApp: signed in to the game's server as " + Valleza.Server.FServer.Client.CurrentPlayer.PlayFabId + ", the player's context received (" + Valleza.Server.FServer.Auth.DisplayName + ")");
 	}
 
 	/// <summary>
