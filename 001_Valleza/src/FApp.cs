@@ -135,7 +135,7 @@ public class FApp : MonoBehaviour
 
 	static void LogSession ()
 	{
-		Debug.Log ("FApp: signed in to the game's server as " + Valleza.Server.FServer.Client.CurrentPlayer.PlayFabId + ", the player's context received (" + Valleza.Server.FServer.Auth.DisplayName + ")");
+		Debug.Log ("FApp: signed in to the game's server, the player's context received (" + Valleza.Server.FServer.Auth.DisplayName + ")");
 	}
 
 	/// <summary>
