@@ -117,6 +117,7 @@ public class FApp : MonoBehaviour
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
 		FStorekit.Init ();
+		Debug.Log ("FApp: relay, ads and Facebook set up; store: " + FIAPManager.Packs.Count + " packs, " + StoreManager.StoreItems.Count + " categories of items");
 
 		// The session with the game's server: signs in, then fetches the player's context.
 		Valleza.Server.FServer.EstablishedSession -= LogSession;
