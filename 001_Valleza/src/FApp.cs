@@ -85,12 +85,7 @@ public class FApp : MonoBehaviour
 		FDelayedDestroyQueue.Init ();
 
 		// The settings, then the analytics buckets.
-		if (!mConfigRead) {
-			mConfigRead = true;
-			FConfig.Init (FUtil.LoadTextAsset ("Config"));
-			FBucketer.Init ("Data/Buckets");
-			Debug.Log ("FApp: config read");
-		}
+		ReadConfig ();
 
 		// The cache of downloads, kept under the engine's data path.
 		FDownloadManager.Init ();
@@ -133,6 +128,19 @@ public class FApp : MonoBehaviour
 		Valleza.Server.FServer.HUDAvailable ();
 
 		StartCoroutine (LoadAssets ());
+	}
+
+	/// <summary>
+	/// Reads the settings, then the analytics buckets, once a run.
+	/// </summary>
+	public static void ReadConfig ()
+	{
+		if (!mConfigRead) {
+			mConfigRead = true;
+			FConfig.Init (FUtil.LoadTextAsset ("Config"));
+			FBucketer.Init ("Data/Buckets");
+			Debug.Log ("FApp: config read");
+		}
 	}
 
 	static void LogSession ()

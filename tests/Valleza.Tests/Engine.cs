@@ -23,8 +23,19 @@ namespace Valleza.Tests
 			return folder;
 		}
 
-		public static FApp StartApp ()
+		/// <summary>
+		/// The stand-in for the game's server that the game signs in to, on a free port of the test run's own.
+		/// </summary>
+		public static GameServer.GameServer Server;
+
+		/// <summary>Starts FApp, its server session going to the given address or else to Server.</summary>
+		public static FApp StartApp (string serverUri = null)
 		{
+			if (Server == null) {
+				Server = new GameServer.GameServer (0);
+			}
+			FApp.ReadConfig ();
+			FConfig.VallezaServerString = "VALLEZA;" + (serverUri ?? Server.Uri);
 			FApp app = new GameObject ("App").AddComponent<FApp> ();
 			EngineLoop.Step (0.1f);
 			return app;

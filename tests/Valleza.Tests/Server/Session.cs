@@ -12,28 +12,15 @@ using Valleza.Shared.Commands;
 namespace Valleza.Tests.Server
 {
 	/// <summary>
-	/// Starts the game against a server of the test's choosing: the stand-in for the game's server,
-	/// on a free port, or a Responder.
+	/// Starts the game against a server of the test's choosing: the stand-in for the game's server, or
+	/// a Responder.
 	/// </summary>
 	public static class Session
 	{
-		private static GameServer.GameServer server;
-		private static bool configRead;
-
 		public static void Start (string serverUri = null)
 		{
-			if (server == null) {
-				server = new GameServer.GameServer (0);
-			}
-			// FApp reads its config on its first start only: the address set after it stays.
-			if (!configRead) {
-				configRead = true;
-				Engine.Restart ();
-				Engine.StartApp ();
-			}
 			Engine.Restart ();
-			FConfig.VallezaServerString = "VALLEZA;" + (serverUri ?? server.Uri);
-			Engine.StartApp ();
+			Engine.StartApp (serverUri);
 		}
 
 		public static void Establish (string serverUri = null)
