@@ -535,8 +535,19 @@ public class FWorld : MonoBehaviour
 		FGameResultResolver.DetermineResult (new FLootContext (ControlPlayer), CampaignLevel, MapType, state == OverStates.Won, true,
 			0, 0, false, false, 0, 0, Random, Result);
 		Debug.Log ("FWorld: " + Name + " " + (state == OverStates.Won ? "won" : "lost") + " at " + GameTime.ToString ("0.0") + "s");
+		UpdateAnimationSpeeds ();
 		if (Finished != null) {
 			Finished (this);
+		}
+	}
+
+	/// <summary>
+	/// The units' animations stop while the world is paused or over, and go on at the game's speed.
+	/// </summary>
+	protected void UpdateAnimationSpeeds ()
+	{
+		foreach (FUnit unit in Units) {
+			unit.AI.UpdateAnimationSpeed (true);
 		}
 	}
 
@@ -558,6 +569,7 @@ public class FWorld : MonoBehaviour
 				squad.AI.DoUnpause ();
 			}
 		}
+		UpdateAnimationSpeeds ();
 	}
 
 	#endregion

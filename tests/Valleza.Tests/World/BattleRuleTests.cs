@@ -132,6 +132,11 @@ namespace Valleza.Tests.World
 			// The tag is half way through the 0.8 s attack.
 			Engine.RunUntil (Time.time + 0.3f, 0.05f);
 			Assert.Equal (bandit.MaxHitPoints, bandit.HitPoints);
+			// A paused world holds the animation, and the strike with it.
+			world.DoPause (true);
+			Engine.RunUntil (Time.time + 1f, 0.05f);
+			Assert.Equal (bandit.MaxHitPoints, bandit.HitPoints);
+			world.DoPause (false);
 			Engine.RunUntil (Time.time + 0.2f, 0.05f);
 			Assert.Equal (bandit.MaxHitPoints - 10f, bandit.HitPoints);
 		}
