@@ -85,12 +85,7 @@ public class FApp : MonoBehaviour
 		FDelayedDestroyQueue.Init ();
 
 		// The settings, then the analytics buckets.
-		if (!mConfigRead) {
-			mConfigRead = true;
-			FConfig.Init (FUtil.LoadTextAsset ("Config"));
-			FBucketer.Init ("Data/Buckets");
-			Debug.Log ("FApp: config read");
-		}
+		ReadConfig ();
 
 		// The cache of downloads, kept under the engine's data path.
 		FDownloadManager.Init ();
@@ -119,6 +114,12 @@ public class FApp : MonoBehaviour
 		FStorekit.Init ();
 		Debug.Log ("FApp: relay, ads and Facebook set up; store: " + FIAPManager.Packs.Count + " packs, " + StoreManager.StoreItems.Count + " categories of items");
 
+		// The session with the game's server: signs in, then fetches the player's context.
+		Valleza.Server.FServer.EstablishedSession -= LogSession;
+		Valleza.Server.FServer.EstablishedSession += LogSession;
+		Valleza.Server.FServer.Init ();
+		Valleza.Server.FServer.Startup ();
+
 		// The HUD, which shows the loading page while the assets load.
 		HUD = new FHUD ();
 		Futile.stage.AddChild (HUD);
@@ -127,6 +128,24 @@ public class FApp : MonoBehaviour
 		Valleza.Server.FServer.HUDAvailable ();
 
 		StartCoroutine (LoadAssets ());
+	}
+
+	/// <summary>
+	/// Reads the settings, then the analytics buckets, once a run.
+	/// </summary>
+	public static void ReadConfig ()
+	{
+		if (!mConfigRead) {
+			mConfigRead = true;
+			FConfig.Init (FUtil.LoadTextAsset ("Config"));
+			FBucketer.Init ("Data/Buckets");
+			Debug.Log ("FApp: config read");
+		}
+	}
+
+	static void LogSession ()
+	{
+		Debug.Log ("FApp: signed in to the game's server, the player's context received (" + Valleza.Server.FServer.Auth.DisplayName + ")");
 	}
 
 	/// <summary>
