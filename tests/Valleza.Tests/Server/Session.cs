@@ -32,7 +32,7 @@ namespace Valleza.Tests.Server
 
 	/// <summary>
 	/// A server that answers each batch through the test's handler, or each request with the test's
-	/// raw text, and counts the requests.
+	/// raw text and status, and counts the requests.
 	/// </summary>
 	public class Responder : IDisposable
 	{
@@ -40,6 +40,8 @@ namespace Valleza.Tests.Server
 
 		public Func<Command, CommandResult> Handler;
 		public Func<string> RawAnswer;
+		public int Status = 200;
+		public string StatusText = "OK";
 		public int Requests;
 
 		public Responder ()
@@ -78,6 +80,8 @@ namespace Valleza.Tests.Server
 					text = JsonConvert.SerializeObject (result, VallezaClient.JsonSettings);
 				}
 				byte[] body = Encoding.UTF8.GetBytes (text);
+				context.Response.StatusCode = Status;
+				context.Response.StatusDescription = StatusText;
 				context.Response.OutputStream.Write (body, 0, body.Length);
 				context.Response.Close ();
 			}

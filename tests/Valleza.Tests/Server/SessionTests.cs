@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Reflection;
 using DeltaDNA;
 using Valleza.Server;
 using Valleza.Server.Data;
@@ -99,6 +100,30 @@ namespace Valleza.Tests.Server
 				Session.Start (responder.Uri);
 				Engine.RunUntil (() => FServer.CurrentEstablishState == FServer.EstablishState.Failed);
 				Assert.Equal (6, responder.Requests);
+			}
+		}
+	}
+
+	public class ConnectionLostTests
+	{
+		[Theory]
+		[InlineData (401, "Expired Session", FServer.ConnectionLostReason.ExpiredSession)]
+		[InlineData (401, "Unauthorized", FServer.ConnectionLostReason.NoConnection)]
+		[InlineData (426, "Upgrade Required", FServer.ConnectionLostReason.UpgradeRequired)]
+		[InlineData (408, "Request Timeout", FServer.ConnectionLostReason.TimedOut)]
+		[InlineData (500, "Internal Server Error", FServer.ConnectionLostReason.OutOfSync)]
+		public void A_failed_batchs_status_tells_the_main_menu_why_the_connection_was_lost (int status, string statusText, FServer.ConnectionLostReason reason)
+		{
+			using (Responder responder = new Responder ()) {
+				responder.RawAnswer = () => string.Empty;
+				responder.Status = status;
+				responder.StatusText = statusText;
+				Session.Start (responder.Uri);
+				Engine.RunUntil (() => FServer.CurrentEstablishState == FServer.EstablishState.Failed);
+
+				FPageOkDialog dialog = Assert.IsType<FPageOkDialog> (FApp.HUD.Pages [FApp.HUD.Pages.Count - 1]);
+				FLabel message = (FLabel)typeof(FPageOkDialog).GetField ("mMessageText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue (dialog);
+				Assert.Equal (FLoc.GetString ("ConnectionLost." + reason), message.Text);
 			}
 		}
 	}
