@@ -263,8 +263,13 @@ public class FApp : MonoBehaviour
 		Debug.Log ("FApp: assets " + FAssetBundleManager.State);
 		AtlasManagerLoaded = true;
 		FFPSGraph.Enable (FConfig.ShowFPSGraph);
+		// The main menu comes in under the loading page, which then leaves.
+		if (HUD.PageMainMenu == null) {
+			HUD.PageMainMenu = new FPageMainMenu ("MainMenu");
+		}
+		HUD.PushPageUnder (HUD.PageMainMenu, HUD.PageLoading);
 		HUD.PopPage (HUD.PageLoading);
-		Debug.Log ("FApp: loading page leaves");
+		Debug.Log ("FApp: loading page leaves for the main menu");
 
 		// The game is ready: links that came in while it started are handled now.
 		FPluginRelay.Instance.AppInitComplete ();

@@ -24,12 +24,13 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
-		public void The_loading_page_fades_in_at_the_start_leaves_when_the_assets_are_in_and_shows_a_tip_the_next_time ()
+		public void The_loading_page_fades_in_at_the_start_leaves_for_the_main_menu_when_the_assets_are_in_and_shows_a_tip_the_next_time ()
 		{
 			Engine.Restart ();
 			Engine.StartApp ();
 			FPageLoading loading = FApp.HUD.PageLoading;
-			Assert.Equal (new List<FUIPage> { loading }, FApp.HUD.Pages);
+			// The assets are in at once: the main menu waits under the loading page.
+			Assert.Equal (new List<FUIPage> { FApp.HUD.PageMainMenu, loading }, FApp.HUD.Pages);
 			FNode dialog = Field<FNode> (loading, "mDialog");
 			Assert.True (dialog.Alpha < 1);
 			bool covered = false, gone = false;
@@ -37,7 +38,7 @@ namespace Valleza.Tests.HUD
 			loading.HandleTransitionOutComplete += () => gone = true;
 			Engine.RunUntil (() => gone);
 			Assert.True (covered);
-			Assert.False (loading.On);
+			Assert.Equal (new List<FUIPage> { FApp.HUD.PageMainMenu }, FApp.HUD.Pages);
 			Assert.False (Field<FLabel> (loading, "mScrollText").Visible);
 
 			FApp.HUD.PushPage (loading);
@@ -361,7 +362,6 @@ namespace Valleza.Tests.HUD
 		public void The_card_selection_shows_the_equipped_cards_greys_the_locked_slots_and_its_ambassador_card_opens_a_dialog ()
 		{
 			FrameworkTests.StartStage ();
-			Valleza.Server.FServer.Init ();
 			FPlayer player = FApp.PlayerData.HumanPlayer;
 			player.EquippedCards [0] = FApp.CardManager.GetCard ("Knight");
 			FCardSelection selection = new FCardSelection ();
