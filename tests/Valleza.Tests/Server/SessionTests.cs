@@ -61,7 +61,7 @@ namespace Valleza.Tests.Server
 		}
 
 		[Fact]
-		public void A_results_delta_reaches_the_controllers_before_the_commands_callback ()
+		public void The_init_context_and_a_results_delta_reach_the_player_controller_before_the_commands_callback ()
 		{
 			using (Responder responder = new Responder ()) {
 				responder.Handler = command => {
@@ -69,7 +69,7 @@ namespace Valleza.Tests.Server
 						return new InitCommandResult {
 							Validity = Validity.Success,
 							UtcNow = DateTime.UtcNow,
-							PlayerState = new PlayerContext { Player = new Player { PlayerName = "Ann" } }
+							PlayerState = new PlayerContext { Player = new Player { PlayerName = "Ann", Opponents = new List<HumanOpponent> { new HumanOpponent { OpponentId = "first" } } } }
 						};
 					}
 					CommandResult result = new CommandResult (Validity.Success);
@@ -78,17 +78,19 @@ namespace Valleza.Tests.Server
 				};
 				Session.Establish (responder.Uri);
 				Assert.Equal ("Ann", FServer.Auth.DisplayName);
+				Assert.Equal ("first", FServer.Player.GetOpponent (0).CandidateId);
 
 				bool? replaced = null;
 				FServer.Player.ReplaceOpponent (1, 0, ok => replaced = ok);
 				Engine.RunUntil (() => replaced.HasValue);
 				Assert.True (replaced.Value);
 				Assert.Equal ("rival", FServer.Player.GetServerOpponent (1).OpponentId);
-				Assert.Null (FServer.Player.GetOpponent (0));
+				Assert.Equal (1, FServer.Player.GetCandidateSlot ("rival"));
 
 				// A command whose result carries no delta changes nothing.
+				int count = FServer.Player.GetOpponentCount ();
 				FServer.ApplyDelta (null, new NewOpponentCommand ());
-				Assert.Equal (2, FServer.Player.GetOpponentCount ());
+				Assert.Equal (count, FServer.Player.GetOpponentCount ());
 			}
 		}
 
