@@ -8,7 +8,10 @@ using UnityEngine;
 public class FAudioHelper : MonoBehaviour
 {
 	public string Clip;
-	public float Volume;
+	public float Volume {
+		get { return mSource.volume; }
+		set { mSource.volume = value; }
+	}
 	public float Pitch = 1f;
 	public bool Looping;
 	public bool SelfDestruct;
@@ -22,6 +25,12 @@ public class FAudioHelper : MonoBehaviour
 	protected float mFadeDelay;
 	protected bool mDestroyAfterFade;
 	protected float mPlayedTime;
+	protected AudioSource mSource;
+
+	void Awake ()
+	{
+		mSource = gameObject.AddComponent<AudioSource> ();
+	}
 
 	public void Play (string clip, float volume, float pitch, bool looping, bool selfDestruct, float length)
 	{
