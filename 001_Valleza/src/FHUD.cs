@@ -150,6 +150,18 @@ public class FHUD : FNode
 		}
 	}
 
+	/// <summary>
+	/// The back button goes to the page on top.
+	/// </summary>
+	protected override void HandleUpdate ()
+	{
+		base.HandleUpdate ();
+		List<FUIPage> pages = Pages;
+		if (Input.GetKeyDown (KeyCode.Escape) && pages.Count > 0) {
+			pages [pages.Count - 1].HandleAndroidBackButton ();
+		}
+	}
+
 	protected void ShowPage (FUIPage page, int index)
 	{
 		if (!page.Initialized) {

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input: the touches of the current frame, fed in by a test or the host
-// with Feed; no mouse is attached, so its buttons are never down.
+// Stand-in for UnityEngine.Input: the touches and key presses of the current frame, fed in by a test
+// or the host with Feed and FeedKey; no mouse is attached, so its buttons are never down.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +8,8 @@ namespace UnityEngine
 	{
 		private static List<Touch> current = new List<Touch> ();
 		private static List<Touch> fed = new List<Touch> ();
+		private static List<KeyCode> keysDown = new List<KeyCode> ();
+		private static List<KeyCode> keysFed = new List<KeyCode> ();
 
 		public static bool multiTouchEnabled { get; set; }
 
@@ -37,6 +39,18 @@ namespace UnityEngine
 			return false;
 		}
 
+		/// <summary>Whether the key went down this frame.</summary>
+		public static bool GetKeyDown (KeyCode key)
+		{
+			return keysDown.Contains (key);
+		}
+
+		/// <summary>Queues a key press for the next frame.</summary>
+		public static void FeedKey (KeyCode key)
+		{
+			keysFed.Add (key);
+		}
+
 		/// <summary>Queues a touch for the next frame.</summary>
 		public static void Feed (Touch touch)
 		{
@@ -48,6 +62,8 @@ namespace UnityEngine
 		{
 			current = fed;
 			fed = new List<Touch> ();
+			keysDown = keysFed;
+			keysFed = new List<KeyCode> ();
 		}
 	}
 }

@@ -465,5 +465,16 @@ namespace Valleza.Tests.HUD
 			Assert.True (nothing.OnStage);
 			Assert.Equal ("Nothing won this time", nothing.Text);
 		}
+
+		[Fact]
+		public void The_back_button_on_the_game_over_page_goes_to_the_map ()
+		{
+			FPageGameOver page = FinishMeadow (false);
+			Input.FeedKey (KeyCode.Escape);
+			EngineLoop.Step (0.02f);
+
+			Assert.False (page.On);
+			Assert.Equal (new List<FUIPage> { FApp.HUD.PageMetaMap }, FApp.HUD.Pages);
+		}
 	}
 }
