@@ -72,6 +72,7 @@ namespace Valleza.Tests.HUD
 			dialog.TurnOnSpinner ();
 			Engine.RunUntil (Time.time + 0.5f, 0.05f);
 			Tap (new Vector2 (0, -100));
+			Input.FeedKey (KeyCode.Escape);
 			Engine.RunUntil (Time.time + 0.5f, 0.05f);
 			Assert.True (dialog.On);
 
@@ -475,6 +476,23 @@ namespace Valleza.Tests.HUD
 
 			Assert.False (page.On);
 			Assert.Equal (new List<FUIPage> { FApp.HUD.PageMetaMap }, FApp.HUD.Pages);
+		}
+
+		[Fact]
+		public void A_pvp_rewards_slot_shows_the_resource_its_amount_the_rally_bonus_and_the_rallying_card ()
+		{
+			FrameworkTests.StartStage ();
+			FPvpRewardsSlot slot = new FPvpRewardsSlot ();
+			slot.Init ("Gold", 100, 30, FApp.CardManager.GetCard ("Knight"));
+			FPvpRewardsSlot recipe = new FPvpRewardsSlot ();
+			recipe.Init ("Iron", 1, (string)null, null);
+
+			Assert.Equal ("100", Field<FLabel> (slot, "mAmountText").Text);
+			Assert.Equal ("+30", Field<FLabel> (slot, "mBonusText").Text);
+			Assert.Same (FApp.CardManager.GetCard ("Knight"), Field<FCardDisplay> (slot, "mRallyCard").Card);
+			Assert.Equal ("gold.png", Field<FSprite> (slot, "mIcon").Element.Name);
+			Assert.Equal (string.Empty, Field<FLabel> (recipe, "mBonusText").Text);
+			Assert.Null (Field<FCardDisplay> (recipe, "mRallyCard"));
 		}
 	}
 }
