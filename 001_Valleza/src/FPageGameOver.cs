@@ -157,7 +157,7 @@ public class FPageGameOver : FUIPage {
 		// Recomputed on every layout, so the page follows the current world's finish state. A
 		// missing world counts as a defeat.
 		InWinState = false;
-		if (null != FApp.World && FApp.World.OverState == FWorld.OverStates.Won) {
+		if (null != FApp.World && FApp.World.GameFinishState == FWorld.OverStates.Win) {
 			InWinState = true;
 		}
 

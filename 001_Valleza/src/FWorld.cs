@@ -26,7 +26,7 @@ public class FWorld : MonoBehaviour
 	public enum OverStates
 	{
 		None,
-		Won,
+		Win,
 		Lost
 	}
 
@@ -71,8 +71,8 @@ public class FWorld : MonoBehaviour
 	public float GameTime { get; protected set; }
 	public float GameSpeed = 1f;
 	public bool Paused { get; protected set; }
-	public OverStates OverState { get; protected set; }
-	public bool Over { get { return OverState != OverStates.None; } }
+	public OverStates GameFinishState { get; protected set; }
+	public bool Over { get { return GameFinishState != OverStates.None; } }
 	public bool PausedOrOver { get { return Paused || Over; } }
 
 	/// <summary>
@@ -518,7 +518,7 @@ public class FWorld : MonoBehaviour
 		bool enemyLeft = Squads.Exists (s => s.Alive && s.IsAttackableType () && ControlPlayer.IsEnemy (s.PlayerID));
 		bool humanLeft = Squads.Exists (s => s.Alive && s.IsAttackableType () && s.Player == ControlPlayer);
 		if (!enemyLeft) {
-			Finish (OverStates.Won);
+			Finish (OverStates.Win);
 		} else if (!humanLeft) {
 			Finish (OverStates.Lost);
 		}
@@ -526,18 +526,18 @@ public class FWorld : MonoBehaviour
 
 	protected void Finish (OverStates state)
 	{
-		OverState = state;
+		GameFinishState = state;
 		// The human player keeps what its squads gathered, and wins or loses the level's loot.
 		Result = new FMatchLootCollection ();
 		foreach (FCard card in ControlPlayer.Loot) {
 			Result.AddCard (card, 1);
 		}
-		FGameResultResolver.DetermineResult (new FLootContext (ControlPlayer), CampaignLevel, MapType, state == OverStates.Won, true,
+		FGameResultResolver.DetermineResult (new FLootContext (ControlPlayer), CampaignLevel, MapType, state == OverStates.Win, true,
 			0, 0, false, false, 0, 0, Random, Result);
-		Debug.Log ("FWorld: " + Name + " " + (state == OverStates.Won ? "won" : "lost") + " at " + GameTime.ToString ("0.0") + "s");
+		Debug.Log ("FWorld: " + Name + " " + (state == OverStates.Win ? "won" : "lost") + " at " + GameTime.ToString ("0.0") + "s");
 		UpdateAnimationSpeeds ();
 		// The game-over page shows the result over the game page.
-		FApp.PlayerData.WonLastAttempt = state == OverStates.Won;
+		FApp.PlayerData.WonLastAttempt = state == OverStates.Win;
 		if (FApp.HUD != null) {
 			FApp.HUD.PageGameOver.SetEarnedRewards (Result, new List<FPvpRewardInfo> (), new List<FPvpLootInfo> ());
 			FApp.HUD.PushPage (FApp.HUD.PageGameOver);

@@ -47,7 +47,7 @@ namespace Valleza.Tests.World
 
 			Engine.RunUntil (() => world.Over, 0.1f, 60);
 
-			Assert.Equal (FWorld.OverStates.Won, world.OverState);
+			Assert.Equal (FWorld.OverStates.Win, world.GameFinishState);
 			Assert.False (bandits.Alive);
 			Assert.DoesNotContain (bandits, world.Squads);
 			Assert.True (knights.Units.Exists (u => u.Unit.HitPoints < u.Unit.MaxHitPoints) || knights.Units.Count < 4);
@@ -215,7 +215,7 @@ namespace Valleza.Tests.World
 			Assert.Equal ("Meadow", FApp.World.Name);
 			Assert.Null (meadow.Popup);
 			Engine.RunUntil (() => FApp.World.Over, 0.1f, 60);
-			Assert.Equal (FWorld.OverStates.Won, FApp.World.OverState);
+			Assert.Equal (FWorld.OverStates.Win, FApp.World.GameFinishState);
 		}
 
 		[Fact]
