@@ -11,28 +11,8 @@ namespace UnityEngine
 		{
 			Time.Advance (deltaTime);
 			Input.NextFrame ();
-			foreach (GameObject go in GameObject.All.ToArray ()) {
-				if (go.destroyed || !go.activeInHierarchy) {
-					continue;
-				}
-				foreach (Component component in go.components.ToArray ()) {
-					MonoBehaviour behaviour = component as MonoBehaviour;
-					if (behaviour != null && !behaviour.destroyed && behaviour.enabled) {
-						behaviour.RunFrame ();
-					}
-				}
-			}
-			foreach (GameObject go in GameObject.All.ToArray ()) {
-				if (go.destroyed || !go.activeInHierarchy) {
-					continue;
-				}
-				foreach (Component component in go.components.ToArray ()) {
-					MonoBehaviour behaviour = component as MonoBehaviour;
-					if (behaviour != null && !behaviour.destroyed && behaviour.enabled) {
-						behaviour.Invoke ("LateUpdate");
-					}
-				}
-			}
+			ForEachBehaviour (true, behaviour => behaviour.RunFrame ());
+			ForEachBehaviour (true, behaviour => behaviour.Invoke ("LateUpdate"));
 			Object.DestroyPending ();
 		}
 
@@ -42,17 +22,28 @@ namespace UnityEngine
 		/// </summary>
 		public static void Pause (bool paused)
 		{
+			ForEachBehaviour (false, behaviour => {
+				if (paused) {
+					behaviour.Invoke ("OnApplicationFocus", false);
+					behaviour.Invoke ("OnApplicationPause", true);
+				} else {
+					behaviour.Invoke ("OnApplicationPause", false);
+					behaviour.Invoke ("OnApplicationFocus", true);
+				}
+			});
+		}
+
+		/// <summary>Each live behaviour; with activeOnly, only the enabled ones of active objects.</summary>
+		private static void ForEachBehaviour (bool activeOnly, System.Action<MonoBehaviour> action)
+		{
 			foreach (GameObject go in GameObject.All.ToArray ()) {
+				if (go.destroyed || (activeOnly && !go.activeInHierarchy)) {
+					continue;
+				}
 				foreach (Component component in go.components.ToArray ()) {
 					MonoBehaviour behaviour = component as MonoBehaviour;
-					if (behaviour != null && !behaviour.destroyed) {
-						if (paused) {
-							behaviour.Invoke ("OnApplicationFocus", false);
-							behaviour.Invoke ("OnApplicationPause", true);
-						} else {
-							behaviour.Invoke ("OnApplicationPause", false);
-							behaviour.Invoke ("OnApplicationFocus", true);
-						}
+					if (behaviour != null && !behaviour.destroyed && (!activeOnly || behaviour.enabled)) {
+						action (behaviour);
 					}
 				}
 			}
