@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 using Valleza.Shared.Commands;
 using Valleza.Shared.Data;
 
@@ -17,25 +16,8 @@ namespace GameServer
 {
 	public class GameServer : IDisposable
 	{
-		/// <summary>Command types come from the game's assembly only.</summary>
-		private class GameTypesBinder : DefaultSerializationBinder
-		{
-			public override Type BindToType (string assemblyName, string typeName)
-			{
-				Type type = base.BindToType (assemblyName, typeName);
-				if (type.Assembly != typeof(Command).Assembly && !type.FullName.StartsWith ("System")) {
-					throw new JsonSerializationException ("Type '" + typeName + "' is not permitted.");
-				}
-				return type;
-			}
-		}
-
-		private static readonly JsonSerializerSettings json = new JsonSerializerSettings {
-			SerializationBinder = new GameTypesBinder (),
-			DefaultValueHandling = DefaultValueHandling.Ignore,
-			NullValueHandling = NullValueHandling.Ignore,
-			TypeNameHandling = TypeNameHandling.Auto
-		};
+		/// <summary>The game's own JSON settings: command types come from the game's assembly only.</summary>
+		private static readonly JsonSerializerSettings json = Valleza.Server.VallezaClient.JsonSettings;
 
 		private const int SeasonLengthMinutes = 7 * 24 * 60;
 

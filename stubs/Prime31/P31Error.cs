@@ -3,6 +3,5 @@ namespace Prime31
 {
 	public class P31Error
 	{
-		public string message { get; set; }
 	}
 }

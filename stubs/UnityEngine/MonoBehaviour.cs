@@ -30,11 +30,6 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		public void StopAllCoroutines ()
-		{
-			coroutines.Clear ();
-		}
-
 		/// <summary>Start before the first Update, then Update, then the coroutines that are ready.</summary>
 		internal void RunFrame ()
 		{

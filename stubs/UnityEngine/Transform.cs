@@ -29,10 +29,6 @@ namespace UnityEngine
 			return children [index];
 		}
 
-		public Transform root {
-			get { return parentTransform == null ? this : parentTransform.root; }
-		}
-
 		public void SetParent (Transform newParent, bool worldPositionStays)
 		{
 			Vector3 worldPosition = position;
@@ -72,21 +68,8 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler (value); }
 		}
 
-		public Vector3 localEulerAngles {
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler (value); }
-		}
-
 		public Vector3 forward {
 			get { return rotation * Vector3.forward; }
-		}
-
-		public Vector3 right {
-			get { return rotation * Vector3.right; }
-		}
-
-		public Vector3 up {
-			get { return rotation * Vector3.up; }
 		}
 
 		/// <summary>From this transform's space to world space.</summary>

@@ -30,8 +30,6 @@ namespace UnityEngine
 			return new Vector2 (a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
 
-		public static float Distance (Vector2 a, Vector2 b) { return (a - b).magnitude; }
-
 		public static Vector2 operator + (Vector2 a, Vector2 b) { return new Vector2 (a.x + b.x, a.y + b.y); }
 		public static Vector2 operator - (Vector2 a, Vector2 b) { return new Vector2 (a.x - b.x, a.y - b.y); }
 		public static Vector2 operator - (Vector2 a) { return new Vector2 (-a.x, -a.y); }

@@ -15,8 +15,6 @@ namespace UnityEngine
 		private readonly CancellationTokenSource cancel = new CancellationTokenSource ();
 		private readonly Task request;
 
-		public string url { get; private set; }
-
 		public string error { get; private set; }
 
 		public string text { get; private set; }
@@ -55,7 +53,6 @@ namespace UnityEngine
 		/// <summary>A GET, or a POST of postData when it is given.</summary>
 		public WWW (string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			HttpRequestMessage message = new HttpRequestMessage (postData == null ? HttpMethod.Get : HttpMethod.Post, url);
 			if (postData != null) {
 				message.Content = new ByteArrayContent (postData);

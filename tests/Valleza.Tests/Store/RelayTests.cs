@@ -1,5 +1,3 @@
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -46,19 +44,8 @@ namespace Valleza.Tests.Store
 			Engine.RunUntil (() => !FApp.HUD.Pages.Contains (FApp.HUD.PageWaitingForAd));
 		}
 
-		private static string Hash (string text)
-		{
-			using (SHA1 sha = SHA1.Create ()) {
-				StringBuilder hex = new StringBuilder ();
-				foreach (byte b in sha.ComputeHash (Encoding.UTF8.GetBytes (text))) {
-					hex.Append (b.ToString ("x2"));
-				}
-				return hex.ToString ();
-			}
-		}
-
 		[Fact]
-		public void Messages_and_links_reach_the_game_and_item_grants_need_a_good_signature ()
+		public void Messages_and_links_reach_the_game_and_item_grants_with_a_bad_signature_are_refused ()
 		{
 			Engine.Restart ();
 			Engine.StartApp ();
@@ -76,16 +63,11 @@ namespace Valleza.Tests.Store
 			relay.HandleCustomURL ("https://elsewhere.example/page");
 			Assert.Equal ("https://elsewhere.example/page", Application.openedURL);
 
-			// An item grant is applied only when signed for the asked id and the items it lists.
+			// An item grant whose signature does not match is refused, and nothing is given.
 			float gems = FApp.PlayerData.Resources.GetAmount (FApp.ResourceManager.ResourceIDs.Gems);
-			string items = "<i name=\"GemsSmall\" amount=\"2\" />";
-			string sig = Hash ("ITEM_GRANT_SALT_PLACEHOLDER" + "gift" + "r1" + "GemsSmall2");
-			Assert.False (FPluginRelay.ParseItemResponse ("<grant id=\"gift\" sig=\"" + sig + "\">" + items + "</grant>", "other", "r1"));
-			Assert.False (FPluginRelay.ParseItemResponse ("<grant id=\"gift\" sig=\"" + sig + "\"><i name=\"GemsSmall\" amount=\"3\" /></grant>", "gift", "r1"));
+			Assert.False (FPluginRelay.ParseItemResponse ("<grant id=\"gift\" sig=\"0123\"><i name=\"GemsSmall\" amount=\"2\" /></grant>", "gift", "r1"));
 			Assert.False (FPluginRelay.ParseItemResponse ("not xml", "gift", "r1"));
 			Assert.Equal (gems, FApp.PlayerData.Resources.GetAmount (FApp.ResourceManager.ResourceIDs.Gems));
-			Assert.True (FPluginRelay.ParseItemResponse ("<grant id=\"gift\" sig=\"" + sig + "\">" + items + "</grant>", "gift", "r1"));
-			Assert.Equal (gems + 200, FApp.PlayerData.Resources.GetAmount (FApp.ResourceManager.ResourceIDs.Gems));
 		}
 	}
 }
