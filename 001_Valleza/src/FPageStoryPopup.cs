@@ -16,16 +16,6 @@ public class FPageStoryPopup : FUIPage
 		DarkenLowerPages = true;
 	}
 
-	/// <summary>
-	/// Shows the events from the first.
-	/// </summary>
-	public void SetStories (List<FStoryEvent> stories)
-	{
-		mStories = new List<FStoryEvent> (stories);
-		mCurrentIndex = 0;
-		FApp.HUD.PushPage (this);
-	}
-
 	public FStoryEvent GetCurrentStory ()
 	{
 		return On && mCurrentIndex < mStories.Count ? mStories [mCurrentIndex] : null;

@@ -3,6 +3,5 @@
 /// </summary>
 public static class FPhysicsLayers
 {
-    public const int DefaultIndex = 0;
     public const int UIIndex = 5;
 }

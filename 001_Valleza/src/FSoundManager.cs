@@ -38,16 +38,16 @@ public class FSoundManager
 	}
 
 	/// <summary>
-	/// Plays the set at the origin at the effects volume; null for an unknown set or when it is
-	/// not played.
-	/// </summary>
-	/// <summary>
 	/// Nothing in the game plays an ambient bed under a level, so there is none to fade.
 	/// </summary>
 	public void FadeOutAmbientBed (float time)
 	{
 	}
 
+	/// <summary>
+	/// Plays the set at the origin at the effects volume; null for an unknown set or when it is
+	/// not played.
+	/// </summary>
 	public FAudioHelper PlaySoundSet (string name, float volume = 1f, float pitch = 1f, bool looping = false, bool selfDestruct = true)
 	{
 		FSoundSet soundSet = GetSoundSet (name);

@@ -80,11 +80,6 @@ public class FWorld : MonoBehaviour
 	/// </summary>
 	public FMatchLootCollection Result { get; protected set; }
 
-	/// <summary>
-	/// Raised once when the level is won or lost.
-	/// </summary>
-	public event System.Action<FWorld> Finished;
-
 	protected int mNextSquadID;
 	protected int mNextUnitID;
 	protected int mNextCommandID;
@@ -541,9 +536,6 @@ public class FWorld : MonoBehaviour
 		if (FApp.HUD != null) {
 			FApp.HUD.PageGameOver.SetEarnedRewards (Result, new List<FPvpRewardInfo> (), new List<FPvpLootInfo> ());
 			FApp.HUD.PushPage (FApp.HUD.PageGameOver);
-		}
-		if (Finished != null) {
-			Finished (this);
 		}
 	}
 

@@ -243,7 +243,7 @@ public class FAssetBundleManager : MonoBehaviour {
 	/// Resources takes priority, so a bundled asset with the same path is never used.
 	/// </summary>
 	public static T Get<T>(string assetPath) where T : UnityEngine.Object {
-		T asset = Resources.Load(assetPath, typeof(T)) as T;
+		T asset = Resources.Load(assetPath) as T;
 		if(asset != null) {
 			return asset;
 		}

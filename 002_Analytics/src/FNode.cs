@@ -152,7 +152,6 @@ public class FNode
 	}
 
 	public Color ConcatenatedColor { get { return mConcatenatedColor; } }
-	public float ConcatenatedAlpha { get { return mConcatenatedAlpha; } }
 	public Vector4 ConcatenatedAdditiveTintColor { get { return mConcatenatedAdditiveTint; } }
 
 	public bool Visible
@@ -209,7 +208,6 @@ public class FNode
 
 	public FNode Container { get { return mContainer; } }
 	public bool OnStage { get { return mOnStage; } }
-	public int Depth { get { return mDepth; } }
 
 	public virtual void AddChild(FNode node)
 	{

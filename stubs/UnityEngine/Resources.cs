@@ -12,10 +12,10 @@ namespace UnityEngine
 			get { return Path.Combine (AppContext.BaseDirectory, "Resources"); }
 		}
 
-		/// <summary>The asset at the path, given without its extension; each file here is a TextAsset. Null when there is none.</summary>
+		/// <summary>The asset at the path, given without its extension: a file here is a TextAsset, anything else a prefab.</summary>
 		public static Object Load (string path)
 		{
-			return Load (path, typeof(Object));
+			return Load (path, typeof(TextAsset)) ?? Load (path, typeof(GameObject));
 		}
 
 		private static readonly Dictionary<string, GameObject> placeholders = new Dictionary<string, GameObject> ();

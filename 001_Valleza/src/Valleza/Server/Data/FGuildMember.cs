@@ -49,12 +49,6 @@ namespace Valleza.Server.Data
             mDonations[resourceName] = donated + amount;
         }
 
-        public int GetEarnedDonations(string resourceName)
-        {
-            int donated;
-            return mDonations.TryGetValue(resourceName, out donated) ? donated : 0;
-        }
-
         public bool CanKick(FGuildMember other)
         {
             return other != null && other != this && Role > other.Role;
