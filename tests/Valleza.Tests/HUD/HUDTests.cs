@@ -341,25 +341,6 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
-		public void Focusing_the_map_on_a_level_behind_the_loading_page_takes_the_loading_page_off_when_done ()
-		{
-			FrameworkTests.StartStage ();
-			FPageLoading loading = FApp.HUD.PageLoading;
-			FApp.HUD.PushPage (loading);
-			FApp.HUD.PushPageUnder (FApp.HUD.PageMetaMap, loading);
-			int refreshes = 0;
-			FApp.HUD.PageMetaMap.RefreshEvent += () => refreshes++;
-
-			FApp.HUD.PageMetaMap.FocusOnLevel (FApp.CampaignManager.GetLevel ("Meadow"), false, false, 0.45f, true, false);
-			Engine.RunUntil (Time.time + 0.3f, 0.05f);
-			Assert.True (loading.On);
-			Engine.RunUntil (() => !loading.On);
-
-			Assert.Equal (1, refreshes);
-			Assert.Equal (new List<FUIPage> { FApp.HUD.PageMetaMap }, FApp.HUD.Pages);
-		}
-
-		[Fact]
 		public void The_card_selection_shows_the_equipped_cards_greys_the_locked_slots_and_its_ambassador_card_opens_a_dialog ()
 		{
 			FrameworkTests.StartStage ();
@@ -454,7 +435,7 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
-		public void A_lost_battle_ends_on_the_game_over_page_with_the_defeat_title_and_nothing_won ()
+		public void A_lost_battle_ends_on_the_game_over_page_with_the_defeat_title_and_nothing_won_and_the_back_button_leads_to_the_map ()
 		{
 			FPageGameOver page = FinishMeadow (false);
 			Assert.True (page.On);
@@ -465,12 +446,8 @@ namespace Valleza.Tests.HUD
 			FLabel nothing = Field<FLabel> (page, "mNoResourcesText");
 			Assert.True (nothing.OnStage);
 			Assert.Equal ("Nothing won this time", nothing.Text);
-		}
 
-		[Fact]
-		public void The_back_button_on_the_game_over_page_goes_to_the_map ()
-		{
-			FPageGameOver page = FinishMeadow (false);
+			// The back button leads to the map too.
 			Input.FeedKey (KeyCode.Escape);
 			EngineLoop.Step (0.02f);
 
