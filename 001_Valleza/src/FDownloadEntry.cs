@@ -10,7 +10,6 @@ public class FDownloadEntry : CustomYieldInstruction
 	protected string mOriginalURL;
 	protected bool mSaveToCache;
 	protected float mCacheTTL;
-	protected bool mFromCache;
 	protected bool mDone;
 
 	public static FDownloadEntry Create (string url, string originalURL, bool saveToCache, float cacheTTL, bool fromCache)
@@ -20,18 +19,7 @@ public class FDownloadEntry : CustomYieldInstruction
 		entry.mOriginalURL = originalURL;
 		entry.mSaveToCache = saveToCache;
 		entry.mCacheTTL = cacheTTL;
-		entry.mFromCache = fromCache;
 		return entry;
-	}
-
-	public WWW Download
-	{
-		get { return mWWW; }
-	}
-
-	public bool FromCache
-	{
-		get { return mFromCache; }
 	}
 
 	public bool IsDone

@@ -6,10 +6,6 @@ using Valleza.Shared.Data;
 /// </summary>
 public class FGuildRewardManager
 {
-	public DateTime SeasonStartDate { get { return Guild.SeasonStartDate; } }
-
-	public int SeasonLengthMinutes { get { return Guild.SeasonLengthMinutes; } }
-
 	public void Init (DateTime seasonStartDate, int seasonLengthMinutes)
 	{
 		Guild.SeasonStartDate = seasonStartDate;

@@ -4,14 +4,6 @@
 /// </summary>
 public class FHeroRespawn
 {
-	public FHeroRespawn (FItemType heroType, int age, float respawnTime)
-	{
-		HeroType = heroType;
-		Age = age;
-		RespawnTime = respawnTime;
-		SpawnOrder = -1;
-	}
-
 	public FItemType HeroType { get; protected set; }
 
 	public int Age { get; protected set; }
@@ -23,11 +15,6 @@ public class FHeroRespawn
 	public int SpawnOrder { get; set; }
 
 	public bool Spawned { get; set; }
-
-	public void Update (float deltaTime)
-	{
-		Elapsed = UnityEngine.Mathf.Min (Elapsed + deltaTime, RespawnTime);
-	}
 
 	/// <summary>
 	/// The share of the wait gone by, 1 when it is over.

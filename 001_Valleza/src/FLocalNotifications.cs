@@ -1,23 +1,14 @@
 /// <summary>
 /// The device's local notifications: scheduled while the game is out of focus, all cancelled when it comes
-/// back.
+/// back. The device is not here, so nothing is shown.
 /// </summary>
 public static class FLocalNotifications
 {
-	static bool mScheduled;
-
-	public static bool Scheduled
-	{
-		get { return mScheduled; }
-	}
-
 	public static void ScheduleLocalNotifications ()
 	{
-		mScheduled = true;
 	}
 
 	public static void CancelAll ()
 	{
-		mScheduled = false;
 	}
 }

@@ -17,11 +17,6 @@ public partial class FMapTerritory
 	protected const float cButtonYOffset = 24f;
 	protected const float cPopupRewardHeight = 32f;
 
-	/// <summary>
-	/// How long, in seconds, the highlight of a territory to win first stays.
-	/// </summary>
-	protected const float cParticleDecayTime = 5f;
-
 	protected string mLevelName;
 	protected FCampaignLevel mCampaignLevel;
 	protected FSlicedSprite mPopupBG;
@@ -47,10 +42,6 @@ public partial class FMapTerritory
 
 	public string LevelName {
 		get { return mLevelName; }
-	}
-
-	public FCampaignLevel CampaignLevel {
-		get { return mCampaignLevel; }
 	}
 
 	public FMapTerritory (FCampaignLevel level) : base ("Territory" + level.AlternateKey)
@@ -262,19 +253,4 @@ public partial class FMapTerritory
 	}
 
 	#endregion
-
-	/// <summary>
-	/// The highlight of the territory to win first goes after cParticleDecayTime.
-	/// </summary>
-	public void Update (float deltaTime)
-	{
-		if (mObjectHighlightWrapper == null) {
-			return;
-		}
-		mParticleDelayDecayTime += deltaTime;
-		if (mParticleDelayDecayTime >= cParticleDecayTime) {
-			mObjectHighlightWrapper.Dispose ();
-			mObjectHighlightWrapper = null;
-		}
-	}
 }

@@ -13,10 +13,6 @@ public class FPageMetaMap : FUIPage
 	protected FWorldMap mWorldMap;
 	protected Dictionary<string, FMapTerritory> mTerritories = new Dictionary<string, FMapTerritory> ();
 
-	public FWorldMap WorldMap {
-		get { return mWorldMap; }
-	}
-
 	public override void HandleAddedToStage ()
 	{
 		if (mWorldMap == null) {

@@ -17,9 +17,4 @@ public class FPath
     {
         Waypoints.Add(new FPathWaypoint(p));
     }
-
-    public Vector3 End
-    {
-        get { return Waypoints[Waypoints.Count - 1].Waypoint; }
-    }
 }

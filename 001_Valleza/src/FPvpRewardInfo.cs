@@ -4,13 +4,6 @@
 /// </summary>
 public class FPvpRewardInfo
 {
-	public FPvpRewardInfo (string rewardDescription, string resourceName, int resourceAmount)
-	{
-		RewardDescription = rewardDescription;
-		ResourceName = resourceName;
-		ResourceAmount = resourceAmount;
-	}
-
 	public string RewardDescription { get; protected set; }
 
 	public string ResourceName { get; protected set; }

@@ -32,8 +32,6 @@ public class FScrollNode : FNode
 
 	public bool CanScrollY { get; set; }
 
-	public Vector2 ScrollPosition { get { return mScrollPosition; } }
-
 	public float MinScrollX { get { return 0; } }
 
 	public float MinScrollY { get { return 0; } }

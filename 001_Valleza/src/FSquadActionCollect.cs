@@ -20,7 +20,6 @@ public class FSquadActionCollect : FSquadAction
     protected float mCollectTimer;
     protected FSquadActionMove mMoveAction;
 
-    public States State { get { return mState; } }
     public FItemType CollectTargetType { get { return mTarget != null ? mTarget.Type : null; } }
     /// <summary>
     /// The resource the target holds, -1 when it names none.

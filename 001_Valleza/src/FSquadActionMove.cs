@@ -30,7 +30,6 @@ public class FSquadActionMove : FSquadAction
     protected int mRepaths;
 
     public States State { get { return mState; } }
-    public MoveTypes MoveType { get { return mMoveType; } }
     public override FSquad TargetSquad { get { return mTargetSquad; } }
     public override Vector3 TargetPosition { get { return mTargetPosition; } }
 

@@ -31,7 +31,6 @@ public class FUnit : IAnimTagResponder
     public float HitPoints { get; protected set; }
     public float MaxHitPoints { get { return Type.HitPoints; } }
     public Vector3 Position { get { return mPosition; } }
-    public Vector3 Facing { get { return mFacing; } }
     public FGameObjectWrapper GOWrapper { get { return mWrapper; } }
     public GameObject GO { get { return mWrapper != null ? mWrapper.GO : null; } }
     public string LogName { get { return Type.Name + ID.ToString(); } }

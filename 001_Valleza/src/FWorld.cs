@@ -776,10 +776,6 @@ public class FWorld : MonoBehaviour
 		mFlyoffs.Add (flyoff);
 	}
 
-	public List<FWorldFlyoffString> Flyoffs {
-		get { return mFlyoffs; }
-	}
-
 	protected void UpdateFlyoffs ()
 	{
 		for (int i = mFlyoffs.Count - 1; i >= 0; --i) {

@@ -142,17 +142,6 @@ public static class FGameObjectExtensions {
 	}
 
 	/// <summary>
-	/// Plays the clip, at the speed, on every Animation of the tree that has it.
-	/// </summary>
-	public static void PlayAnimRecursive (this GameObject obj, string anim, ref float length, float speed, bool queue) {
-		foreach (Animation animation in obj.GetComponentsInChildren<Animation> (true)) {
-			if (animation.Play (anim)) {
-				animation.speed = speed;
-			}
-		}
-	}
-
-	/// <summary>
 	/// The clip lengths come with the art, which is not here: no clip has a length.
 	/// </summary>
 	public static float GetAnimLength (this GameObject obj, string anim, float speed) {

@@ -60,12 +60,6 @@ public class FSprite : FFacetElementNode
 		set { mAnchorX = value; mMatrixIsDirty = true; }
 	}
 
-	public float AnchorY
-	{
-		get { return mAnchorY; }
-		set { mAnchorY = value; mMatrixIsDirty = true; }
-	}
-
 	public override void HandleResize()
 	{
 		if(HasConstraints() && CalculateExtents())

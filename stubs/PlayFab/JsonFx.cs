@@ -11,8 +11,6 @@ namespace PlayFab.Serialization.JsonFx
 	/// <summary>A type that writes (and may read) its own JSON.</summary>
 	public interface IJsonSerializable
 	{
-		void ReadJson (JsonReader reader);
-
 		void WriteJson (JsonWriter writer);
 	}
 

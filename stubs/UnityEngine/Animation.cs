@@ -10,9 +10,5 @@ namespace UnityEngine
 		{
 			return false;
 		}
-
-		public bool isPlaying {
-			get { return false; }
-		}
 	}
 }

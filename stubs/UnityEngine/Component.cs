@@ -21,24 +21,9 @@ namespace UnityEngine
 			return gameObject.GetComponent<T> ();
 		}
 
-		public Component GetComponent (Type type)
-		{
-			return gameObject.GetComponent (type);
-		}
-
 		public T GetComponentInChildren<T> () where T : Component
 		{
 			return gameObject.GetComponentInChildren<T> ();
-		}
-
-		public T[] GetComponentsInChildren<T> () where T : Component
-		{
-			return gameObject.GetComponentsInChildren<T> ();
-		}
-
-		public T[] GetComponentsInChildren<T> (bool includeInactive) where T : Component
-		{
-			return gameObject.GetComponentsInChildren<T> (includeInactive);
 		}
 	}
 }

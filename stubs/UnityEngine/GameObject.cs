@@ -18,19 +18,11 @@ namespace UnityEngine
 
 		public string tag { get; set; } = "Untagged";
 
-		public GameObject () : this ("New Game Object")
-		{
-		}
-
 		public GameObject (string name)
 		{
 			this.name = name;
 			transform = AddComponent<Transform> ();
 			All.Add (this);
-		}
-
-		public GameObject gameObject {
-			get { return this; }
 		}
 
 		public bool activeInHierarchy {
@@ -40,11 +32,6 @@ namespace UnityEngine
 		public void SetActive (bool value)
 		{
 			activeSelf = value;
-		}
-
-		public static GameObject Find (string name)
-		{
-			return All.Find (go => !go.destroyed && go.activeInHierarchy && go.name == name);
 		}
 
 		public T AddComponent<T> () where T : Component

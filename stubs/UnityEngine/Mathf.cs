@@ -8,7 +8,6 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Epsilon = float.Epsilon;
 
 		public static float Abs (float f) { return Math.Abs (f); }
 		public static int Abs (int i) { return Math.Abs (i); }
@@ -20,7 +19,6 @@ namespace UnityEngine
 		public static int Min (int a, int b) { return a < b ? a : b; }
 		public static float Max (float a, float b) { return a > b ? a : b; }
 		public static int Max (int a, int b) { return a > b ? a : b; }
-		public static float Floor (float f) { return (float)Math.Floor (f); }
 		/// <summary>Halves round to the even neighbour, as the engine's does.</summary>
 		public static float Round (float f) { return (float)Math.Round (f); }
 		public static int FloorToInt (float f) { return (int)Math.Floor (f); }

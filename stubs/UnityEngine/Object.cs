@@ -42,11 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Destroy (Object obj, float delay)
-		{
-			Destroy (obj);
-		}
-
 		public static void DestroyImmediate (Object obj)
 		{
 			if (obj == null || obj.destroyed) {
@@ -102,15 +97,6 @@ namespace UnityEngine
 			}
 			Object clone = (Object)original.MemberwiseClone ();
 			clone.name = original.name + "(Clone)";
-			return clone;
-		}
-
-		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = Instantiate (original);
-			Transform transform = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
-			transform.position = position;
-			transform.rotation = rotation;
 			return clone;
 		}
 

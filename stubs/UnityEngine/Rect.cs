@@ -30,9 +30,5 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public bool Contains (Vector2 point)
-		{
-			return point.x >= x && point.x < xMax && point.y >= y && point.y < yMax;
-		}
 	}
 }

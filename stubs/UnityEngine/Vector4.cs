@@ -16,7 +16,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public static Vector4 zero { get { return new Vector4 (0f, 0f, 0f, 0f); } }
 
 		public static Vector4 Lerp (Vector4 a, Vector4 b, float t)
 		{

@@ -27,8 +27,6 @@ namespace Valleza.Server.Data
                 mGuild.Levels = new Dictionary<string, Guild.Level>();
         }
 
-        public string GuildID => mGuild.GuildID;
-        public string Name => mGuild.Name;
         public List<FGuildMember> Members { get; protected set; }
         public List<FGuildRequestToJoin> RequestsToJoin { get; protected set; }
 

@@ -15,8 +15,5 @@ namespace Valleza.Shared.Data
             Repel,
             BattlegroundEdit
         }
-
-        public string GameId { get; set; }
-        public MapSubtype MapType { get; set; }
     }
 }
