@@ -96,15 +96,16 @@ public class FApp : MonoBehaviour
 			LoadDefinitions ();
 			FProfileManager.Init ();
 		}
+		// The relay for the device's messages: pause, focus, links, the native plug-ins' callbacks, and a save
+		// file changed by hand, which the player's data raises as it loads.
+		FPluginRelay.Init ();
 		ReloadPlayerData ();
 		UpgradeManager.ApplyOwnedUpgrades (PlayerData);
 		if (firstStart) {
 			FTipManager.Init ();
 		}
 
-		// The relay for the device's messages: pause, focus, links and the native plug-ins' callbacks; then
-		// the ads.
-		FPluginRelay.Init ();
+		// The ads and Facebook.
 		FChartboost.Init ();
 		FFacebook.Init (FConfig.FacebookAppID);
 
@@ -117,6 +118,9 @@ public class FApp : MonoBehaviour
 		// The session with the game's server: signs in, then fetches the player's context.
 		Valleza.Server.FServer.EstablishedSession -= LogSession;
 		Valleza.Server.FServer.EstablishedSession += LogSession;
+		// A purchase the store completes is told to the server, with its receipt.
+		FStorekit.PurchaseCompleteEvent -= TellServerOfPurchase;
+		FStorekit.PurchaseCompleteEvent += TellServerOfPurchase;
 		Valleza.Server.FServer.Init ();
 		Valleza.Server.FServer.Startup ();
 
@@ -146,6 +150,11 @@ public class FApp : MonoBehaviour
 	static void LogSession ()
 	{
 		Debug.Log ("FApp: signed in to the game's server, the player's context received (" + Valleza.Server.FServer.Auth.DisplayName + ")");
+	}
+
+	static void TellServerOfPurchase (PurchaseCompleteEventData data, bool fakePurchase)
+	{
+		Valleza.Server.FServer.Player.PurchaseGems (data);
 	}
 
 	/// <summary>

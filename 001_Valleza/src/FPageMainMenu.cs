@@ -33,28 +33,35 @@ public class FPageMainMenu : FUIPage
 	}
 
 	/// <summary>
-	/// Play is enabled once the session is established; the status line names the session's state.
+	/// Play is enabled once the session is established, and once it failed, to sign in again; the status line
+	/// names the session's state.
 	/// </summary>
 	public void UpdateButtonState ()
 	{
-		mPlayButton.Enable (FServer.CurrentEstablishState == FServer.EstablishState.Established);
+		mPlayButton.Enable (FServer.HaveEstablished || FServer.CurrentEstablishState == FServer.EstablishState.Failed);
 		mStatusText.Text = FLoc.GetString ("MainMenu.Server." + FServer.CurrentEstablishState);
 	}
 
 	/// <summary>
-	/// Brings the player back to the main menu, saying why unless told not to.
+	/// Brings the player back to the main menu, saying why; told not to, it signs in again by itself.
 	/// </summary>
 	public void HandleConnectionLost (FServer.ConnectionLostReason reason, bool skipDialog)
 	{
 		FApp.HUD.PushPage (this);
 		UpdateButtonState ();
-		if (!skipDialog) {
+		if (skipDialog) {
+			FServer.Reconnect ();
+		} else {
 			FApp.HUD.OpenOkDialog (FLoc.GetString ("ConnectionLost.Title"), FLoc.GetString ("ConnectionLost." + reason), this);
 		}
 	}
 
 	protected void HandlePlayButton (FUIButton button, FTouch touch)
 	{
+		if (!FServer.HaveEstablished) {
+			FServer.Reconnect ();
+			return;
+		}
 		FApp.HUD.PushPage (FApp.HUD.PageMetaMap);
 	}
 }

@@ -1,6 +1,8 @@
 // Stand-in for the game's server: a plain stand-in that lets the game's session run. It listens on
 // 127.0.0.1 and answers each POST /api/v1/command batch command by command: an InitCommand gets a new
-// player's context, named as the session last set its name; every other command is valid, with no delta.
+// player's context, named as the session last set its name; a PurchaseGemsCommand is not valid, as a store's
+// receipt cannot be verified here, unless a test's own call (AcceptTestPurchase) lets one through; every other
+// command is valid, with no delta.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +25,7 @@ namespace GameServer
 
 		private readonly HttpListener listener = new HttpListener ();
 		private readonly Dictionary<string, string> names = new Dictionary<string, string> ();
+		private static readonly HashSet<string> acceptedPurchases = new HashSet<string> ();
 
 		public int Port { get; private set; }
 
@@ -39,6 +42,14 @@ namespace GameServer
 			listener.Prefixes.Add ("http://127.0.0.1:" + port + "/");
 			listener.Start ();
 			new Thread (Serve) { IsBackground = true }.Start ();
+		}
+
+		/// <summary>For tests only: the next PurchaseGemsCommand for the product is accepted, once.</summary>
+		public static void AcceptTestPurchase (string productId)
+		{
+			lock (acceptedPurchases) {
+				acceptedPurchases.Add (productId);
+			}
 		}
 
 		public string Uri {
@@ -110,6 +121,12 @@ namespace GameServer
 					SeasonLengthMinutes = SeasonLengthMinutes,
 					ServerTunedVariables = new List<FServerTunedVariable> ()
 				};
+			}
+			PurchaseGemsCommand purchase = command as PurchaseGemsCommand;
+			if (purchase != null) {
+				lock (acceptedPurchases) {
+					return new CommandResult (acceptedPurchases.Remove (purchase.ProductId) ? Validity.Success : new Validity ("ReceiptNotVerified"));
+				}
 			}
 			SetUsernameCommand setName = command as SetUsernameCommand;
 			if (setName != null) {

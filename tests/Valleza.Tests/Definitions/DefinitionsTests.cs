@@ -177,6 +177,11 @@ namespace Valleza.Tests.Definitions
 				File.WriteAllText (file, File.ReadAllText (file).Replace ("Gold=\"42\"", "Gold=\"99999\""));
 				FApp.ReloadPlayerData ();
 				Assert.Equal (1, badHashes);
+
+				// At the next start, the relay hears of it.
+				EngineLoop.Reset ();
+				Engine.StartApp ();
+				Assert.True (FPluginRelay.Instance.BadHashHackFlag);
 			} finally {
 				FSaveFile.BadHashEvent -= counted;
 			}

@@ -322,9 +322,10 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
-		public void A_lost_connection_brings_back_the_main_menu_with_play_off_and_a_dialog_saying_why ()
+		public void A_lost_connection_brings_back_the_main_menu_with_a_dialog_saying_why_and_play_signs_in_again ()
 		{
 			FrameworkTests.StartStage ();
+			Engine.RunUntil (() => Valleza.Server.FServer.HaveEstablished);
 			FApp.HUD.PushPage (FApp.HUD.PageGame);
 
 			Valleza.Server.FServer.RestartGame (Valleza.Server.FServer.ConnectionLostReason.NoConnection);
@@ -333,11 +334,14 @@ namespace Valleza.Tests.HUD
 			Assert.Equal (2, pages.Count);
 			Assert.Same (FApp.HUD.PageMainMenu, pages [0]);
 			Assert.IsType<FPageOkDialog> (pages [1]);
-			Assert.False (Field<FUIButton> (FApp.HUD.PageMainMenu, "mPlayButton").Enabled);
 
-			Valleza.Server.FServer.RestartGame (Valleza.Server.FServer.ConnectionLostReason.ReestablishRequested, true);
+			Input.FeedKey (KeyCode.Escape);
 			Engine.RunUntil (() => FApp.HUD.Pages.Count == 1);
-			Assert.Same (FApp.HUD.PageMainMenu, FApp.HUD.Pages [0]);
+			FUIButton play = Field<FUIButton> (FApp.HUD.PageMainMenu, "mPlayButton");
+			Tap (play.Position);
+			Assert.False (play.Enabled);
+			Engine.RunUntil (() => Valleza.Server.FServer.HaveEstablished);
+			Assert.True (play.Enabled);
 		}
 
 		[Fact]

@@ -27,13 +27,14 @@ namespace Valleza.Tests.Server
 		}
 
 		[Fact]
-		public void Reconnect_fetches_the_context_again_and_keeps_the_name_the_server_was_given ()
+		public void Coming_back_from_the_background_signs_in_again_and_keeps_the_name_the_server_was_given ()
 		{
 			Session.Establish ();
 			string name = FServer.Auth.DisplayName;
 			Engine.RunUntil (() => !FServer.Client.HasOutstandingBatch ());
 
-			FServer.Reconnect ();
+			UnityEngine.EngineLoop.Pause (true);
+			UnityEngine.EngineLoop.Pause (false);
 			Assert.False (FServer.HaveEstablished);
 			Engine.RunUntil (() => FServer.HaveEstablished);
 			Assert.Equal (name, FServer.Auth.DisplayName);

@@ -22,7 +22,6 @@ namespace Valleza.Tests.Store
 			// Back again, the server takes up its session from the main menu.
 			EngineLoop.Pause (false);
 			Assert.False (FLocalNotifications.Scheduled);
-			Assert.Equal (Valleza.Server.FServer.EstablishState.Failed, Valleza.Server.FServer.CurrentEstablishState);
 			Assert.Contains (FApp.HUD.PageMainMenu, FApp.HUD.Pages);
 		}
 

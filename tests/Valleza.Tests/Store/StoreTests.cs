@@ -60,6 +60,22 @@ namespace Valleza.Tests.Store
 		}
 
 		[Fact]
+		public void A_purchase_is_told_to_the_server_which_refuses_its_receipt_unless_the_test_lets_it_accept ()
+		{
+			Server.Session.Establish ();
+			GameServer.GameServer.AcceptTestPurchase ("gems_small");
+			GoogleIAB.SetTestPurchase ("gems_small");
+			FStorekit.Purchase ("gems_small");
+			Engine.RunUntil (() => !Valleza.Server.FServer.Client.HasOutstandingBatch ());
+			Assert.True (Valleza.Server.FServer.HaveEstablished);
+
+			GoogleIAB.SetTestPurchase ("gems_small");
+			FStorekit.Purchase ("gems_small");
+			Engine.RunUntil (() => !Valleza.Server.FServer.Client.HasOutstandingBatch ());
+			Assert.Equal (Valleza.Server.FServer.EstablishState.Failed, Valleza.Server.FServer.CurrentEstablishState);
+		}
+
+		[Fact]
 		public void Purchases_left_in_the_store_are_restored_and_a_pack_bought_once_is_given_once ()
 		{
 			Engine.Restart ();
