@@ -44,6 +44,11 @@ public class FCampaignLevel : FCampaignLevelBase
 		if (root == null) {
 			return false;
 		}
+		foreach (XmlElement element in root.SelectNodes ("StoryEventSet")) {
+			FStoryEventSet set = new FStoryEventSet ();
+			set.LoadXml (element);
+			StoryEventSets.Add (set);
+		}
 		return LoadLevelXml (root);
 	}
 

@@ -151,12 +151,17 @@ public class FHUD : FNode
 	}
 
 	/// <summary>
-	/// The back button goes to the page on top.
+	/// With the frame-rate graph on (FConfig.ShowFPSGraph), the debug page stays over the other pages.
+	/// The back button goes to the page on top of the others.
 	/// </summary>
 	protected override void HandleUpdate ()
 	{
 		base.HandleUpdate ();
+		if (FConfig.ShowFPSGraph && mChildNodes.IndexOf (PageDebug) != mChildNodes.Count - 1) {
+			ShowPage (PageDebug, mChildNodes.Count);
+		}
 		List<FUIPage> pages = Pages;
+		pages.Remove (PageDebug);
 		if (Input.GetKeyDown (KeyCode.Escape) && pages.Count > 0) {
 			pages [pages.Count - 1].HandleAndroidBackButton ();
 		}

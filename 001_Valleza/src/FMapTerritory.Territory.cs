@@ -211,12 +211,19 @@ public partial class FMapTerritory
 	#region Buttons
 
 	/// <summary>
-	/// Starts the level's battle: a story level as a story, any other as a town.
+	/// Starts the level's battle: a story level as a story, which tells the first of its story sets
+	/// whose requirements the player meets; any other as a town.
 	/// </summary>
 	protected void HandlePlayButton (FUIButton button, FTouch touch)
 	{
 		DisablePopupOld ();
 		FWorld.StartLevel (mCampaignLevel, mCampaignLevel.IsStoryLevel ? FWorld.MapSubtype.Story : FWorld.MapSubtype.Town);
+		if (mCampaignLevel.IsStoryLevel) {
+			mStoryEventToShow = mCampaignLevel.StoryEventSets.FindIndex (set => set.CheckRequirements (new FLootContext (FApp.PlayerData.HumanPlayer)));
+			if (mStoryEventToShow >= 0) {
+				FApp.HUD.PageStoryPopup.ShowStory (mCampaignLevel.StoryEventSets [mStoryEventToShow]);
+			}
+		}
 	}
 
 	protected void HandleEditButton (FUIButton button, FTouch touch)

@@ -7,4 +7,15 @@ public class FPageDebug : FUIPage
 		: base (name)
 	{
 	}
+
+	/// <summary>
+	/// The frame-rate graph is built once the atlases are in; the page takes it then.
+	/// </summary>
+	protected override void HandleUpdate ()
+	{
+		base.HandleUpdate ();
+		if (FFPSGraph.Instance != null && FFPSGraph.Instance.Graph != null && FFPSGraph.Instance.Graph.Container != this) {
+			FFPSGraph.PageDebugInit (this);
+		}
+	}
 }

@@ -10,10 +10,52 @@ public class FPageStoryPopup : FUIPage
 
 	protected int mCurrentIndex;
 
+	protected FLabel mStoryText;
+
+	protected FUIButton mNextButton;
+
 	public FPageStoryPopup (string name)
 		: base (name)
 	{
 		DarkenLowerPages = true;
+	}
+
+	public override void Initialize ()
+	{
+		base.Initialize ();
+		mStoryText = new FLabel (FHUD.DefaultFontStyle, string.Empty, FHUD.BodyFontSize, true);
+		mStoryText.ClipAndWrap (true);
+		mStoryText.AddSimpleConstraintX (600, null, Sides.Center, Sides.Center, 0);
+		mStoryText.AddSimpleConstraintY (120, null, Sides.Bottom, Sides.Bottom, 120);
+		AddChild (mStoryText);
+		mNextButton = new FUIButton ("StoryNext");
+		mNextButton.SetBackground (FHUD.DefaultButtonBGImage, false);
+		mNextButton.SetText (FLoc.GetString ("Next", false), FHUD.DefaultButtonFontStyle, FHUD.DefaultButtonPtSize, 14);
+		mNextButton.HandleRelease += (button, touch) => AdvanceStory (false);
+		mNextButton.AddSimpleConstraintX (200, null, Sides.Center, Sides.Center, 0);
+		mNextButton.AddSimpleConstraintY (FHUD.DefaultButtonHeight, null, Sides.Bottom, Sides.Bottom, 20);
+	}
+
+	/// <summary>
+	/// Shows the set's events over the other pages, from the first.
+	/// </summary>
+	public void ShowStory (FStoryEventSet set)
+	{
+		mStories = new List<FStoryEvent> (set.StoryEvents);
+		mCurrentIndex = 0;
+		FApp.HUD.PushPage (this);
+		ShowCurrentStory ();
+	}
+
+	protected void ShowCurrentStory ()
+	{
+		FStoryEvent story = GetCurrentStory ();
+		mStoryText.Text = story.Text;
+		if (FUtil.Valid (story.ButtonName)) {
+			mNextButton.RemoveFromContainer ();
+		} else {
+			AddChild (mNextButton);
+		}
 	}
 
 	public FStoryEvent GetCurrentStory ()
@@ -41,6 +83,8 @@ public class FPageStoryPopup : FUIPage
 		if (skip || mCurrentIndex >= mStories.Count) {
 			mStories.Clear ();
 			FApp.HUD.PopPage (this);
+		} else {
+			ShowCurrentStory ();
 		}
 	}
 }

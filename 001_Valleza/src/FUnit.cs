@@ -243,6 +243,7 @@ public class FUnit : IAnimTagResponder
             case AnimTagTypes.Data: AI.ProcessDataTag(tag as FAnimTagData); break;
             case AnimTagTypes.Spawn: FImpactEffect.ProcessSpawnTag(tag as FAnimTagSpawn, this); break;
             case AnimTagTypes.ImpactEffect: FImpactEffect.ProcessImpactEffectTag(tag as FAnimTagImpactEffect, this); break;
+            case AnimTagTypes.CallMethod: GetType().GetMethod((tag as FAnimTagCallMethod).MethodName)?.SafeInvoke(this, (tag as FAnimTagCallMethod).Params); break;
         }
     }
 

@@ -49,6 +49,25 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
+		public void With_ShowFPSGraph_on_the_frame_rate_graph_is_on_the_debug_page_over_the_others ()
+		{
+			Engine.Restart ();
+			FApp.ReadConfig ();
+			FConfig.ShowFPSGraph = true;
+			try {
+				Engine.StartApp ();
+				Engine.RunUntil (() => !FApp.HUD.PageLoading.On);
+				EngineLoop.Step (0.1f);
+
+				Assert.Equal (new List<FUIPage> { FApp.HUD.PageMainMenu, FApp.HUD.PageDebug }, FApp.HUD.Pages);
+				Assert.Equal (FApp.HUD.PageDebug, FFPSGraph.Instance.Graph.Container);
+				Assert.NotEmpty (FFPSGraph.Instance.Graph.Points);
+			} finally {
+				FConfig.ShowFPSGraph = false;
+			}
+		}
+
+		[Fact]
 		public void An_ok_dialog_opens_over_the_page_and_its_OK_button_closes_it ()
 		{
 			FrameworkTests.StartStage ();

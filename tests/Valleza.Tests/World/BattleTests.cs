@@ -175,6 +175,22 @@ namespace Valleza.Tests.World
 		}
 
 		[Fact]
+		public void A_CallMethod_tag_on_an_attack_animation_calls_its_method_on_the_unit ()
+		{
+			FWorld world = StartMeadow ();
+			FUnit knight = Squad (world, "KnightSquad").Units [0].Unit;
+			System.Xml.XmlDocument xml = new System.Xml.XmlDocument ();
+			xml.LoadXml ("<Tag Type='CallMethod' Time='0.1' Name='Heal' FloatParam='4'/>");
+			knight.GOWrapper.AnimDef.SelectForType (FAnimDefManager.GetAnimTypeID ("Attack")).Tags.Insert (0, FAnimTag.CreateFromXml (xml.DocumentElement));
+			knight.TakeDamage (10f, null);
+
+			Assert.True (knight.AI.DoPlayAnim (0f, "Attack", false, 1f, -1, -1));
+			Engine.RunUntil (Time.time + 0.2f);
+
+			Assert.Equal (knight.MaxHitPoints - 6f, knight.HitPoints);
+		}
+
+		[Fact]
 		public void Birds_fly_to_a_cruise_height_and_wander_over_the_map ()
 		{
 			FWorld world = StartMeadow ();
@@ -198,7 +214,7 @@ namespace Valleza.Tests.World
 		}
 
 		[Fact]
-		public void A_level_started_from_its_territory_on_the_world_map_runs_its_battle_to_the_end ()
+		public void A_level_started_from_its_territory_on_the_world_map_tells_its_story_and_runs_its_battle_to_the_end ()
 		{
 			Engine.Restart ();
 			Engine.StartApp ();
@@ -214,6 +230,15 @@ namespace Valleza.Tests.World
 			Assert.NotNull (FApp.World);
 			Assert.Equal ("Meadow", FApp.World.Name);
 			Assert.Null (meadow.Popup);
+			// Its story shows over the game page, and Next steps through it to the end.
+			FPageStoryPopup story = FApp.HUD.PageStoryPopup;
+			Assert.Equal (new List<FUIPage> { FApp.HUD.PageGame, story }, FApp.HUD.Pages);
+			Assert.Equal ("Bandits have come down to the meadow.", story.GetCurrentStory ().Text);
+			FUIButton next = (FUIButton)typeof (FPageStoryPopup).GetField ("mNextButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (story);
+			TapNode (next);
+			Assert.Equal ("Drive them out, and the valley is ours.", story.GetCurrentStory ().Text);
+			TapNode (next);
+			Assert.False (story.On);
 			Engine.RunUntil (() => FApp.World.Over, 0.1f, 60);
 			Assert.Equal (FWorld.OverStates.Win, FApp.World.GameFinishState);
 		}
