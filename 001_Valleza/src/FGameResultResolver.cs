@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using Valleza.Server.Data;
 
 /// <summary>
-/// What a level's end gives the player: the cards of the level's win loot table (and of its first
-/// win table the first time), or of its loss table. With apply, the loot goes to the player's data
+/// What a level's end gives the player: the cards of the level's win loot table (its first win
+/// table the first time), or of its loss table. With apply, the loot goes to the player's data
 /// and a win counts towards owning the level; without, it is only worked out, as a territory's
 /// popup shows it before the battle. The battle's score and counts come along for the result's
 /// screens; the loot does not depend on them.
@@ -27,10 +27,6 @@ public static class FGameResultResolver
         List<string> tables = new List<string>();
         if (won)
         {
-            if (playerData.GetLevelWins(level.AlternateKey) == 0 && FUtil.Valid(level.FirstWinLootTableName))
-            {
-                tables.Add(level.FirstWinLootTableName);
-            }
             tables.Add(level.GetWinLootTableName(playerData, mapType));
         }
         else if (!surrendered)

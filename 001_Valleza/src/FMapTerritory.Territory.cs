@@ -87,10 +87,15 @@ public partial class FMapTerritory
 	#region Popup
 
 	/// <summary>
-	/// The popup's background over the territory, in the territory's container, made once.
+	/// The popup's background over the territory, in the territory's container, made once; the
+	/// entries and reward rows of its last opening go.
 	/// </summary>
 	protected void EnablePopupBG ()
 	{
+		foreach (FNode entry in mPopupEntries) {
+			entry.RemoveFromContainer ();
+		}
+		mPopupEntries.Clear ();
 		if (mPopupBG == null) {
 			mPopupBG = new FSlicedSprite ("TerritoryPopup", "VectorBox05.png");
 			mPopupNodeBox = new FNode ("TerritoryPopupBox");

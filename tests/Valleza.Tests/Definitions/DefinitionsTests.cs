@@ -55,9 +55,9 @@ namespace Valleza.Tests.Definitions
 			Assert.Equal ("Ridge", ridge.AlternateKey);
 			Assert.Equal ("The Meadow", meadow.VisibleName (FWorld.MapSubtype.None));
 			Assert.Equal (5000, meadow.GoldScore);
-			Assert.True (meadow.IsStoryLevel && ridge.IsBattlegroundLevel);
+			Assert.True (meadow.IsStoryLevel && !ridge.IsBattlegroundLevel);
 			Assert.Equal (2, meadow.WinsToOwn);
-			Assert.Equal (new List<string> { "Ridge" }, FApp.CampaignManager.BattlegroundLevelNames);
+			Assert.Empty (FApp.CampaignManager.BattlegroundLevelNames);
 			Assert.Equal (ridge, FApp.CampaignManager.FindBootLevelWithName ("RidgeHard"));
 			Assert.Equal (2500, ridge.PossibleUpgrades [0].Cost);
 			Assert.Equal ("StarterPack", ridge.PossibleUpgrades [0].LootTable);

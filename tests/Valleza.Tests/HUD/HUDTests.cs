@@ -400,8 +400,6 @@ namespace Valleza.Tests.HUD
 			foreach (FSquad squad in world.Squads.FindAll (s => s.IsAttackableType () && (win ? s.Player != world.ControlPlayer : s.Player == world.ControlPlayer))) {
 				squad.Kill (null, null);
 			}
-			// The first win of the Meadow wins a Knight card, shown when the card is new to the player.
-			FApp.CardManager.GetCard ("Knight").SetNew (win);
 			Engine.RunUntil (() => world.Over);
 			EngineLoop.Step (0.02f);
 			return FApp.HUD.PageGameOver;
@@ -417,10 +415,11 @@ namespace Valleza.Tests.HUD
 			Assert.False (Field<FNode> (page, "mObjectivesFrame").OnStage);
 			FUIScrollList items = Field<FUIScrollList> (page, "mItems");
 			Assert.Equal (1, items.GetNumItems ());
-			Assert.Same (FApp.CardManager.GetCard ("Knight"), Field<FCardDisplay> (items.GetItem (0), "mCardDisplay").Card);
+			// The first win of the Meadow wins an Archer card, new to the player.
+			Assert.Same (FApp.CardManager.GetCard ("Archer"), Field<FCardDisplay> (items.GetItem (0), "mCardDisplay").Card);
 			Assert.True (FApp.HUD.PageCelebrateHeroUpgrade.HasCards ());
 
-			// Once the items are in, the new hero is celebrated over the page, until its own Continue.
+			// Once the items are in, the new card is celebrated over the page, until its own Continue.
 			Engine.RunUntil (Time.time + 3f, 0.05f);
 			Assert.True (FApp.HUD.PageCelebrateHeroUpgrade.On);
 			FUIButton button = Field<FUIButton> (page, "mContinueButton");

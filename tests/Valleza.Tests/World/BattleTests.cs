@@ -51,9 +51,9 @@ namespace Valleza.Tests.World
 			Assert.False (bandits.Alive);
 			Assert.DoesNotContain (bandits, world.Squads);
 			Assert.True (knights.Units.Exists (u => u.Unit.HitPoints < u.Unit.MaxHitPoints) || knights.Units.Count < 4);
-			// The win counts towards owning the level, and its first win loot is the player's.
+			// The win counts towards owning the level, and its first win loot, rolled once, is the player's.
 			Assert.Equal (1, FApp.PlayerData.GetLevelWins ("Meadow"));
-			Assert.Contains (FApp.CardManager.GetCard ("Knight"), world.Result.cards.Keys);
+			Assert.Equal (1, world.Result.cards [FApp.CardManager.GetCard ("Archer")]);
 		}
 
 		static void Tap (FWorld world, Vector3 worldPosition)
