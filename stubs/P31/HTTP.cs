@@ -1,4 +1,4 @@
-// Stand-in for the HTTP request class the plug-in relay uses: a real GET or POST, sent in the background.
+// Stand-in for the HTTP request class the plug-in relay uses: a real GET or POST, answered on the engine's next frame.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -20,7 +20,7 @@ namespace P31
 				this.url = url;
 			}
 
-			/// <summary>Sends the request; the callback gets the response, on a background thread, once it is in.</summary>
+			/// <summary>Sends the request; the callback gets the response on the engine's first frame after it is in.</summary>
 			public void Send (Action<Response> callback)
 			{
 				HttpRequestMessage message = new HttpRequestMessage (new HttpMethod (method), url);
@@ -32,7 +32,7 @@ namespace P31
 						}
 					} catch (HttpRequestException) {
 					}
-					callback (response);
+					UnityEngine.EngineLoop.RunOnNextFrame (() => callback (response));
 				});
 			}
 		}

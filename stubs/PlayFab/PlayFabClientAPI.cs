@@ -15,6 +15,10 @@ namespace PlayFab
 
 		public static void LogEvent (LogEventRequest request, LogEventCallback resultCallback, ErrorCallback errorCallback)
 		{
+			if (currentPlayer == null) {
+				errorCallback (new PlayFabError { Error = PlayFabErrorCode.NotAuthenticated, ErrorMessage = "Not signed in" });
+				return;
+			}
 			lock (LoggedEvents) {
 				LoggedEvents.Add (request);
 			}

@@ -11,6 +11,11 @@ namespace UnityEngine
 			get { return gameObject.transform; }
 		}
 
+		public override string name {
+			get { return gameObject.name; }
+			set { gameObject.name = value; }
+		}
+
 		public string tag {
 			get { return gameObject.tag; }
 			set { gameObject.tag = value; }

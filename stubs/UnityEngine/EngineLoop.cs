@@ -1,4 +1,5 @@
 // Stand-in for the engine's player loop: runs the frames of every live GameObject. The host drives it.
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 
@@ -6,11 +7,32 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		/// <summary>One frame: time moves on by deltaTime, then each enabled behaviour runs, then each one's LateUpdate.</summary>
+		private static readonly List<System.Action> nextFrame = new List<System.Action> ();
+
+		/// <summary>Has the next frame run the action, on the frame loop's thread; any thread may hand one in.</summary>
+		internal static void RunOnNextFrame (System.Action action)
+		{
+			lock (nextFrame) {
+				nextFrame.Add (action);
+			}
+		}
+
+		/// <summary>
+		/// One frame: time moves on by deltaTime, what other threads handed in runs, then each enabled behaviour, then
+		/// each one's LateUpdate.
+		/// </summary>
 		public static void Step (float deltaTime)
 		{
 			Time.Advance (deltaTime);
 			Input.NextFrame ();
+			System.Action[] handedIn;
+			lock (nextFrame) {
+				handedIn = nextFrame.ToArray ();
+				nextFrame.Clear ();
+			}
+			foreach (System.Action action in handedIn) {
+				action ();
+			}
 			ForEachBehaviour (true, behaviour => behaviour.RunFrame ());
 			ForEachBehaviour (true, behaviour => behaviour.Invoke ("LateUpdate"));
 			Object.DestroyPending ();

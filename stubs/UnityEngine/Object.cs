@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		private static readonly List<Object> pendingDestroy = new List<Object> ();
 
-		public string name { get; set; }
+		public virtual string name { get; set; }
 
 		internal bool destroyed;
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using PlayFab;
 using UnityEngine;
 using ValviLix.Analytics;
 using ValviLix.External.Analytics;
@@ -107,6 +109,24 @@ namespace Valleza.Tests.Analytics
 
 			Assert.Equal (new[] { "one", "two", "two" }, sender.Sent);
 			Assert.Equal (1, queue.Count ());
+		}
+
+		[Fact]
+		public void A_PlayFab_event_refused_while_no_one_is_signed_in_is_sent_again_after_the_sign_in ()
+		{
+			string path = Path.Combine (Engine.Restart (), "Valvilix", "analytics-queue-playfab");
+			typeof(PlayFabClientAPI).GetField ("currentPlayer", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
+			MonoSingleton<ValviLixInit>.inst.LogAnalyticsRecord (Record ("signed_out"));
+			Engine.RunUntil (5.5f);
+			Engine.RunUntil (() => File.Exists (path) && File.ReadAllText (path).Contains ("signed_out"), 0.01f);
+
+			// Refused at the first dispatch; the game's start then signs in, and the retry comes 30 seconds later.
+			Engine.RunUntil (15.2f);
+			Engine.StartApp ();
+			Engine.RunUntil (44.5f, 0.5f);
+			Assert.Contains ("signed_out", File.ReadAllText (path));
+			Engine.RunUntil (45.5f);
+			Assert.DoesNotContain ("signed_out", File.ReadAllText (path));
 		}
 
 		[Fact]

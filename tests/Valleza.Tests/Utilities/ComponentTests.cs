@@ -15,6 +15,15 @@ namespace Valleza.Tests.Utilities
 			return material;
 		}
 
+		private static SkinnedMeshRenderer Skinned (params string[] boneNames)
+		{
+			SkinnedMeshRenderer skin = new GameObject ("Body").AddComponent<SkinnedMeshRenderer> ();
+			skin.sharedMesh = new Mesh ();
+			skin.bones = System.Array.ConvertAll (boneNames, name => new GameObject (name).transform);
+			skin.rootBone = skin.bones [0];
+			return skin;
+		}
+
 		[Fact]
 		public void A_cleanup_helper_destroys_its_objects_with_its_owner ()
 		{
@@ -28,6 +37,22 @@ namespace Valleza.Tests.Utilities
 			EngineLoop.Step (0.1f);
 
 			Assert.False (effect);
+		}
+
+		[Fact]
+		public void A_skeleton_is_remapped_onto_the_bones_of_the_same_names_with_its_attachments ()
+		{
+			Engine.Restart ();
+			SkinnedMeshRenderer source = Skinned ("Hip", "Arm");
+			SkinnedMeshRenderer dest = Skinned ("Arm", "Hip");
+			Transform sword = new GameObject ("Sword").transform;
+			sword.SetParent (source.bones [1], false);
+
+			FSkeletonRemapInfo remap = FSkeletonRemap.CreateSkeletonRemap (source, dest);
+
+			Assert.Same (dest.bones [1], remap.RootBone);
+			Assert.Equal (new[] { dest.bones [1], dest.bones [0] }, remap.BoneList);
+			Assert.Same (dest.bones [0], sword.parent);
 		}
 
 		[Fact]
