@@ -78,10 +78,15 @@ public partial class FMapTerritory
 	#region Popup
 
 	/// <summary>
-	/// The popup's background over the territory, in the territory's container, made once.
+	/// The popup's background over the territory, in the territory's container, made once; the
+	/// entries and reward rows of its last opening go.
 	/// </summary>
 	protected void EnablePopupBG ()
 	{
+		foreach (FNode entry in mPopupEntries) {
+			entry.RemoveFromContainer ();
+		}
+		mPopupEntries.Clear ();
 		if (mPopupBG == null) {
 			mPopupBG = new FSlicedSprite ("TerritoryPopup", "VectorBox05.png");
 			mPopupNodeBox = new FNode ("TerritoryPopupBox");
@@ -202,12 +207,19 @@ public partial class FMapTerritory
 	#region Buttons
 
 	/// <summary>
-	/// Starts the level's battle: a story level as a story, any other as a town.
+	/// Starts the level's battle: a story level as a story, which tells the first of its story sets
+	/// whose requirements the player meets; any other as a town.
 	/// </summary>
 	protected void HandlePlayButton (FUIButton button, FTouch touch)
 	{
 		DisablePopupOld ();
 		FWorld.StartLevel (mCampaignLevel, mCampaignLevel.IsStoryLevel ? FWorld.MapSubtype.Story : FWorld.MapSubtype.Town);
+		if (mCampaignLevel.IsStoryLevel) {
+			mStoryEventToShow = mCampaignLevel.StoryEventSets.FindIndex (set => set.CheckRequirements (new FLootContext (FApp.PlayerData.HumanPlayer)));
+			if (mStoryEventToShow >= 0) {
+				FApp.HUD.PageStoryPopup.ShowStory (mCampaignLevel.StoryEventSets [mStoryEventToShow]);
+			}
+		}
 	}
 
 	protected void HandleEditButton (FUIButton button, FTouch touch)

@@ -49,6 +49,25 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
+		public void With_ShowFPSGraph_on_the_frame_rate_graph_is_on_the_debug_page_over_the_others ()
+		{
+			Engine.Restart ();
+			FApp.ReadConfig ();
+			FConfig.ShowFPSGraph = true;
+			try {
+				Engine.StartApp ();
+				Engine.RunUntil (() => !FApp.HUD.PageLoading.On);
+				EngineLoop.Step (0.1f);
+
+				Assert.Equal (new List<FUIPage> { FApp.HUD.PageMainMenu, FApp.HUD.PageDebug }, FApp.HUD.Pages);
+				Assert.Equal (FApp.HUD.PageDebug, FFPSGraph.Instance.Graph.Container);
+				Assert.NotEmpty (FFPSGraph.Instance.Graph.Points);
+			} finally {
+				FConfig.ShowFPSGraph = false;
+			}
+		}
+
+		[Fact]
 		public void An_ok_dialog_opens_over_the_page_and_its_OK_button_closes_it ()
 		{
 			FrameworkTests.StartStage ();
@@ -322,9 +341,10 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
-		public void A_lost_connection_brings_back_the_main_menu_with_play_off_and_a_dialog_saying_why ()
+		public void A_lost_connection_brings_back_the_main_menu_with_a_dialog_saying_why_and_play_signs_in_again ()
 		{
 			FrameworkTests.StartStage ();
+			Engine.RunUntil (() => Valleza.Server.FServer.HaveEstablished);
 			FApp.HUD.PushPage (FApp.HUD.PageGame);
 
 			Valleza.Server.FServer.RestartGame (Valleza.Server.FServer.ConnectionLostReason.NoConnection);
@@ -333,11 +353,14 @@ namespace Valleza.Tests.HUD
 			Assert.Equal (2, pages.Count);
 			Assert.Same (FApp.HUD.PageMainMenu, pages [0]);
 			Assert.IsType<FPageOkDialog> (pages [1]);
-			Assert.False (Field<FUIButton> (FApp.HUD.PageMainMenu, "mPlayButton").Enabled);
 
-			Valleza.Server.FServer.RestartGame (Valleza.Server.FServer.ConnectionLostReason.ReestablishRequested, true);
+			Input.FeedKey (KeyCode.Escape);
 			Engine.RunUntil (() => FApp.HUD.Pages.Count == 1);
-			Assert.Same (FApp.HUD.PageMainMenu, FApp.HUD.Pages [0]);
+			FUIButton play = Field<FUIButton> (FApp.HUD.PageMainMenu, "mPlayButton");
+			Tap (play.Position);
+			Assert.False (play.Enabled);
+			Engine.RunUntil (() => Valleza.Server.FServer.HaveEstablished);
+			Assert.True (play.Enabled);
 		}
 
 		[Fact]
@@ -400,8 +423,6 @@ namespace Valleza.Tests.HUD
 			foreach (FSquad squad in world.Squads.FindAll (s => s.IsAttackableType () && (win ? s.Player != world.ControlPlayer : s.Player == world.ControlPlayer))) {
 				squad.Kill (null, null);
 			}
-			// The first win of the Meadow wins a Knight card, shown when the card is new to the player.
-			FApp.CardManager.GetCard ("Knight").SetNew (win);
 			Engine.RunUntil (() => world.Over);
 			EngineLoop.Step (0.02f);
 			return FApp.HUD.PageGameOver;
@@ -417,10 +438,11 @@ namespace Valleza.Tests.HUD
 			Assert.False (Field<FNode> (page, "mObjectivesFrame").OnStage);
 			FUIScrollList items = Field<FUIScrollList> (page, "mItems");
 			Assert.Equal (1, items.GetNumItems ());
-			Assert.Same (FApp.CardManager.GetCard ("Knight"), Field<FCardDisplay> (items.GetItem (0), "mCardDisplay").Card);
+			// The first win of the Meadow wins an Archer card, new to the player.
+			Assert.Same (FApp.CardManager.GetCard ("Archer"), Field<FCardDisplay> (items.GetItem (0), "mCardDisplay").Card);
 			Assert.True (FApp.HUD.PageCelebrateHeroUpgrade.HasCards ());
 
-			// Once the items are in, the new hero is celebrated over the page, until its own Continue.
+			// Once the items are in, the new card is celebrated over the page, until its own Continue.
 			Engine.RunUntil (Time.time + 3f, 0.05f);
 			Assert.True (FApp.HUD.PageCelebrateHeroUpgrade.On);
 			FUIButton button = Field<FUIButton> (page, "mContinueButton");
