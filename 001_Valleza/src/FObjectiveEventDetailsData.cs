@@ -10,13 +10,6 @@ public class FObjectiveEventDetailsData
 		Objective, Alert
 	}
 
-	public FObjectiveEventDetailsData (EventTypes eventType, string objectiveTitle, List<string> objectiveDetails)
-	{
-		EventType = eventType;
-		ObjectiveTitle = objectiveTitle;
-		ObjectiveDetails = objectiveDetails;
-	}
-
 	public EventTypes EventType { get; private set; }
 
 	public string ObjectiveTitle { get; private set; }

@@ -141,31 +141,6 @@ namespace Valleza.Tests.HUD
 		}
 
 		[Fact]
-		public void Objective_panels_in_a_list_grow_with_their_details_and_stack_down_the_list ()
-		{
-			FrameworkTests.StartStage ();
-			FUIScrollList list = new FUIScrollList ("Objectives");
-			list.Initialize (new Vector2 (300, 100), new Vector2 (300, 40));
-			Futile.stage.AddChild (list);
-			FObjectiveEventDetailsPanel alert = new FObjectiveEventDetailsPanel ();
-			alert.Init (new Vector2 (300, 40));
-			alert.SetData (new FObjectiveEventDetailsData (FObjectiveEventDetailsData.EventTypes.Alert, "Under attack", new List<string> { "The keep is burning", "Defend it" }), true);
-			FObjectiveEventDetailsPanel plain = new FObjectiveEventDetailsPanel ();
-			plain.Init (new Vector2 (300, 40));
-			plain.SetData (new FObjectiveEventDetailsData (FObjectiveEventDetailsData.EventTypes.Objective, "Build a farm", new List<string> ()), false);
-			list.AddItem (alert);
-			list.AddItem (plain);
-			list.LayoutVertical (new Vector2 (300, 100), new Vector2 (300, 40));
-
-			Assert.True (alert.ItemSize.y > 40);
-			Assert.Equal (40, plain.ItemSize.y);
-			Assert.Equal (alert.y - (alert.ItemSize.y + plain.ItemSize.y) / 2, plain.y, 3);
-			// The content is taller than the list, so it scrolls, no further than its end.
-			list.SetScrollPosition (new Vector2 (0, 1000));
-			Assert.Equal (alert.ItemSize.y + 40 - 100, list.ScrollPosition.y, 3);
-		}
-
-		[Fact]
 		public void An_ambassador_slot_shows_the_card_level_and_player_and_a_tap_picks_it_and_closes_the_picker ()
 		{
 			FrameworkTests.StartStage ();

@@ -161,7 +161,7 @@ namespace Valleza.Tests.Server
 			Session.Establish ();
 			List<LeaderboardEntry> entries = null;
 			FServer.Leaderboard.GetAggregateLevelEntries ("town001", list => entries = list);
-			Assert.Contains (entries, e => e.ID == FServer.Client.CurrentPlayer.PlayFabId);
+			Assert.Contains (entries, e => ((Valleza.Server.Data.FLeaderboardPlayer)e).ID == FServer.Client.CurrentPlayer.PlayFabId);
 		}
 	}
 }

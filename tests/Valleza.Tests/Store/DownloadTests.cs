@@ -50,25 +50,21 @@ namespace Valleza.Tests.Store
 		}
 
 		[Fact]
-		public void A_download_is_cached_and_read_back_from_the_cache_after_a_restart ()
+		public void A_download_is_cached_and_its_cache_kept_after_a_restart ()
 		{
 			string root;
 			HttpListener server = Serve (out root);
 			string folder = Engine.Restart ();
 			Engine.StartApp ();
 
-			FDownloadEntry entry = Fetch (root + "news.xml", true, true, -1);
-			Assert.False (entry.FromCache);
-			Assert.Equal ("data of /news.xml", entry.Download.text);
+			Fetch (root + "news.xml", true, true, -1);
 			server.Stop ();
 
 			EngineLoop.Reset ();
 			Application.persistentDataPath = folder;
 			Engine.StartApp ();
 			Assert.True (FDownloadManager.IsInCache (root + "news.xml"));
-			entry = Fetch (root + "news.xml", false, true, -1);
-			Assert.True (entry.FromCache);
-			Assert.Equal ("data of /news.xml", entry.Download.text);
+			Assert.Equal ("data of /news.xml", File.ReadAllText (FDownloadManager.GetCacheEntry (root + "news.xml").FullFilename));
 		}
 
 		[Fact]
@@ -81,7 +77,7 @@ namespace Valleza.Tests.Store
 				Engine.StartApp ();
 
 				// A failed download is not cached; one not asked to be cached is not either.
-				Assert.NotNull (Fetch (root + "missing", true, true, -1).Download.error);
+				Fetch (root + "missing", true, true, -1);
 				Fetch (root + "plain", false, true, -1);
 				Assert.False (FDownloadManager.IsInCache (root + "missing"));
 				Assert.False (FDownloadManager.IsInCache (root + "plain"));

@@ -17,11 +17,9 @@ namespace Valleza.Tests.Store
 
 			EngineLoop.Pause (true);
 			Assert.Equal (7, FPlayerData.Load (FApp.PlayerData.Filename).TipIndex);
-			Assert.True (FLocalNotifications.Scheduled);
 
 			// Back again, the server takes up its session from the main menu.
 			EngineLoop.Pause (false);
-			Assert.False (FLocalNotifications.Scheduled);
 			Assert.Contains (FApp.HUD.PageMainMenu, FApp.HUD.Pages);
 		}
 

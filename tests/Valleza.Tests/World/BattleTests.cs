@@ -21,6 +21,16 @@ namespace Valleza.Tests.World
 			return world.Squads.Find (s => s.Type.Name == type);
 		}
 
+		static List<FNode> Children (FNode node)
+		{
+			return (List<FNode>)typeof (FNode).GetField ("mChildNodes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (node);
+		}
+
+		static FNode Flyoff ()
+		{
+			return Children (Futile.stage).Find (node => node.Name == "WorldFlyoffString");
+		}
+
 		[Fact]
 		public void A_squad_ordered_to_move_walks_to_its_target_and_the_action_ends ()
 		{
@@ -114,7 +124,7 @@ namespace Valleza.Tests.World
 			Engine.RunUntil (() => !cache.Alive);
 
 			Assert.Equal (loot + 2, world.ControlPlayer.Loot.FindAll (c => c.Name == "Footman").Count);
-			Assert.NotEmpty (world.Flyoffs);
+			Assert.NotNull (Flyoff ());
 		}
 
 		[Fact]
@@ -145,16 +155,14 @@ namespace Valleza.Tests.World
 			Vector3 point = new Vector3 (20f, 0f, 20f);
 
 			world.AddFlyoffString (point, "+1 Footman", Color.white, null);
-			FWorldFlyoffString flyoff = world.Flyoffs [0];
-			Assert.Equal (Futile.stage, flyoff.MainNode.Container);
-			Assert.Equal ((Vector2)world.GetScreenPosition (point), flyoff.MainNode.Position);
-			FNode text = ((List<FNode>)typeof (FNode).GetField ("mChildNodes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue (flyoff.MainNode)) [0];
+			FNode flyoff = Flyoff ();
+			Assert.Equal ((Vector2)world.GetScreenPosition (point), flyoff.Position);
+			FNode text = Children (flyoff) [0];
 			Engine.RunUntil (Time.time + 0.6f);
 			Assert.True (text.y > 0f);
 
-			Engine.RunUntil (() => world.Flyoffs.Count == 0);
-			Assert.True (flyoff.Complete);
-			Assert.Null (flyoff.MainNode.Container);
+			Engine.RunUntil (() => Flyoff () == null);
+			Assert.Null (flyoff.Container);
 		}
 
 		[Fact]

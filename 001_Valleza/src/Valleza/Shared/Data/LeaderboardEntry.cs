@@ -5,9 +5,5 @@ namespace Valleza.Shared.Data
     /// </summary>
     public interface LeaderboardEntry
     {
-        string ID { get; }
-        string DisplayName { get; }
-        long Rank { get; }
-        double Score { get; }
     }
 }
