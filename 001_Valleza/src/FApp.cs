@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -19,6 +20,7 @@ public class FApp : MonoBehaviour
 	/// The config and the tables read from it are read once a run, however often the engine starts FApp.
 	/// </summary>
 	static bool mConfigRead;
+	static List<PurchaseCompleteEventData> mUntoldPurchases;
 
 	// The game's definitions and the player's data.
 	public static FResourceManager ResourceManager;
@@ -112,17 +114,22 @@ public class FApp : MonoBehaviour
 		// The store: the app store's packs and the game's store items.
 		FIAPManager.Init ("Data/IAPPacks");
 		StoreManager = FStoreManager.CreateFromXmlFile ("Data/StoreItems");
-		FStorekit.Init ();
 		Debug.Log ("FApp: relay, ads and Facebook set up; store: " + FIAPManager.Packs.Count + " packs, " + StoreManager.StoreItems.Count + " categories of items");
 
 		// The session with the game's server: signs in, then fetches the player's context.
 		Valleza.Server.FServer.EstablishedSession -= LogSession;
 		Valleza.Server.FServer.EstablishedSession += LogSession;
-		// A purchase the store completes is told to the server, with its receipt.
+		// A purchase the store completes is told to the server, with its receipt, once the session is established:
+		// the session's start drops what was sent before.
+		mUntoldPurchases = new List<PurchaseCompleteEventData> ();
 		FStorekit.PurchaseCompleteEvent -= TellServerOfPurchase;
 		FStorekit.PurchaseCompleteEvent += TellServerOfPurchase;
+		Valleza.Server.FServer.EstablishedSession -= TellUntoldPurchases;
+		Valleza.Server.FServer.EstablishedSession += TellUntoldPurchases;
 		Valleza.Server.FServer.Init ();
 		Valleza.Server.FServer.Startup ();
+		// The billing, once a purchase can be told: one it gives back at once is told like any other.
+		FStorekit.Init ();
 
 		// The HUD, which shows the loading page while the assets load.
 		HUD = new FHUD ();
@@ -154,7 +161,18 @@ public class FApp : MonoBehaviour
 
 	static void TellServerOfPurchase (PurchaseCompleteEventData data, bool fakePurchase)
 	{
-		Valleza.Server.FServer.Player.PurchaseGems (data);
+		mUntoldPurchases.Add (data);
+		if (Valleza.Server.FServer.HaveEstablished) {
+			TellUntoldPurchases ();
+		}
+	}
+
+	static void TellUntoldPurchases ()
+	{
+		foreach (PurchaseCompleteEventData data in mUntoldPurchases) {
+			Valleza.Server.FServer.Player.PurchaseGems (data);
+		}
+		mUntoldPurchases.Clear ();
 	}
 
 	/// <summary>

@@ -37,12 +37,15 @@ public class FPageStoryPopup : FUIPage
 	}
 
 	/// <summary>
-	/// Shows the set's events over the other pages, from the first.
+	/// Shows the set's events over the other pages, from the first; a set with none shows nothing.
 	/// </summary>
 	public void ShowStory (FStoryEventSet set)
 	{
 		mStories = new List<FStoryEvent> (set.StoryEvents);
 		mCurrentIndex = 0;
+		if (mStories.Count == 0) {
+			return;
+		}
 		FApp.HUD.PushPage (this);
 		ShowCurrentStory ();
 	}

@@ -53,7 +53,7 @@ public class FSkeletonRemap
 			Transform findBone = FUtil.FindBone(boneName, dest.bones);
 			newBones[i] = findBone;
 		
-            for (int j = 0; j < bone.childCount; ++j)
+            for (int j = bone.childCount - 1; j >= 0; --j)
             {
                 // Non-bone children such as attachments are moved under the matched destination
                 // bone, which changes the source hierarchy.

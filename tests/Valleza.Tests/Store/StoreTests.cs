@@ -78,13 +78,14 @@ namespace Valleza.Tests.Store
 		[Fact]
 		public void Purchases_left_in_the_store_are_restored_and_a_pack_bought_once_is_given_once ()
 		{
+			// A consumable left unconsumed is verified, consumed and given at the start, and told to the server,
+			// which refuses its receipt; a pack bought once stays in the store and is given once however often
+			// purchases are restored.
 			Engine.Restart ();
-			Engine.StartApp ();
-			float gems = Gems ();
-
-			// A consumable left unconsumed is verified and consumed at the next start; a pack bought once stays in
-			// the store and is given once however often purchases are restored.
 			GoogleIAB.SetTestPurchase ("gems_large");
+			Engine.StartApp ();
+			Engine.RunUntil (() => Valleza.Server.FServer.CurrentEstablishState == Valleza.Server.FServer.EstablishState.Failed);
+			float gems = Gems () - 600;
 			GoogleIAB.SetTestPurchase ("starter_bundle");
 			try {
 				Restore (gems);

@@ -45,14 +45,17 @@ namespace Valleza.Tests.Utilities
 			Engine.Restart ();
 			SkinnedMeshRenderer source = Skinned ("Hip", "Arm");
 			SkinnedMeshRenderer dest = Skinned ("Arm", "Hip");
-			Transform sword = new GameObject ("Sword").transform;
-			sword.SetParent (source.bones [1], false);
+			Transform shield = new GameObject ("Shield").transform;
+			shield.SetParent (source.bones [1], false);
+			Transform banner = new GameObject ("Banner").transform;
+			banner.SetParent (source.bones [1], false);
 
 			FSkeletonRemapInfo remap = FSkeletonRemap.CreateSkeletonRemap (source, dest);
 
 			Assert.Same (dest.bones [1], remap.RootBone);
 			Assert.Equal (new[] { dest.bones [1], dest.bones [0] }, remap.BoneList);
-			Assert.Same (dest.bones [0], sword.parent);
+			Assert.Same (dest.bones [0], shield.parent);
+			Assert.Same (dest.bones [0], banner.parent);
 		}
 
 		[Fact]
