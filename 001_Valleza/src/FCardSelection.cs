@@ -9,6 +9,8 @@ public class FCardSelection : FNode
 	
 	protected List<FCardDisplay>	mEquippedCards;
 	
+	private FCardDisplay mAmbassadorCard;
+	
 	public FPlayer Player
 	{
 		get { return mPlayer; }
@@ -71,7 +73,10 @@ public class FCardSelection : FNode
 				card = FApp.CardManager.GetCard(FServer.Ambassador.CurrentOfferedCardName);
 			}
 			
+			if(mAmbassadorCard != null)
+				mAmbassadorCard.RemoveFromContainer();
 			FCardDisplay ambassadorCard = new FCardDisplay(mPlayer,false,true);
+			mAmbassadorCard = ambassadorCard;
 			FCardDisplay.CardClickedFunc ambassadorClickFun = null;
 			if (mPlayer.IsHuman)
 			{
