@@ -102,7 +102,8 @@ public class FDownloadCacheEntry
 		Created = DateTime.FromFileTimeUtc(time);
 		
 		// A missing or unparsable TTL falls back to -1, which means never expire.
-		TTL = FParse.Long(root.GetAttribute("TTL"), -1);
+		float ttl;
+		TTL = float.TryParse(root.GetAttribute("TTL"), out ttl) ? ttl : -1;
 		
 		return true;
 	}

@@ -13,14 +13,6 @@ public static class FParse {
 	}
 
 	/// <summary>
-	/// The whole number in the text, or the default when it holds none.
-	/// </summary>
-	public static long Long (string str, long defaultValue) {
-		long val;
-		return long.TryParse (str, NumberStyles.Integer, CultureInfo.InvariantCulture, out val) ? val : defaultValue;
-	}
-
-	/// <summary>
 	/// Reads "true" or "false" in any case.
 	/// </summary>
 	public static bool TryBool (string str, out bool val) {

@@ -88,6 +88,7 @@ namespace Valleza.Tests.Store
 				Fetch (root + "kept", true, false, 3600);
 				Assert.Equal (file, FDownloadManager.GetCacheEntry (root + "kept").FullFilename);
 				Assert.Equal (3600f, FDownloadManager.GetCacheEntry (root + "kept").TTL);
+				Fetch (root + "brief", true, false, 1800.5f);
 
 				// An entry past its lifetime is dropped, with its file, at the next start; so is one whose file is gone.
 				Fetch (root + "old", true, false, 60);
@@ -100,6 +101,7 @@ namespace Valleza.Tests.Store
 
 				FDownloadManager.Init ();
 				Assert.True (FDownloadManager.IsInCache (root + "kept"));
+				Assert.Equal (1800.5f, FDownloadManager.GetCacheEntry (root + "brief").TTL);
 				Assert.False (FDownloadManager.IsInCache (root + "old"));
 				Assert.False (File.Exists (oldFile));
 				Assert.False (FDownloadManager.IsInCache (root + "gone"));
