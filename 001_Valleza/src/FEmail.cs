@@ -33,7 +33,11 @@ public class FEmail
 		jArgs[7].l = AndroidJNI.NewStringUTF(sendMethod);
 		jArgs[8].l = AndroidJNI.NewStringUTF(cancelMethod);
 	
-	    return AndroidJNI.CallBooleanMethod(activity.GetRawObject(), methodID, jArgs);
+	    IntPtr result = AndroidJNI.CallObjectMethod(activity.GetRawObject(), methodID, jArgs);
+	    if (result == IntPtr.Zero)
+	        return false;
+	    IntPtr valueID = AndroidJNI.GetMethodID(AndroidJNI.GetObjectClass(result), "booleanValue", "()Z");
+	    return AndroidJNI.CallBooleanMethod(result, valueID, new jvalue[0]);
 #else
 		return false;
 #endif
