@@ -849,7 +849,7 @@ public class FPageGameOver : FUIPage {
 		List<FCard> rallyCards = new List<FCard>();
 
 		// find rallying cards
-		for (int i = 0; i < mRallyingCards.Count; ++i) 
+		for (int i = 0; null != mRallyingCards && i < mRallyingCards.Count; ++i) 
 		{
 			FCard card = FApp.CardManager.GetCard(mRallyingCards[i]);		
 			if (null != card) {
