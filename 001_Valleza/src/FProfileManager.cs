@@ -123,10 +123,8 @@ public class FProfileManager
             profileXml.AddChild( "Level", mLevel );
             profileXml.AddChild( "Upgrades", mUpgrades );
 
-            // Writes the live player's regen time, not mLifeRegenTime, so this profile's own
-            // cached value is ignored; Save runs this for every profile, so each entry gets the
-            // active player's value.
-            profileXml.AddChild( "LifeRegenTime", XmlConvert.ToString( FApp.PlayerData.LifeRegenTime, XmlDateTimeSerializationMode.Local ) );
+            // Writes this profile's own cached regen time.
+            profileXml.AddChild( "LifeRegenTime", XmlConvert.ToString( mLifeRegenTime, XmlDateTimeSerializationMode.Local ) );
             // SaveTime is stamped with the current time on every Save, for every profile, so after
             // one save no loaded profile reports Empty.
             profileXml.AddChild( "SaveTime", XmlConvert.ToString( System.DateTime.Now, XmlDateTimeSerializationMode.Local ) );

@@ -192,11 +192,14 @@ namespace Valleza.Tests.Definitions
 		{
 			string folder = Engine.Restart ();
 			Engine.StartApp ();
+			FApp.PlayerData.LifeRegenTime = new System.DateTime (2026, 1, 2);
 			FProfileManager.AddProfile ();
 			string added = FProfileManager.ProfilesSorted [1].Name;
 			Assert.Equal ("Default", FProfileManager.ProfilesSorted [0].Name);
 			Assert.Equal ("PlayerData_" + added + ".xml", FProfileManager.Profiles [added].Filename);
 			Assert.Contains ("Name=\"" + added + "\"", File.ReadAllText (Path.Combine (folder, "PlayerProfiles.xml")));
+			// Each profile keeps its own regen time, not the active player's.
+			Assert.DoesNotContain ("2026-01-02", File.ReadAllText (Path.Combine (folder, "PlayerProfiles.xml")));
 
 			FProfileManager.ActiveProfile = FProfileManager.Profiles [added];
 			Assert.Equal ("PlayerData_" + added + ".xml", FApp.PlayerData.Filename);
