@@ -39,6 +39,10 @@ public class FResourceBucketSerializer : JsonConverter
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
     {
+        if (reader.TokenType == JsonToken.Null)
+        {
+            return null;
+        }
         FResourceBucket bucket = new FResourceBucket();
         bucket.Initialize();
         // Moves past StartObject. The loop expects a property name, then its value, until
