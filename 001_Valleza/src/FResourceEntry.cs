@@ -7,6 +7,7 @@ public class FResourceEntry
     /// </summary>
     public FResourceEntry()
     {
+        this.Maximum = -1;
     }
 
     public int ID
