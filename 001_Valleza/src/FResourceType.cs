@@ -440,9 +440,9 @@ public class FResourceType
                                     (mStealing.GetAttackerVictoryMinOfCapacity(castleLevel) * capacity);
                 return victory_amt;
             }
-            // On defeat the configured Base value is returned as is, not scaled by quantity or
-            // capacity.
-            float defeat_amt = mStealing.GetAttackerDefeat(castleLevel);
+            // On defeat the same rule applies with the defeat share of quantity and capacity.
+            float defeat_amt = (mStealing.GetAttackerDefeat(castleLevel) * quantity) +
+                               (mStealing.GetAttackerDefeatMinOfCapacity(castleLevel) * capacity);
             return defeat_amt;
         }
         // A winning defender gets nothing here; only losing defenders give up resources.

@@ -23,6 +23,7 @@ namespace Valleza.Tests.Definitions
 			Assert.Equal ("gold.png", gold.MiniIcon);
 			Assert.True (gold.CanBeStolen);
 			Assert.Equal (150f, gold.GetStealAmount (true, true, 500f, 1000f, 1));
+			Assert.Equal (70f, gold.GetStealAmount (true, false, 500f, 1000f, 1));
 			Assert.Equal (-1, FApp.ResourceManager.ResourceIDs.Wood);
 
 			FItemType knight = FApp.ItemTypeManager.GetDefaultType ("Knight");
