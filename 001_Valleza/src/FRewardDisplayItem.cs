@@ -59,13 +59,19 @@ public class FRewardDisplayItem : FUIScrollListItem
 	public override void HandleAddedToStage()
 	{
 		base.HandleAddedToStage();
-		this.SetHighlight(this.mHighlightActive);
+		if (this.mHighlightActive && this.mHighlightFXNode == null)
+		{
+			this.mHighlightActive = false;
+			this.SetHighlight(true);
+		}
 	}
 
 	public override void HandleRemovedFromStage()
 	{
 		base.HandleRemovedFromStage();
+		bool highlightActive = this.mHighlightActive;
 		this.SetHighlight(false);
+		this.mHighlightActive = highlightActive;
 	}
 
 	public void SetText(string text)
