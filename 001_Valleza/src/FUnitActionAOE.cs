@@ -33,6 +33,7 @@ public class FUnitActionAOE : FUnitAction
             FSquad item = mSquadsInArea[a];
             SquadExitedDamageArea(item);
         }
+        mSquadsInArea.Clear();
         base.Release();
     }
 
