@@ -9,13 +9,19 @@ using System.Collections.Generic;
 public class FWorldMap : FDimNode
 {
     protected FUICollider mCollider;
+    private static FWorldMap sSubscribedMap;
 
     public FWorldMap()
     {
         mGridModelNodes = new List<FNode>();
-        // Removing before adding keeps one subscription if a handler is already attached.
+        // The previously built map is detached so only the newest map receives page refreshes.
+        if (sSubscribedMap != null)
+        {
+            FApp.HUD.PageMetaMap.RefreshEvent -= sSubscribedMap.Refresh;
+        }
         FApp.HUD.PageMetaMap.RefreshEvent -= Refresh;
         FApp.HUD.PageMetaMap.RefreshEvent += Refresh;
+        sSubscribedMap = this;
         ShouldSortByZ = true;
         GridOriginOffset = new Vector2(0.0f, 0.0f);
     }
