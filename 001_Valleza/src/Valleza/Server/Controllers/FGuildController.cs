@@ -384,7 +384,6 @@ namespace Valleza.Server.Controllers
                     PendingGuildName = context.Player.PendingGuildName;
                     // Here context.Guild is null, so ApplyGuildData below will fire GuildLeft if a
                     // guild was held before.
-                    mGuild = null;
                 }
                 else
                     return;
