@@ -278,6 +278,8 @@ namespace Valleza.Server
 
 				ResponseReceivedEvent -= KickNextBatch;
 				ResponseReceivedEvent += KickNextBatch;
+				BatchErrorEvent -= KickNextBatchOnError;
+				BatchErrorEvent += KickNextBatchOnError;
 
 				SendBatchIfNeeded(true);
 			}
@@ -295,6 +297,7 @@ namespace Valleza.Server
 				OnSpecialClearFinish = null;
 
 				ResponseReceivedEvent -= KickNextBatch;
+				BatchErrorEvent -= KickNextBatchOnError;
 			}
 			else
 			{
@@ -302,6 +305,11 @@ namespace Valleza.Server
 			}
 		}
 			
+		private void KickNextBatchOnError(ResponseError error)
+		{
+			KickNextBatch(null);
+		}
+
 		protected void SendCurrentBatch()
 		{
 			if (FVersionInfo.CoreBuildNumber < 0)
