@@ -110,7 +110,7 @@ public class FConfigCore {
 			return true;
 		}
 		
-		return true;
+		return false;
 	}
 	
 	public static bool Set<T>(string name, T val) {
@@ -130,7 +130,7 @@ public class FConfigCore {
 			return true;
 		}
 		
-		return true;
+		return false;
 	}
 	
 	public static string GetString(string name) {
