@@ -91,7 +91,7 @@ public class FGradientNode : FFacetElementNode {
             UpdateFacets();
         }
 
-        if (wasMatrixDirty || shouldForceDirty || shouldUpdateDepth) {
+        if (wasMatrixDirty || shouldForceDirty || shouldUpdateDepth || wasAlphaDirty) {
             mIsMeshDirty = true;
         }
 
