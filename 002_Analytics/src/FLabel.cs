@@ -288,7 +288,7 @@ public class FLabel : FFacetElementNode {
     }
 
     /// <summary>
-    /// Turning wrap on or off always enables horizontal clipping.
+    /// Turning wrap on or off turns horizontal clipping on or off with it.
     /// </summary>
     public bool Wrap {
         get {
@@ -296,7 +296,7 @@ public class FLabel : FFacetElementNode {
         }
         set {
             mTextParams.Wrap = value;
-            mClipX = true;
+            mClipX = value;
 
             Invalidate();
         }
@@ -718,8 +718,12 @@ public class FLabel : FFacetElementNode {
             UpdateShader();
         }
 
-        // Text is rebuilt before justification and local positioning, because both read the new
-        // line bounds.
+        // Justification runs before the text is rebuilt, because the rebuild reads the clip sizes
+        // it sets. Local positioning runs last, because it reads the new line bounds.
+        if (mDoesJustificationNeedUpdate) {
+            UpdateJustification();
+        }
+
         if (mDoesTextNeedUpdate) {
             CreateTextQuads();
         }
@@ -730,10 +734,6 @@ public class FLabel : FFacetElementNode {
 
         if (wasAlphaDirty || shouldForceDirty) {
             mMeshIsDirty = true;
-        }
-
-        if (mDoesJustificationNeedUpdate) {
-            UpdateJustification();
         }
 
         if (mDoesLocalPositionNeedUpdate) {
