@@ -129,7 +129,7 @@ public static class FUtil {
 	public static int GetMinMipSize(){
 		int mipLevel = 0;
 		int devMax = GetDeviceMaxTextureSize();
-		while(devMax < 4096){
+		while(devMax > 0 && devMax < 4096){
 			devMax *= 2;
 			++mipLevel;
 		}
@@ -811,6 +811,7 @@ public static class FUtil {
 
         UnityEngine.Texture2D noMipMap = new UnityEngine.Texture2D(imgTexture.width, imgTexture.height, UnityEngine.TextureFormat.ARGB32, false);
         noMipMap.SetPixels32(imgTexture.GetPixels32());
+        UnityEngine.Object.DestroyImmediate(imgTexture);
 
         // Must do this BEFORE apply or else it won't do it!
         noMipMap.name = assetName;
