@@ -1,5 +1,5 @@
 //
-// FGOTreeManager.cs
+// FGOTreeManager.Builders.cs
 //
 // Manager for creating GO trees (for stuff like items)
 //
