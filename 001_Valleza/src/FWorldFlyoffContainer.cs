@@ -1,5 +1,4 @@
 using UnityEngine;
-using Srting = System.String;
 
 /// <summary>
 /// Holds caller-built content at a screen point that tracks a fixed world anchor; the owner calls

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Srting = System.String;
 
 /// <summary>
 /// Pops an icon and label in, drifts them to endPosition and fades them out, all pinned to a world
