@@ -285,7 +285,7 @@ namespace Valleza.Server
 			}
 		}
 
-		protected void KickNextBatch(string someKindOfString)
+		protected void KickNextBatch(string response)
 		{
 			if (mSendingBatch == null && mCurrentBatch == null)
 			{
