@@ -123,7 +123,7 @@ namespace Valleza.Server
             Client.ServerUri = split[1];
             // Kept apart from ServerUri so Reconnect can restore the starting address if ServerUri
             // is changed later.
-            Client.OrignialServerUri = split[1];
+            Client.OriginalServerUri = split[1];
 
             // Controllers are built after the client exists because each takes it in its
             // constructor and subscribes to the reset, context and delta events.
@@ -172,7 +172,7 @@ namespace Valleza.Server
         public static void Reconnect()
         {
             mCurrentEstablishState = EstablishState.NotEstablished;
-            Client.ServerUri = Client.OrignialServerUri;
+            Client.ServerUri = Client.OriginalServerUri;
             Client.Reset();
 
             // Raised without a null check, so it throws if no controller has subscribed, which

@@ -48,7 +48,7 @@ namespace Valleza.Server
 		#region Properties
 
 		public string														ServerUri							{ get; set; }
-		public string														OrignialServerUri					{ get; set; }
+		public string														OriginalServerUri					{ get; set; }
 		public PlayerInfo													CurrentPlayer						{ get; protected set; }
 		public string														LoginErrorText						{ get; protected set; }
 
