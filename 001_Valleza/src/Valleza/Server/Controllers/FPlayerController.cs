@@ -1144,7 +1144,7 @@ namespace Valleza.Server.Controllers
 			Client.Call(command);
 		}
 
-		public void TurorialSetState(string tutorialName, bool state, Action callback = null)
+		public void TutorialSetState(string tutorialName, bool state, Action callback = null)
 		{
 			TutorialSetStateCommand command = new TutorialSetStateCommand();
 			command.TutorialName = tutorialName;
