@@ -599,7 +599,7 @@ namespace Valleza.Server.Controllers
 			BuildingSellCommand command = new BuildingSellCommand();
 			command.LevelName = levelName;
 			
-			command.OnExecute( delegate(CommandResult returnedCommand, Validity validity, string details)
+			command.OnExecute( delegate(CommandResult commandResult, Validity validity, string details)
 			{
 				if(validity == Validity.Success) 
 				{
@@ -1019,7 +1019,7 @@ namespace Valleza.Server.Controllers
 			command.Quantity = data.Pack.ItemCount;
 			command.StoreItemName = data.StoreItemName;
 			
-			command.OnExecute( delegate(CommandResult returnedCommand, Validity validity, string details)
+			command.OnExecute( delegate(CommandResult commandResult, Validity validity, string details)
 			{
 				// A consumed-purchase analytics event is sent on both success and failure. Failure
 				// then restarts the game.
