@@ -190,10 +190,10 @@ namespace Valleza.Server.Controllers
 		{
 			FCandidateOpponent retValue = null;
 
-			HumanOpponent hupOpponent;
-			if ( mOccupiers != null && mOccupiers.TryGetValue(levelName,out hupOpponent) )
+			HumanOpponent occupier;
+			if ( mOccupiers != null && mOccupiers.TryGetValue(levelName,out occupier) )
 			{
-				retValue = FCandidateOpponent.Create(hupOpponent);
+				retValue = FCandidateOpponent.Create(occupier);
 			}
 
 			return retValue;
@@ -204,14 +204,14 @@ namespace Valleza.Server.Controllers
 		/// </summary>
 		public string GetLevelOccupierName(string levelName)
 		{
-			HumanOpponent hupOpponent;
+			HumanOpponent occupier;
 			string retValue = null;
 
-			if ( mOccupiers != null && mOccupiers.TryGetValue(levelName,out hupOpponent) )
+			if ( mOccupiers != null && mOccupiers.TryGetValue(levelName,out occupier) )
 			{
-				if (hupOpponent != null && hupOpponent.Player != null)
+				if (occupier != null && occupier.Player != null)
 				{
-					retValue = hupOpponent.Player.Username;
+					retValue = occupier.Player.Username;
 				}
 				else
 				{
