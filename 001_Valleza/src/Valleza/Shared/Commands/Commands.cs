@@ -66,10 +66,10 @@ namespace Valleza.Shared.Commands
             mPostExecuteCallback = callback;
         }
 
-        public void Invoke(CommandResult command, Validity validity, string details)
+        public void Invoke(CommandResult result, Validity validity, string details)
         {
             // This does nothing when no callback has been registered through OnExecute.
-            mPostExecuteCallback?.Invoke(command, validity, details);
+            mPostExecuteCallback?.Invoke(result, validity, details);
         }
 
         #endregion
