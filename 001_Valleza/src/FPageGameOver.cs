@@ -858,7 +858,7 @@ public class FPageGameOver : FUIPage {
 		}
 
 		int estimatedMedals;
-		int estimatedBonusMedals;
+		int estimatedResources;
 		int seed = 0;
 		string stealRecipe = null;
 		if (null != mCandidateOpponent) {
@@ -875,7 +875,7 @@ public class FPageGameOver : FUIPage {
 
 		// adjust resources to rally cards
 		FRecipe bonusRecipe;
-		Valleza.Shared.Data.Player.Card.GetRallyBonuses(rallyCards.Count, seed, medalInfo.ResourceAmount, stealRecipe, resourceInfo.ResourceAmount, out estimatedMedals, out bonusRecipe, out estimatedBonusMedals);
+		Valleza.Shared.Data.Player.Card.GetRallyBonuses(rallyCards.Count, seed, medalInfo.ResourceAmount, stealRecipe, resourceInfo.ResourceAmount, out estimatedMedals, out bonusRecipe, out estimatedResources);
 
 		// Pads the list to three entries so rallyCards[0..2] below always index safely. Empty
 		// entries keep the rewards centred.
@@ -888,7 +888,7 @@ public class FPageGameOver : FUIPage {
 		FPvpRewardsSlot slot = new FPvpRewardsSlot();
 		// The slot receives the base amount and the bonus as the difference. For example, base 100
 		// with an estimate of 130 shows a +30 bonus.
-		slot.Init(resourceInfo.ResourceName, resourceInfo.ResourceAmount, estimatedBonusMedals-resourceInfo.ResourceAmount, rallyCards[0]);
+		slot.Init(resourceInfo.ResourceName, resourceInfo.ResourceAmount, estimatedResources-resourceInfo.ResourceAmount, rallyCards[0]);
 
 		mPvpRewards.AddItem(slot);
 

@@ -45,10 +45,10 @@ namespace Valleza.Shared.Data
             /// What the cards rallying to a raid add: each a tenth more medals and resources, and,
             /// for one chance in three a card on the roll the seed gives, the recipe stolen once more.
             /// </summary>
-            public static void GetRallyBonuses(int numRallyCards, int seed, int medals, string stealRecipe, int resources, out int estimatedMedals, out FRecipe bonusRecipe, out int estimatedBonusMedals)
+            public static void GetRallyBonuses(int numRallyCards, int seed, int medals, string stealRecipe, int resources, out int estimatedMedals, out FRecipe bonusRecipe, out int estimatedResources)
             {
                 estimatedMedals = medals + medals * numRallyCards / 10;
-                estimatedBonusMedals = resources + resources * numRallyCards / 10;
+                estimatedResources = resources + resources * numRallyCards / 10;
                 bonusRecipe = null;
                 if (!string.IsNullOrEmpty(stealRecipe) && new System.Random(seed).Next(3) < numRallyCards)
                 {
