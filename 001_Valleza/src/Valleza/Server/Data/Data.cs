@@ -130,7 +130,7 @@ namespace Valleza.Server.Data
             SlotTime = tower.SlotTime;
             // The copy keeps only the hero card and slot time from the source tower. The rate is
             // reset to the configured default rather than taken from the source.
-            mRate = (float)FApp.PlayerVariables.DefaultTowerRate;
+            mRate = FApp.PlayerVariables.DefaultTowerRate;
         }
 
         /// <summary>
