@@ -101,9 +101,9 @@ namespace Valleza.Analytics.Events
             }
             if (mGemsDelta != 0)
             {
-                var _eventGremLedger = new CurrencyLedgerEvent();
-                _eventGremLedger.SetData("Gems", string.Empty, string.Empty, mGemsDelta, mActionName, -1f);
-                _eventGremLedger.Send();
+                var _eventGemLedger = new CurrencyLedgerEvent();
+                _eventGemLedger.SetData("Gems", string.Empty, string.Empty, mGemsDelta, mActionName, -1f);
+                _eventGemLedger.Send();
             }
         }
 
