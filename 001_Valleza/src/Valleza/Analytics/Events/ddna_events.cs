@@ -183,8 +183,8 @@ namespace Valleza.Analytics.Events{
                     // the next line throws into the catch, and neither the transaction nor the
                     // transactionFailed event is recorded.
                     FIAPPack aPack = FIAPManager.GetPackByStoreID(sku);
-                    int architectureAmt = aPack.ItemCount;
-                    string architectureCurr = "Gems";
+                    int virtualCurrencyAmount = aPack.ItemCount;
+                    string virtualCurrencyName = "Gems";
                     string productType = "PREMIUM";
                     string productName = aPack.VisibleName;
 
@@ -196,10 +196,10 @@ namespace Valleza.Analytics.Events{
                     if (attemptDidSucceed)
                     {
                         ProductBuilder productsReceived = new ProductBuilder();
-                        if (architectureCurr != null)
+                        if (virtualCurrencyName != null)
                         {
-                            Debug.Log("VIRTUAL CURRENCY PURCHASED : " + architectureAmt + " " + architectureCurr + " OF CURRENCY TYPE " + productType);
-                            productsReceived.AddVirtualCurrency(architectureCurr, productType, architectureAmt);
+                            Debug.Log("VIRTUAL CURRENCY PURCHASED : " + virtualCurrencyAmount + " " + virtualCurrencyName + " OF CURRENCY TYPE " + productType);
+                            productsReceived.AddVirtualCurrency(virtualCurrencyName, productType, virtualCurrencyAmount);
                         }
 
                         string currencyIsoCode = purchaseCurrencyCode;
@@ -318,8 +318,8 @@ namespace Valleza.Analytics.Events{
                     }
 
                     FIAPPack aPack = data.Pack;
-                    int architectureAmt = aPack.ItemCount;
-                    string architectureCurr = "Gems";
+                    int virtualCurrencyAmount = aPack.ItemCount;
+                    string virtualCurrencyName = "Gems";
                     string productType = "PREMIUM";
                     string productName = aPack.VisibleName;
 
@@ -330,10 +330,10 @@ namespace Valleza.Analytics.Events{
                     if ( didValidateSuccessfully )
                     {
                         ProductBuilder productsReceived = new ProductBuilder();
-                        if (architectureCurr != null)
+                        if (virtualCurrencyName != null)
                         {
-                            Debug.Log("VIRTUAL CURRENCY PURCHASED, AND SERVER AGREES : " + architectureAmt + " " + architectureCurr + " OF CURRENCY TYPE " + productType);
-                            productsReceived.AddVirtualCurrency(architectureCurr, productType, architectureAmt);
+                            Debug.Log("VIRTUAL CURRENCY PURCHASED, AND SERVER AGREES : " + virtualCurrencyAmount + " " + virtualCurrencyName + " OF CURRENCY TYPE " + productType);
+                            productsReceived.AddVirtualCurrency(virtualCurrencyName, productType, virtualCurrencyAmount);
                         }
 
                         // The currency code comes from the pack itself, not from a caller argument
