@@ -41,8 +41,8 @@ namespace Valleza.Analytics.Events
 
 
             var resourceType = FApp.ResourceManager.GetType(resourceId);
-            string _resourceName = resourceType == null || !FUtil.Valid(resourceType.Name) ? "gold_delta" : resourceType.Name.ToLower() + "_delta";
-            analyticsRecord.Add(_resourceName, resourceDelta);
+            string _deltaKey = resourceType == null || !FUtil.Valid(resourceType.Name) ? "gold_delta" : resourceType.Name.ToLower() + "_delta";
+            analyticsRecord.Add(_deltaKey, resourceDelta);
             analyticsRecord.Add("gems_delta", gemsDelta);
 
             mActionName = actionName;
@@ -60,8 +60,8 @@ namespace Valleza.Analytics.Events
                 analyticsRecord.Add("guild_name", guildName);
 
             var resourceType = FApp.ResourceManager.GetType(resourceId);
-            string _resourceName = resourceType == null || !FUtil.Valid(resourceType.Name) ? "gold_delta" : resourceType.Name.ToLower() + "_delta";
-            analyticsRecord.Add(_resourceName, resourceDelta);
+            string _deltaKey = resourceType == null || !FUtil.Valid(resourceType.Name) ? "gold_delta" : resourceType.Name.ToLower() + "_delta";
+            analyticsRecord.Add(_deltaKey, resourceDelta);
             analyticsRecord.Add("gems_delta", gemsDelta);
 
             mActionName = actionName;
