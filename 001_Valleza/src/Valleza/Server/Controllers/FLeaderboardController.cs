@@ -117,10 +117,10 @@ namespace Valleza.Server.Controllers
             var countAround = 10;
             // The request asks for twice the count around the player, so with 10 around up to 20
             // entries are returned in total.
-            var countAhead = countAround * 2;
+            var maxResults = countAround * 2;
 
             var request = new GetLeaderboardAroundCurrentUserRequest();
-            request.MaxResultsCount = countAhead;
+            request.MaxResultsCount = maxResults;
             request.StatisticName = leaderboard;
 
             PlayFabClientAPI.GetLeaderboardAroundCurrentUser(
