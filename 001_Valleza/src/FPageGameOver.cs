@@ -1008,7 +1008,6 @@ public class FPageGameOver : FUIPage {
 
 	#region Overriden FPage functions
 	public override bool HandleAndroidBackButton() {
-		bool eatBack = true;
 		// While a story popup shows a current story, the back press is left unhandled so the popup
 		// can take it.
 		if (FApp.HUD.PageStoryPopup.On) {
@@ -1027,7 +1026,7 @@ public class FPageGameOver : FUIPage {
 			mapPage.FocusOnLevel(FApp.CampaignManager.GetLevel(FApp.World.Name), teleport:false, autoRally:false, time:0.45f, popOnComplete:true, reportAnalytics:false);
 		}
 
-		return eatBack;
+		return true;
 	}
 	#endregion
 
