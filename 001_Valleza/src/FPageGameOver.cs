@@ -802,7 +802,7 @@ public class FPageGameOver : FUIPage {
 		if (numItems != 0) {
 			// Background width is the scaled row width plus a 40 margin. Whenever the row is
 			// scaled down, this comes to exactly 660+40 = 700.
-			float newWidth = (float)numItems*cSlotSize.x*scaleFactor + 40;
+			float newWidth = numItems*cSlotSize.x*scaleFactor + 40;
 			bg.AddSimpleConstraintX(newWidth, null, Sides.Center, Sides.Center);
 			bg.ResizeChildren();
 		} else {
