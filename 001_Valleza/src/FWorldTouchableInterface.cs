@@ -248,18 +248,18 @@ public class FWorldTouchableInterface : FCameraTouchableInterface
         {
             //position.y == 0.0f expected, since squad position is terrain centric
             //tweaking the path to lookAt only if the squad appears to not be on terrain
-            Vector3 dirHeadingToCam = mCamera.transform.forward; //this is the opposite of looking direction, but y value should be same as how much dirPointingToTerrain.y should be
-            dirHeadingToCam.Normalize();
-            float mul = Vector3.Dot(dirHeadingToCam, new Vector3(0.0f, -1.0f, 0.0f)); //this direction leads to planeY, the resulting y value of moving squad.Position.y in dirHeadingToCam
-                                                                                      //if the mul < 0.0f, that means the dirHeadingToCam is opposite of the target path, would correct it but the path will not exist anyway.
+            Vector3 cameraForward = mCamera.transform.forward; //this is the camera's looking direction, and its y value should be same as how much dirPointingToTerrain.y should be
+            cameraForward.Normalize();
+            float mul = Vector3.Dot(cameraForward, new Vector3(0.0f, -1.0f, 0.0f)); //this direction leads to planeY, the resulting y value of moving squad.Position.y in cameraForward
+                                                                                  //if the mul < 0.0f, that means the cameraForward is opposite of the target path, would correct it but the path will not exist anyway.
             if (mul < FUtil.Epsilon)
             {
                 return;
             }
             // Example: y 5 with mul 0.5 gives 10 units along the forward, which lowers y by
             // exactly 5.
-            float distYtoExtendHeading = (position.y) / mul; //this is how far the length dirHeadingToCam should be so we move an equivalent magnitude y value to what squad.Position.y is
-            Vector3 extendHeading = (dirHeadingToCam * distYtoExtendHeading);
+            float distYtoExtendHeading = (position.y) / mul; //this is how far the length cameraForward should be so we move an equivalent magnitude y value to what squad.Position.y is
+            Vector3 extendHeading = (cameraForward * distYtoExtendHeading);
             position += extendHeading;
         }
         CenterCameraOnPoint(position, cFlyingDuration);
@@ -285,16 +285,16 @@ public class FWorldTouchableInterface : FCameraTouchableInterface
         {
             //position.y == 0.0f expected, since squad position is terrain centric
             //tweaking the path to lookAt only if the squad appears to not be on terrain
-            Vector3 dirHeadingToCam = mCamera.transform.forward; //this is the opposite of looking direction, but y value should be same as how much dirPointingToTerrain.y should be
-            dirHeadingToCam.Normalize();
-            float mul = Vector3.Dot(dirHeadingToCam, new Vector3(0.0f, -1.0f, 0.0f)); //this direction leads to planeY, the resulting y value of moving squad.Position.y in dirHeadingToCam
-                                                                                      //if the mul < 0.0f, that means the dirHeadingToCam is opposite of the target path, would correct it but the path will not exist anyway.
+            Vector3 cameraForward = mCamera.transform.forward; //this is the camera's looking direction, and its y value should be same as how much dirPointingToTerrain.y should be
+            cameraForward.Normalize();
+            float mul = Vector3.Dot(cameraForward, new Vector3(0.0f, -1.0f, 0.0f)); //this direction leads to planeY, the resulting y value of moving squad.Position.y in cameraForward
+                                                                                  //if the mul < 0.0f, that means the cameraForward is opposite of the target path, would correct it but the path will not exist anyway.
             if (mul < FUtil.Epsilon)
             {
                 return;
             }
-            float distYtoExtendHeading = (position.y) / mul; //this is how far the length dirHeadingToCam should be so we move an equivalent magnitude y value to what squad.Position.y is
-            Vector3 extendHeading = (dirHeadingToCam * distYtoExtendHeading);
+            float distYtoExtendHeading = (position.y) / mul; //this is how far the length cameraForward should be so we move an equivalent magnitude y value to what squad.Position.y is
+            Vector3 extendHeading = (cameraForward * distYtoExtendHeading);
             position += extendHeading;
         }
         Vector3 lookAtPoint;
@@ -310,38 +310,38 @@ public class FWorldTouchableInterface : FCameraTouchableInterface
         float sizeCorrectionZ = 0.0f;
         // Zone width scales with depth: the near edge is narrower than the far edge, as seen in
         // perspective.
-        float sizeMul = (mTerrainSafeZoneOffsetMin.x * -2.0f);
-        float sizeMulMax = (mTerrainSafeZoneOffsetMax.x * 2.0f);
-        float sizeY = sizeMul;
+        float zoneWidthMin = (mTerrainSafeZoneOffsetMin.x * -2.0f);
+        float zoneWidthMax = (mTerrainSafeZoneOffsetMax.x * 2.0f);
+        float zoneWidth = zoneWidthMin;
 
         if (distZ > mTerrainSafeZoneOffsetMax.y)
         {
             sizeCorrectionZ = distZ - mTerrainSafeZoneOffsetMax.y;
-            sizeY = sizeMulMax;
+            zoneWidth = zoneWidthMax;
         }
         else if (distZ < mTerrainSafeZoneOffsetMin.y)
         {
-            //more sizeCorrectionZ but sizeY has smallest value
+            //more sizeCorrectionZ but zoneWidth has smallest value
             sizeCorrectionZ = distZ - mTerrainSafeZoneOffsetMin.y;
-            sizeY = sizeMul;
+            zoneWidth = zoneWidthMin;
         }
         else
         {
             // Between the two depth limits, the zone width is blended by how far the squad sits
             // from near to far.
             float lerpedAmt = (distZ - mTerrainSafeZoneOffsetMin.y) / (mTerrainSafeZoneOffsetMax.y - mTerrainSafeZoneOffsetMin.y);
-            sizeY = Mathf.Lerp(sizeMul, sizeMulMax, lerpedAmt);
+            zoneWidth = Mathf.Lerp(zoneWidthMin, zoneWidthMax, lerpedAmt);
         }
         // The correction is only the overshoot beyond the zone edge, so the squad ends on that
         // edge rather than centred.
-        float halfSizeY = sizeY * 0.5f;
-        if (distX < -halfSizeY)
+        float halfZoneWidth = zoneWidth * 0.5f;
+        if (distX < -halfZoneWidth)
         {
-            sizeCorrection = distX + halfSizeY;
+            sizeCorrection = distX + halfZoneWidth;
         }
-        else if (distX > halfSizeY)
+        else if (distX > halfZoneWidth)
         {
-            sizeCorrection = distX - halfSizeY;
+            sizeCorrection = distX - halfZoneWidth;
         }
         if (Mathf.Abs(sizeCorrection) < FUtil.Epsilon && Mathf.Abs(sizeCorrectionZ) < FUtil.Epsilon)
         {
