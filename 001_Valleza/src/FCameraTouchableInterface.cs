@@ -29,7 +29,7 @@ public class FCameraTouchableInterface : FSingleTouchableInterface
     /// <summary>
     /// How many terrain chunks the hard bounds reach past the soft ones.
     /// </summary>
-    public const float cRestoreExponent = 1.5f;
+    public const float cHardBoundsChunkMargin = 1.5f;
 
     /// <summary>
     /// A flight of the camera's look-at point.

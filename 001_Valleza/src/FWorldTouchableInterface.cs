@@ -413,7 +413,7 @@ public class FWorldTouchableInterface : FCameraTouchableInterface
         FApp.World.Terrain.GetTerrainExtents(out west, out east, out south, out north);
         // These chunk-based bounds stay in place if any screen conversion below fails.
         mLookAtPosBoundaries.Set(west + FTerrain.cTerrainChunkSize.x, south + FTerrain.cTerrainChunkSize.z, east - west - 2.0f * FTerrain.cTerrainChunkSize.x, north - south - 2.0f * FTerrain.cTerrainChunkSize.z);
-        mHardLookAtPosBoundaries.Set(west - FTerrain.cTerrainChunkSize.x * cRestoreExponent, south - FTerrain.cTerrainChunkSize.z * cRestoreExponent, east - west + 3.0f * FTerrain.cTerrainChunkSize.x, north - south + 3.0f * FTerrain.cTerrainChunkSize.z);
+        mHardLookAtPosBoundaries.Set(west - FTerrain.cTerrainChunkSize.x * cHardBoundsChunkMargin, south - FTerrain.cTerrainChunkSize.z * cHardBoundsChunkMargin, east - west + 3.0f * FTerrain.cTerrainChunkSize.x, north - south + 3.0f * FTerrain.cTerrainChunkSize.z);
 
         Vector3 screenPoint = new Vector3(0, 0, 0);
         Vector3 screenExtents = new Vector3(Futile.Screen.PixelWidth, Futile.Screen.PixelHeight, 0);
