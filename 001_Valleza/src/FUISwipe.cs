@@ -232,7 +232,7 @@ public class FUISwipe : FNode
 
         // Timeline for duration 0.5: grow from the start over 0 to 0.25, snap to the end at 0.25,
         // shrink to 20% over 0.25 to 0.5, fade out over 0.375 to 0.5.
-        var swipeEndExpand = new GoTween(swipe, duration / 2f, new GoTweenConfig().floatProp("ScaleX", 0.2f, false));
+        var swipeEndShrink = new GoTween(swipe, duration / 2f, new GoTweenConfig().floatProp("ScaleX", 0.2f, false));
 
         GoTween swipeFadeOut;
 
@@ -250,7 +250,7 @@ public class FUISwipe : FNode
         flow.insert(0f, swipeFadeIn);
         flow.insert(0f, swipeStartExpand);
         flow.insert(duration / 2f, swipeMove);
-        flow.insert(duration / 2f, swipeEndExpand);
+        flow.insert(duration / 2f, swipeEndShrink);
         flow.insert(duration * 0.75f, swipeFadeOut);
 
         if (lightning != null)
@@ -263,7 +263,7 @@ public class FUISwipe : FNode
 
             var lightningMove = new GoTween(lightning, 0.0001f, new GoTweenConfig().vector2Prop("Position", toPosition, false).floatProp("AnchorX", toAnchor, false));
 
-            var lightningEndExpand = new GoTween(lightning, duration / 2f, new GoTweenConfig().floatProp("ScaleX", 0f, false));
+            var lightningEndShrink = new GoTween(lightning, duration / 2f, new GoTweenConfig().floatProp("ScaleX", 0f, false));
 
             GoTween lightningFadeOut;
 
@@ -280,7 +280,7 @@ public class FUISwipe : FNode
 
             flow.insert(0f, lightningStartExpand);
             flow.insert(duration / 2f, lightningMove);
-            flow.insert(duration / 2f, lightningEndExpand);
+            flow.insert(duration / 2f, lightningEndShrink);
             flow.insert(duration * 0.75f, lightningFadeOut);
         }
 
@@ -292,12 +292,12 @@ public class FUISwipe : FNode
 
             var sparklesFade = new GoTween(sparkles, duration / 2f, new GoTweenConfig().floatProp("Alpha", 1f, false));
 
-            var sparklesMove = new GoTween(sparkles, duration / 4f, new GoTweenConfig().floatProp("Alpha", 0f, false).onComplete(OnSwipeComplete));
+            var sparklesFadeOut = new GoTween(sparkles, duration / 4f, new GoTweenConfig().floatProp("Alpha", 0f, false).onComplete(OnSwipeComplete));
 
             flow.insert(duration / 2f, sparklesFade);
             // Starts at the full duration, so with duration 0.5 a Match5 swipe finishes at 0.625,
             // after the other layers.
-            flow.insert(duration, sparklesMove);
+            flow.insert(duration, sparklesFadeOut);
         }
 
         flow.play();
