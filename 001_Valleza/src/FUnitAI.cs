@@ -297,7 +297,7 @@ public class FUnitAI
             return;
         }
 
-        bool wasFirstUpdated = mFirstUpdate;
+        bool isFirstUpdate = mFirstUpdate;
         if (mFirstUpdate == true)
         {
             FirstUpdate(deltaTime);
@@ -306,7 +306,7 @@ public class FUnitAI
         // Taken before actions update, so the leash decision uses the action that was in control
         // at the start of the frame.
         FUnitAction controlAction = GetControlAction();
-        if (mUnit.Dying == false && mUnit.Squad != null && wasFirstUpdated == false)
+        if (mUnit.Dying == false && mUnit.Squad != null && isFirstUpdate == false)
         {
             SetLeashPoint(mUnit.Squad.GetDesiredPosition(mUnit));
             FUnitActionMove moveAction = controlAction as FUnitActionMove;
@@ -927,8 +927,7 @@ public class FUnitAI
 
     public bool DoPlayAnim(float duration, int animID, bool holdOrLoopAtEnd, float animSpeedMultiplier, int commandID, int squadActionID)
     {
-        bool stopSucceeded = DoStop(false, commandID, true);
-        if (stopSucceeded == false)
+        if (DoStop(false, commandID, true) == false)
         {
             return false;
         }
@@ -947,8 +946,7 @@ public class FUnitAI
 
     public bool DoPlayAnim(float duration, string animName, bool holdOrLoopAtEnd, float animSpeedMultiplier, int commandID, int squadActionID)
     {
-        bool stopSucceeded = DoStop(false, commandID, true);
-        if (stopSucceeded == false)
+        if (DoStop(false, commandID, true) == false)
         {
             return false;
         }
