@@ -258,16 +258,16 @@ public class FWorld : MonoBehaviour
 			reason = "Upgrade.Invalid";
 			return false;
 		}
-		float healthShare = 0f;
+		float health = 0f;
 		float maxHealth = 0f;
 		foreach (FSquadUnitEntry entry in squad.Units) {
-			healthShare += entry.Unit.HitPoints;
+			health += entry.Unit.HitPoints;
 			maxHealth += entry.Unit.MaxHitPoints;
 		}
 		newSquad = CreateSquad (newType, player, squad.Position, squad.Facing);
 		if (keepDamage && maxHealth > 0f) {
 			foreach (FSquadUnitEntry entry in newSquad.Units) {
-				entry.Unit.TakeDamage (entry.Unit.MaxHitPoints * (1f - healthShare / maxHealth), null);
+				entry.Unit.TakeDamage (entry.Unit.MaxHitPoints * (1f - health / maxHealth), null);
 			}
 		}
 		if (transferWorkers) {
