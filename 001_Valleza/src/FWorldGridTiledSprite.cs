@@ -43,8 +43,7 @@ public class FWorldGridTiledSprite : FNode
 
     protected override bool ParseXmlAttributes(FNode parent, XmlElement xmlNode)
     {
-        bool result = base.ParseXmlAttributes(parent, xmlNode);
-        if (!result)
+        if (!base.ParseXmlAttributes(parent, xmlNode))
         {
             return false;
         }
@@ -74,10 +73,10 @@ public class FWorldGridTiledSprite : FNode
         mAngle = xmlNode.GetAttrib("Angle", 0.0f);
         // One extra tile per axis covers the remainder: a 1000-wide map with 300-wide tiles gives
         // 4.33, so 5 columns.
-        float width = worldMap.Width / Width + 1.0f;
-        float height = worldMap.Height / Height + 1.0f;
+        float columns = worldMap.Width / Width + 1.0f;
+        float rows = worldMap.Height / Height + 1.0f;
         
-        Vector2 tiledSize = new Vector2(width, height);
+        Vector2 tiledSize = new Vector2(columns, rows);
         SetBackground(sprite, Width, Height, tiledSize);
 
         // Fixed sort depth for z-sorting against other map children.
