@@ -41,8 +41,7 @@ public class FWorldGridSprite : FNode
 
     protected override bool ParseXmlAttributes(FNode parent, XmlElement xmlNode)
     {
-        bool result = base.ParseXmlAttributes(parent, xmlNode);
-        if (!result)
+        if (!base.ParseXmlAttributes(parent, xmlNode))
         {
             return false;
         }
@@ -66,11 +65,11 @@ public class FWorldGridSprite : FNode
         SetBackground(sprite, Width, Height);
 
         float gridX = xmlNode.GetAttrib("GX", 0.0f);
-        float gridZ = xmlNode.GetAttrib("GY", 0.0f);
+        float gridY = xmlNode.GetAttrib("GY", 0.0f);
 
         // Centres on the tile: GX 2 with a 64-wide tile gives 2*64 + 32 = 160, before the map
         // origin offset is added.
-        Vector2 gfPosition = new Vector2(gridX * FWorld.cDefaultTileSize.x + FWorld.cDefaultTileSize.x / 2.0f, gridZ * FWorld.cDefaultTileSize.y + FWorld.cDefaultTileSize.y / 2.0f);
+        Vector2 gfPosition = new Vector2(gridX * FWorld.cDefaultTileSize.x + FWorld.cDefaultTileSize.x / 2.0f, gridY * FWorld.cDefaultTileSize.y + FWorld.cDefaultTileSize.y / 2.0f);
         gfPosition += worldMap.GridOriginOffset;
 
         bool flipX = xmlNode.GetAttrib("FlipX", false);
