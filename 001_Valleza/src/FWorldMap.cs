@@ -59,7 +59,7 @@ public class FWorldMap : FDimNode
         int gridOffsetY = xmlNode.GetAttrib("OriginY", 0);
         // Must be set before any child element is parsed, since grid sprites read it in their own
         // parse.
-        GridOriginOffset = new Vector2((float)gridOffsetX, (float)gridOffsetY);
+        GridOriginOffset = new Vector2(gridOffsetX, gridOffsetY);
 
         // The collider takes the map size parsed by the base call just above.
         mCollider = new FUICollider("WorldMapColliderFoo");
@@ -85,8 +85,7 @@ public class FWorldMap : FDimNode
                 return false;
             }
             // The map is passed as parent so the graphic's parse can cast it to FWorldMap.
-            bool result = graphic.LoadXml(this, element);
-            if (!result)
+            if (!graphic.LoadXml(this, element))
             {
                 return false;
             }
