@@ -42,8 +42,6 @@ public class FWorldFlyoffContainer
             return;
         }
 
-        Vector3 pos = FApp.World.GetScreenPosition(WorldAnchorPosition);
-
-        MainNode.Position = pos;
+        MainNode.Position = FApp.World.GetScreenPosition(WorldAnchorPosition);
     }
 }

@@ -101,8 +101,6 @@ public class FWorldFlyoffString
             return;
         }
 
-        Vector3 pos = FApp.World.GetScreenPosition(WorldAnchorPosition);
-
-        MainNode.Position = pos;
+        MainNode.Position = FApp.World.GetScreenPosition(WorldAnchorPosition);
     }
 }
