@@ -261,9 +261,9 @@ public class FSquad
     /// <summary>
     /// The reach of the squad's tool for the power on the target, with the target's own size.
     /// </summary>
-    public float CalculateRangeForTarget(FSquad target, string toolName)
+    public float CalculateRangeForTarget(FSquad target, string powerName)
     {
-        FItemType tool = GetPrimaryTool(target, toolName);
+        FItemType tool = GetPrimaryTool(target, powerName);
         float range = tool != null ? tool.Range : 0f;
         if (target != null)
         {

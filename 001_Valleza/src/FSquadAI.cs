@@ -496,7 +496,7 @@ public class FSquadAI
     /// added as slack. Example: LeashDistance 10 and range 3 keep targets up to 13 from the leash
     /// point.
     /// </summary>
-    public void FilterSquadsByLeash( List<FSquad> squads, string toolName = null )
+    public void FilterSquadsByLeash( List<FSquad> squads, string powerName = null )
     {
         if ( FApp.World == null || mSquad == null )
         {
@@ -510,9 +510,9 @@ public class FSquadAI
         {
             float dist = mSquad.DistanceToSquad(squads[i], mLeashPoint);
             float extraDist = 0.0f;
-            if ( string.IsNullOrEmpty(toolName) == false )
+            if ( string.IsNullOrEmpty(powerName) == false )
             {
-                extraDist = mSquad.CalculateRangeForTarget(squads[i], toolName);
+                extraDist = mSquad.CalculateRangeForTarget(squads[i], powerName);
             }
             else
             {
