@@ -474,17 +474,17 @@ public class FSquadAI
         }
         for ( int i = 0; i < squads.Count; ++i )
         {
-            bool canMeeleeAttack = false;
+            bool beyondMinimumRange = false;
             FItemType primaryItem = mSquad.GetPrimaryTool(squads[i], "Attack");
             if ( primaryItem != null )
             {
                 float dist = mSquad.DistanceToSquad(squads[i]);
                 if ( dist >= primaryItem.MinimumRange )
                 {
-                    canMeeleeAttack = true;
+                    beyondMinimumRange = true;
                 }
             }
-            if ( canMeeleeAttack == false )
+            if ( beyondMinimumRange == false )
             {
                 squads.RemoveAt(i);
                 --i;
@@ -1573,9 +1573,7 @@ public class FSquadAI
             return null;
         }
 
-        FSquad pick = FindCollectableSquadByDistance( mSearchSquads, true );
-
-        return pick;
+        return FindCollectableSquadByDistance( mSearchSquads, true );
     }
     public bool DoAutoCollect()
     {
