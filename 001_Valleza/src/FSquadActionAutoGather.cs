@@ -47,7 +47,7 @@ public class FSquadActionAutoGather : FSquadAction
         if (frequency <= 0) { return false; }
 
         mLootTable = lootTable;
-        mFrequency = (float)frequency;
+        mFrequency = frequency;
 
         SetState(FSquadActionAutoGather.States.Gather);
 
@@ -104,8 +104,7 @@ public class FSquadActionAutoGather : FSquadAction
                 }
             case FSquadActionAutoGather.States.Gather:
                 {
-                    float elapsedSeconds = deltaTime;
-                    mTimer -= elapsedSeconds;
+                    mTimer -= deltaTime;
                     // At most one award per update, so a long frame does not produce several
                     // awards; the leftover time is dropped on reset.
                     if (mTimer <= 0.0f)
