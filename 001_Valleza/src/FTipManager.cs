@@ -56,21 +56,7 @@ public class FTipManager
 
 		
 
-		bool ret = LoadXml(root); 
-
-		if (ret == false)
-
-		{
-
-			return false;
-
-		
-
-		}
-
-		
-
-		return true;
+		return LoadXml(root);
 
 	}
 
