@@ -114,8 +114,8 @@ public class FFormation
 			
 			int numRanged = rangeds.Count;
 
-			Init (squad.Position, squad.Facing, startPositions.Count, squad.Type.FormationType, unitSize, 0);
-			CalculateOffsetsSimpleMeleeCircle (startPositions.Count - numRanged, numRanged, unitSize, 0);
+			Init (squad.Position, squad.Facing, startPositions.Count, squad.Type.FormationType, unitSize, cDefaultSpacing);
+			CalculateOffsetsSimpleMeleeCircle (startPositions.Count - numRanged, numRanged, unitSize, cDefaultSpacing);
 			ComputeFormationPositions (formationPositions);
 
 			for (int i = 0; i < startPositions.Count; ++i) {
@@ -142,7 +142,7 @@ public class FFormation
         }
 		else
 		{		
-	        Init (squad.Position, squad.Facing, startPositions.Count, squad.Type.FormationType, unitSize, 0);
+	        Init (squad.Position, squad.Facing, startPositions.Count, squad.Type.FormationType, unitSize, cDefaultSpacing);
 			CalculatePositionsAndAssignments(startPositions, formationPositions, assignments, true);
 		}
 
@@ -183,7 +183,7 @@ public class FFormation
 		int remainingPositions = numPositions;
 		int rowsPositions = Math.Min (rowCapacity, remainingPositions);
 		
-		int maxRows = rowsPositions;
+		int maxRowPositions = rowsPositions;
 		
 		float nextX = 0.0f;
 		if (rowsPositions % 2 == 0)
@@ -219,7 +219,7 @@ public class FFormation
 			{
 				rowCapacity++;
 				rowsPositions = Math.Min (rowCapacity, remainingPositions);
-				maxRows = Math.Max (maxRows, rowsPositions);
+				maxRowPositions = Math.Max (maxRowPositions, rowsPositions);
 				if (rowsPositions % 2 == 0)
 				{
 					nextX = (spacing + size) * 0.5f;
@@ -232,7 +232,7 @@ public class FFormation
 			}
 		}
 		
-		mRadius = (maxRows * (size + spacing)) * 0.5f;
+		mRadius = (maxRowPositions * (size + spacing)) * 0.5f;
 	}
 	
 	protected void CalculateOffsetsCircle (int numPositions, float size, float spacing)
