@@ -474,17 +474,17 @@ public class FSquadAI
         }
         for ( int i = 0; i < squads.Count; ++i )
         {
-            bool canMeeleeAttack = false;
+            bool beyondMinimumRange = false;
             FItemType primaryItem = mSquad.GetPrimaryTool(squads[i], "Attack");
             if ( primaryItem != null )
             {
                 float dist = mSquad.DistanceToSquad(squads[i]);
                 if ( dist >= primaryItem.MinimumRange )
                 {
-                    canMeeleeAttack = true;
+                    beyondMinimumRange = true;
                 }
             }
-            if ( canMeeleeAttack == false )
+            if ( beyondMinimumRange == false )
             {
                 squads.RemoveAt(i);
                 --i;
@@ -496,7 +496,7 @@ public class FSquadAI
     /// added as slack. Example: LeashDistance 10 and range 3 keep targets up to 13 from the leash
     /// point.
     /// </summary>
-    public void FilterSquadsByLeash( List<FSquad> squads, string toolName = null )
+    public void FilterSquadsByLeash( List<FSquad> squads, string powerName = null )
     {
         if ( FApp.World == null || mSquad == null )
         {
@@ -510,9 +510,9 @@ public class FSquadAI
         {
             float dist = mSquad.DistanceToSquad(squads[i], mLeashPoint);
             float extraDist = 0.0f;
-            if ( string.IsNullOrEmpty(toolName) == false )
+            if ( string.IsNullOrEmpty(powerName) == false )
             {
-                extraDist = mSquad.CalculateRangeForTarget(squads[i], toolName);
+                extraDist = mSquad.CalculateRangeForTarget(squads[i], powerName);
             }
             else
             {
@@ -1573,9 +1573,7 @@ public class FSquadAI
             return null;
         }
 
-        FSquad pick = FindCollectableSquadByDistance( mSearchSquads, true );
-
-        return pick;
+        return FindCollectableSquadByDistance( mSearchSquads, true );
     }
     public bool DoAutoCollect()
     {
