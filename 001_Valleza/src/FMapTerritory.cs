@@ -23,16 +23,13 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			return;
 		}
 
-		bool flag = !FApp.PlayerData.IsLevelUnlocked(mLevelName);
-		if (flag)
+		if (!FApp.PlayerData.IsLevelUnlocked(mLevelName))
 		{
 			this.mPopupBG.SetSprite("VectorBox06.png");
 			string content = this.mCampaignLevel.VisibleName(FWorld.MapSubtype.None);
-			bool flag2 = this.mPopupTitle == null;
-			if (flag2)
+			if (this.mPopupTitle == null)
 			{
-				bool flag3 = FHUD.isPhone();
-				if (flag3)
+				if (FHUD.isPhone())
 				{
 					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, content, FMapTerritory.cPopupTitlePtSize, true, 8f);
 				}
@@ -49,8 +46,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			// Clip width is given in the label's own space, so a scaled label needs the width
 			// divided by its scale. For example, 0.9 of a 400-wide popup at scale 0.5 gives a clip
 			// width of 720. The epsilon check avoids dividing by zero when the scale is zero.
-			bool flag4 = this.mPopupTitle.LocalScale.x > FUtil.Epsilon;
-			if (flag4)
+			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
 			}
@@ -64,8 +60,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupTitle.AddSimpleConstraintX(Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f), null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupTitle.AddSimpleConstraintY(textHeight, null, FNode.Sides.Top, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupTitle);
-			bool flag5 = this.mPopupEntriesNode == null;
-			if (flag5)
+			if (this.mPopupEntriesNode == null)
 			{
 				this.mPopupEntriesNode = new FNode();
 			}
@@ -82,21 +77,18 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			string lockedText = string.Empty;
 			// The level icon and locked text are built only on the first call, so lockedText stays
 			// empty later. The existing label is reused and keeps the text it was created with.
-			bool flag6 = this.mLevelIcon == null;
-			if (flag6)
+			if (this.mLevelIcon == null)
 			{
 				int castleLevel;
 				// A castle level of int.MaxValue or a negative value means no castle level unlocks
 				// this territory. In that case an arrow icon and the prerequisite territories are
 				// shown instead of a castle icon.
 				this.mCampaignLevel.UnlocksAt(1, out castleLevel);
-				bool flag7 = castleLevel >= 2147483647 || castleLevel < 0;
-				if (flag7)
+				if (castleLevel >= 2147483647 || castleLevel < 0)
 				{
 					this.mLevelIcon = new FSprite("MMCircleDialogArrow.png");
 					fslicedSprite.AddChild(this.mLevelIcon);
-					bool flag8 = this.mGuildAvatar == null;
-					if (flag8)
+					if (this.mGuildAvatar == null)
 					{
 						this.mGuildAvatar = new FSprite("MMExclaimMark.png");
 					}
@@ -111,21 +103,18 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 					// also comes from that last requirement.
 					for (int i = 0; i < this.mCampaignLevel.mRequirements.Count; i++)
 					{
-						bool flag9 = this.mCampaignLevel.mRequirements[i] is FLootRequirementLevelOwned;
-						if (flag9)
+						if (this.mCampaignLevel.mRequirements[i] is FLootRequirementLevelOwned)
 						{
 							FMapTerritory territory = FApp.HUD.PageMetaMap.GetTerritory((this.mCampaignLevel.mRequirements[i] as FLootRequirementLevelOwned).LevelName);
 							// Any existing highlight is disposed first, so reopening the popup or
 							// looping over requirements leaves only one effect alive.
-							bool flag10 = this.mObjectHighlightWrapper != null;
-							if (flag10)
+							if (this.mObjectHighlightWrapper != null)
 							{
 								this.mObjectHighlightWrapper.Dispose();
 								this.mObjectHighlightWrapper = null;
 							}
 							this.mObjectHighlight = FImpactEffectManager.GetImpactEffect("ObjectHighlight");
-							bool flag11 = territory.IsActive() && this.mObjectHighlight != null;
-							if (flag11)
+							if (territory.IsActive() && this.mObjectHighlight != null)
 							{
 								this.mObjectHighlightWrapper = this.mObjectHighlight.SpawnAtPosition(territory.GetPos(), this.mObjectHighlight.Spawn.Prefab.transform.rotation);
 								// Resets the decay timer so the new highlight starts its full
@@ -135,8 +124,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 							highlightingDebug = territory.IsStoryLevel();
 						}
 					}
-					bool flag12 = highlightingDebug;
-					if (flag12)
+					if (highlightingDebug)
 					{
 						lockedText = FLoc.GetString("MetaMap.LockedFromCampaign", false);
 					}
@@ -154,11 +142,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				}
 			}
 			fslicedSprite.AddChild(this.mLevelIcon);
-			bool flag13 = this.mPopupLockedText == null;
-			if (flag13)
+			if (this.mPopupLockedText == null)
 			{
-				bool flag14 = FHUD.isPhone();
-				if (flag14)
+				if (FHUD.isPhone())
 				{
 					this.mPopupLockedText = new FLabel(FHUD.DefaultFontStyle, lockedText, 36f, true, 8f);
 				}
@@ -171,8 +157,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupLockedText.ClipAndWrap(true);
 			}
 			clipWidth = cPopupEntrySize.x - cPopupEntrySize.y * 0.8f;
-			bool flag15 = this.mPopupLockedText.LocalScale.x > FUtil.Epsilon;
-			if (flag15)
+			if (this.mPopupLockedText.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupLockedText.LocalScale.x;
 			}
@@ -189,14 +174,12 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			// Battleground data is looked up by the alternate key. If there is no level info or no
 			// buildable, the method returns early and no title, buttons or close button are added.
 			FLevelInfo levelInfo = FApp.PlayerData.GetLevelInfo(this.mCampaignLevel.AlternateKey, false);
-			bool flag16 = levelInfo == null;
-			if (flag16)
+			if (levelInfo == null)
 			{
 				return;
 			}
 			FBuildable fbuildable = null;
-			bool flag17 = !FApp.BuildManager.GetBuildable(levelInfo.AggregateBuildableType, out fbuildable);
-			if (flag17)
+			if (!FApp.BuildManager.GetBuildable(levelInfo.AggregateBuildableType, out fbuildable))
 			{
 				return;
 			}
@@ -204,16 +187,14 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			string text;
 			string text2;
 			this.GetBuildableTitle(out text, out text2);
-			bool flag18 = this.mPopupTitle == null;
-			if (flag18)
+			if (this.mPopupTitle == null)
 			{
 				this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text, 36f, true, 8f);
 				this.mPopupTitle.ClipAndWrap(true);
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
-			bool flag19 = this.mPopupTitle.LocalScale.x > FUtil.Epsilon;
-			if (flag19)
+			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
 			}
@@ -233,8 +214,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			int battlegroundScore = levelInfo.GetBattlegroundScore(this.LevelName, FApp.PlayerData.CardsUnlocked);
 			// A score of zero or less means none has been recorded, so the buildable's default
 			// score is shown.
-			bool flag20 = battlegroundScore <= 0;
-			if (flag20)
+			if (battlegroundScore <= 0)
 			{
 				battlegroundScore = fbuildable.DefaultBattlegroundScore;
 			}
@@ -243,8 +223,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			flabel.AddSimpleConstraintX(96f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			flabel.AddSimpleConstraintY(48f, null, FNode.Sides.Bottom, FNode.Sides.Bottom, 0f, FNode.ScaleControls.All);
 			fsprite.AddChild(flabel);
-			bool flag21 = this.mPopupDescription == null;
-			if (flag21)
+			if (this.mPopupDescription == null)
 			{
 				this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, FLoc.GetString("Battleground.PopupDescriptionEdit", false), 24f, true, 8f);
 				this.mPopupDescription.Color = Color.white;
@@ -252,8 +231,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupDescription.ShrinkToFitContainer(false, 8f);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
-			bool flag22 = this.mPopupDescription.LocalScale.x > FUtil.Epsilon;
-			if (flag22)
+			if (this.mPopupDescription.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupDescription.LocalScale.x;
 			}
@@ -265,8 +243,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupDescription.AddSimpleConstraintX(num2, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupDescription.AddSimpleConstraintY(textHeight2, this.mPopupTitle, FNode.Sides.Bottom, FNode.Sides.Top, -20f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupDescription);
-			bool flag23 = this.mPopupButton == null;
-			if (flag23)
+			if (this.mPopupButton == null)
 			{
 				this.mPopupButton = new FUIButton("LevelPopupActionEdit");
 				this.mPopupButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -296,11 +273,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 		{
 			string text3 = this.mCampaignLevel.VisibleName(FWorld.MapSubtype.None);
 			float clipWidth = 0f;
-			bool flag24 = this.mPopupTitle == null;
-			if (flag24)
+			if (this.mPopupTitle == null)
 			{
-				bool flag25 = FHUD.isPhone();
-				if (flag25)
+				if (FHUD.isPhone())
 				{
 					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, FMapTerritory.cPopupTitlePtSize, true, 8f);
 				}
@@ -313,8 +288,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
-			bool flag26 = this.mPopupTitle.LocalScale.x > FUtil.Epsilon;
-			if (flag26)
+			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
 			}
@@ -325,11 +299,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupTitle.AddSimpleConstraintX(Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f), null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupTitle.AddSimpleConstraintY(textHeight, null, FNode.Sides.Top, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupTitle);
-			bool flag27 = this.mPopupDescription == null;
-			if (flag27)
+			if (this.mPopupDescription == null)
 			{
-				bool flag28 = FHUD.isPhone();
-				if (flag28)
+				if (FHUD.isPhone())
 				{
 					this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, this.mCampaignLevel.IntroText(FWorld.MapSubtype.None), 36f, true, 8f);
 				}
@@ -342,8 +314,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupDescription.ShrinkToFitContainer(false, 8f);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
-			bool flag29 = this.mPopupDescription.LocalScale.x > FUtil.Epsilon;
-			if (flag29)
+			if (this.mPopupDescription.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupDescription.LocalScale.x;
 			}
@@ -360,18 +331,15 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
 			this.SetPopupColliderY(vector.y);
 			bool flag30 = false;
-			bool occupied = this.mCampaignLevel.Occupied;
-			if (occupied)
+			if (this.mCampaignLevel.Occupied)
 			{
 				string text4 = FUtil.GetUsernameDisplay(FServer.Player.GetLevelOccupierName(this.mCampaignLevel.AlternateKey));
 				// When no display name is found for the occupier, the level's fake occupier name
 				// is used if one exists.
-				bool flag31 = !FUtil.Valid(text4);
-				if (flag31)
+				if (!FUtil.Valid(text4))
 				{
 					FLevelInfo levelInfo2 = FApp.PlayerData.GetLevelInfo(this.mLevelName, false);
-					bool flag32 = levelInfo2 != null && FUtil.Valid(levelInfo2.FakeOccupier);
-					if (flag32)
+					if (levelInfo2 != null && FUtil.Valid(levelInfo2.FakeOccupier))
 					{
 						text4 = levelInfo2.FakeOccupier;
 					}
@@ -385,8 +353,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				// added.
 				Dictionary<string, int> dictionary = (levelOccupier == null) ? new Dictionary<string, int>() : levelOccupier.WinLoot;
 				Vector2 vector2 = Vector2.zero;
-				bool flag33 = dictionary.Count > 0;
-				if (flag33)
+				if (dictionary.Count > 0)
 				{
 					vector2 = this.AddResourceRewardsToPopup(dictionary, this.mPopupDescription);
 				}
@@ -398,12 +365,10 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			}
 			else
 			{
-				bool owned = this.mCampaignLevel.Owned;
-				if (owned)
+				if (this.mCampaignLevel.Owned)
 				{
 					this.mPopupDescription.Text = this.mCampaignLevel.IntroText(FWorld.MapSubtype.None);
-					bool isStoryLevel = this.mCampaignLevel.IsStoryLevel;
-					if (isStoryLevel)
+					if (this.mCampaignLevel.IsStoryLevel)
 					{
 						// Owned story levels can be replayed, so this flag switches the button
 						// label to "Replay" further down.
@@ -417,8 +382,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				{
 					FMatchLootCollection fmatchLootCollection = new FMatchLootCollection();
 					FWorld.MapSubtype mapSubtype = FWorld.MapSubtype.Town;
-					bool isStoryLevel2 = this.mCampaignLevel.IsStoryLevel;
-					if (isStoryLevel2)
+					if (this.mCampaignLevel.IsStoryLevel)
 					{
 						mapSubtype = FWorld.MapSubtype.Story;
 					}
@@ -433,11 +397,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			}
 			// Occupied territories show two buttons: Fight (the play handler) and Forfeit (the
 			// ransom handler). The popup is widened to 1.45 times the standard width to fit both.
-			bool occupied2 = this.mCampaignLevel.Occupied;
-			if (occupied2)
+			if (this.mCampaignLevel.Occupied)
 			{
-				bool flag34 = this.mPopupButton == null;
-				if (flag34)
+				if (this.mPopupButton == null)
 				{
 					this.mPopupButton = new FUIButton("LevelPopupAction");
 					this.mPopupButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -448,8 +410,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupButton.AddSimpleConstraintX(cPopupButtonSize.x, null, FNode.Sides.Right, FNode.Sides.Right, -45f, FNode.ScaleControls.All);
 				this.mPopupButton.AddSimpleConstraintY(cPopupButtonSize.y + 10f, null, FNode.Sides.Bottom, FNode.Sides.Center, cButtonYOffset, FNode.ScaleControls.All);
 				this.mPopupBG.AddChild(this.mPopupButton);
-				bool flag35 = this.mRansomButton == null;
-				if (flag35)
+				if (this.mRansomButton == null)
 				{
 					this.mRansomButton = new FUIButton("Ransom");
 					this.mRansomButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -466,8 +427,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			}
 			else
 			{
-				bool flag36 = this.mPopupButton == null;
-				if (flag36)
+				if (this.mPopupButton == null)
 				{
 					this.mPopupButton = new FUIButton("LevelPopupAction");
 					this.mPopupButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -479,8 +439,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupButton.AddSimpleConstraintY(cPopupButtonSize.y + 10f, null, FNode.Sides.Bottom, FNode.Sides.Center, cButtonYOffset, FNode.ScaleControls.All);
 				// The label is set again on every call because a reused button may hold text from
 				// an earlier state.
-				bool flag37 = flag30;
-				if (flag37)
+				if (flag30)
 				{
 					this.mPopupButton.SetText(FLoc.GetString("ReplayButton", false));
 				}
@@ -497,8 +456,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 		}
 		// The close button is shared by every branch that reaches this point and is pinned to the
 		// top-right corner.
-		bool flag38 = this.mCloseButton == null;
-		if (flag38)
+		if (this.mCloseButton == null)
 		{
 			this.mCloseButton = new FUIButton("CloseButton");
 			this.mCloseButton.SetBackground("Crossmark.png", false);
