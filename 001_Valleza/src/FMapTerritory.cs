@@ -41,8 +41,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupTitle.Wrap = true;
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
-			float clipWidth = 0f;
-			clipWidth = cPopupSize.x * 0.9f;
+			float clipWidth = cPopupSize.x * 0.9f;
 			// Clip width is given in the label's own space, so a scaled label needs the width
 			// divided by its scale. For example, 0.9 of a 400-wide popup at scale 0.5 gives a clip
 			// width of 720. The epsilon check avoids dividing by zero when the scale is zero.
@@ -183,7 +182,6 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			{
 				return;
 			}
-			float clipWidth = 0f;
 			string text;
 			string text2;
 			this.GetBuildableTitle(out text, out text2);
@@ -193,7 +191,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupTitle.ClipAndWrap(true);
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
-			clipWidth = cPopupSize.x * 0.9f;
+			float clipWidth = cPopupSize.x * 0.9f;
 			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
@@ -272,7 +270,6 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 		else
 		{
 			string text3 = this.mCampaignLevel.VisibleName(FWorld.MapSubtype.None);
-			float clipWidth = 0f;
 			if (this.mPopupTitle == null)
 			{
 				if (FHUD.isPhone())
@@ -287,7 +284,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupTitle.Wrap = true;
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
-			clipWidth = cPopupSize.x * 0.9f;
+			float clipWidth = cPopupSize.x * 0.9f;
 			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
@@ -389,8 +386,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 					// Expected rewards come from a dry-run result for the human player. Story
 					// levels use the Story subtype and all other levels use Town.
 					Dictionary<string, int> loot = FGameResultResolver.DetermineResult(new FLootContext(FApp.PlayerData.HumanPlayer), this.mCampaignLevel, mapSubtype, true, false, 0, 0, false, false, 0, 0, null, fmatchLootCollection);
-					Vector2 vector3 = this.AddResourceRewardsToPopup(loot, this.mPopupDescription);
-					vector += vector3;
+					vector += this.AddResourceRewardsToPopup(loot, this.mPopupDescription);
 					this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
 					this.SetPopupColliderY(vector.y);
 				}
