@@ -96,7 +96,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 					this.mLevelIcon.AddChild(this.mGuildAvatar);
 					this.mLevelIcon.AddSimpleConstraintX(FActionBubble.cBubbleSize.x, null, FNode.Sides.Left, FNode.Sides.Left, 3f, FNode.ScaleControls.All);
 					this.mLevelIcon.AddSimpleConstraintY(FActionBubble.cBubbleSize.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
-					bool highlightingDebug = false;
+					bool requiredLevelIsStory = false;
 					// Every owned-level requirement replaces the highlight from the one before it,
 					// so only the last requirement keeps a visible highlight. The story-level flag
 					// also comes from that last requirement.
@@ -120,10 +120,10 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 								// lifetime.
 								this.mParticleDelayDecayTime = 0f;
 							}
-							highlightingDebug = territory.IsStoryLevel();
+							requiredLevelIsStory = territory.IsStoryLevel();
 						}
 					}
-					if (highlightingDebug)
+					if (requiredLevelIsStory)
 					{
 						lockedText = FLoc.GetString("MetaMap.LockedFromCampaign", false);
 					}
@@ -200,8 +200,8 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupTitle.CreateTextQuads();
 			float textWidth = this.mPopupTitle.TextWidth;
 			float textHeight = this.mPopupTitle.TextHeight;
-			float num = Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f);
-			this.mPopupTitle.AddSimpleConstraintX(num, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+			float titleWidth = Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f);
+			this.mPopupTitle.AddSimpleConstraintX(titleWidth, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupTitle.AddSimpleConstraintY(textHeight, null, FNode.Sides.Top, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupTitle);
 			FSprite fsprite = new FSprite("BattlegroundIcon", fbuildable.GetIcon());
@@ -237,8 +237,8 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupDescription.CreateTextQuads();
 			float textWidth2 = this.mPopupDescription.TextWidth;
 			float textHeight2 = this.mPopupDescription.TextHeight;
-			float num2 = Mathf.Min(cPopupSize.x * 0.9f, textWidth2 + 20f);
-			this.mPopupDescription.AddSimpleConstraintX(num2, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+			float descriptionWidth = Mathf.Min(cPopupSize.x * 0.9f, textWidth2 + 20f);
+			this.mPopupDescription.AddSimpleConstraintX(descriptionWidth, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupDescription.AddSimpleConstraintY(textHeight2, this.mPopupTitle, FNode.Sides.Bottom, FNode.Sides.Top, -20f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupDescription);
 			if (this.mPopupButton == null)
@@ -257,7 +257,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			// The background is sized to fit the wider of the title and description, scaled by
 			// 1.15 with 81 added for the icon. For example, widths of 200 and 300 give 300 * 1.15
 			// + 81 = 426.
-			this.mPopupBG.AddSimpleConstraintX(Mathf.Max(num, num2) * 1.15f + 81f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+			this.mPopupBG.AddSimpleConstraintX(Mathf.Max(titleWidth, descriptionWidth) * 1.15f + 81f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			// Height is title plus description plus button, with 20 added for each of the two
 			// gaps.
 			this.mPopupBG.AddSimpleConstraintY(textHeight + textHeight2 + cPopupButtonSize.y + 20f + 20f, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
@@ -327,23 +327,23 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			Vector2 vector = new Vector2(cPopupSize.x, textHeight2 + textHeight + 20f);
 			this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
 			this.SetPopupColliderY(vector.y);
-			bool flag30 = false;
+			bool showReplay = false;
 			if (this.mCampaignLevel.Occupied)
 			{
-				string text4 = FUtil.GetUsernameDisplay(FServer.Player.GetLevelOccupierName(this.mCampaignLevel.AlternateKey));
+				string occupierName = FUtil.GetUsernameDisplay(FServer.Player.GetLevelOccupierName(this.mCampaignLevel.AlternateKey));
 				// When no display name is found for the occupier, the level's fake occupier name
 				// is used if one exists.
-				if (!FUtil.Valid(text4))
+				if (!FUtil.Valid(occupierName))
 				{
 					FLevelInfo levelInfo2 = FApp.PlayerData.GetLevelInfo(this.mLevelName, false);
 					if (levelInfo2 != null && FUtil.Valid(levelInfo2.FakeOccupier))
 					{
-						text4 = levelInfo2.FakeOccupier;
+						occupierName = levelInfo2.FakeOccupier;
 					}
 				}
 				this.mPopupDescription.Text = FLoc.Format("MetaMapOverlay.Occupied", new object[]
 				{
-					text4
+					occupierName
 				});
 				FCandidateOpponent levelOccupier = FServer.Player.GetLevelOccupier(this.mCampaignLevel.AlternateKey);
 				// When the occupier is missing, an empty dictionary is used so that no rewards are
@@ -369,7 +369,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 					{
 						// Owned story levels can be replayed, so this flag switches the button
 						// label to "Replay" further down.
-						flag30 = true;
+						showReplay = true;
 					}
 					// Owned territories use a fixed popup height of 235 instead of a measured one.
 					this.mPopupBG.AddSimpleConstraintY(235f, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
@@ -435,7 +435,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupButton.AddSimpleConstraintY(cPopupButtonSize.y + 10f, null, FNode.Sides.Bottom, FNode.Sides.Center, cButtonYOffset, FNode.ScaleControls.All);
 				// The label is set again on every call because a reused button may hold text from
 				// an earlier state.
-				if (flag30)
+				if (showReplay)
 				{
 					this.mPopupButton.SetText(FLoc.GetString("ReplayButton", false));
 				}
