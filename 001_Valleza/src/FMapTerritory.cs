@@ -83,7 +83,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				// this territory. In that case an arrow icon and the prerequisite territories are
 				// shown instead of a castle icon.
 				this.mCampaignLevel.UnlocksAt(1, out castleLevel);
-				if (castleLevel >= 2147483647 || castleLevel < 0)
+				if (castleLevel >= int.MaxValue || castleLevel < 0)
 				{
 					this.mLevelIcon = new FSprite("MMCircleDialogArrow.png");
 					fslicedSprite.AddChild(this.mLevelIcon);
