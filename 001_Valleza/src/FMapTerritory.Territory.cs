@@ -31,7 +31,7 @@ public partial class FMapTerritory
 	protected FUIButton mRansomButton;
 	protected FUIButton mCloseButton;
 	protected FSprite mLevelIcon;
-	protected FSprite mGuildAvatar;
+	protected FSprite mExclaimMark;
 	protected FImpactEffect mObjectHighlight;
 	protected FGameObjectWrapper mObjectHighlightWrapper;
 	protected float mParticleDelayDecayTime;

@@ -87,13 +87,13 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				{
 					this.mLevelIcon = new FSprite("MMCircleDialogArrow.png");
 					fslicedSprite.AddChild(this.mLevelIcon);
-					if (this.mGuildAvatar == null)
+					if (this.mExclaimMark == null)
 					{
-						this.mGuildAvatar = new FSprite("MMExclaimMark.png");
+						this.mExclaimMark = new FSprite("MMExclaimMark.png");
 					}
-					this.mGuildAvatar.AddSimpleConstraintX(16f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
-					this.mGuildAvatar.AddSimpleConstraintY(36f, null, FNode.Sides.Center, FNode.Sides.Center, 3f, FNode.ScaleControls.All);
-					this.mLevelIcon.AddChild(this.mGuildAvatar);
+					this.mExclaimMark.AddSimpleConstraintX(16f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+					this.mExclaimMark.AddSimpleConstraintY(36f, null, FNode.Sides.Center, FNode.Sides.Center, 3f, FNode.ScaleControls.All);
+					this.mLevelIcon.AddChild(this.mExclaimMark);
 					this.mLevelIcon.AddSimpleConstraintX(FActionBubble.cBubbleSize.x, null, FNode.Sides.Left, FNode.Sides.Left, 3f, FNode.ScaleControls.All);
 					this.mLevelIcon.AddSimpleConstraintY(FActionBubble.cBubbleSize.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
 					bool requiredLevelIsStory = false;
