@@ -79,34 +79,34 @@ public class FPageLoading
     base.Initialize ();
     // Full-screen collider so touches never reach the pages underneath while loading.
     this.mCollider = new FUICollider ("LoadingCollider");
-    ((FNode)this.mCollider).SetSize (UnityEngine.Mathf.FloorToInt (Futile.Screen.Width), UnityEngine.Mathf.FloorToInt (Futile.Screen.Height));
-    ((FNode)this.mCollider).AddSimpleConstraintX (Futile.Screen.Width, null, FNode.Sides.Center, FNode.Sides.Center, 0);
-    ((FNode)this.mCollider).AddSimpleConstraintY (Futile.Screen.Height, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
-    this.AddChild ((FNode)this.mCollider);
+    this.mCollider.SetSize (UnityEngine.Mathf.FloorToInt (Futile.Screen.Width), UnityEngine.Mathf.FloorToInt (Futile.Screen.Height));
+    this.mCollider.AddSimpleConstraintX (Futile.Screen.Width, null, FNode.Sides.Center, FNode.Sides.Center, 0);
+    this.mCollider.AddSimpleConstraintY (Futile.Screen.Height, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
+    this.AddChild (this.mCollider);
     this.mDialog = new FNode ("LoadingDialog");
-    ((FNode)this.mDialog).AddSimpleConstraintX (Futile.Screen.Width, null, FNode.Sides.Center, FNode.Sides.Center, 0);
-    ((FNode)this.mDialog).AddSimpleConstraintY (Futile.Screen.Height, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
+    this.mDialog.AddSimpleConstraintX (Futile.Screen.Width, null, FNode.Sides.Center, FNode.Sides.Center, 0);
+    this.mDialog.AddSimpleConstraintY (Futile.Screen.Height, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
     this.AddChild (this.mDialog);
     // Backdrop is 10% larger than the screen so its edges stay off-screen while the dialog fades.
     this.mBackground = new FSlicedSprite ("Background", "BlackSquare.png", -1);
-    ((FNode)this.mBackground).AddSimpleConstraintX (Futile.Screen.Width * 1.1f, null, FNode.Sides.Center, FNode.Sides.Center, 0);
-    ((FNode)this.mBackground).AddSimpleConstraintY (Futile.Screen.Height * 1.1f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
-    ((FNode)this.mDialog).AddChild ((FNode)this.mBackground);
+    this.mBackground.AddSimpleConstraintX (Futile.Screen.Width * 1.1f, null, FNode.Sides.Center, FNode.Sides.Center, 0);
+    this.mBackground.AddSimpleConstraintY (Futile.Screen.Height * 1.1f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
+    this.mDialog.AddChild (this.mBackground);
     // The null checks keep a repeated Initialize from stacking a second endless rotation action on
     // the gear.
     if (this.mSpinner == null) {
       this.mSpinner = new FSprite ("UIGear.png");
-      ((FNode)this.mSpinner).AddAction ((FNodeAction)new FNodeActionRepeat (-1, (FNodeAction)new FNodeActionTweenPropertyByFloat (1.5f, "Rotation", 360f)));
+      this.mSpinner.AddAction (new FNodeActionRepeat (-1, new FNodeActionTweenPropertyByFloat (1.5f, "Rotation", 360f)));
     }
-    ((FNode)this.mSpinner).AddSimpleConstraintX (64f, null, FNode.Sides.Left, FNode.Sides.Left, -32);
-    ((FNode)this.mSpinner).AddSimpleConstraintY (64f, null, FNode.Sides.Bottom, FNode.Sides.Bottom, 32);
-    ((FNode)this.mDialog).AddChild ((FNode)this.mSpinner);
+    this.mSpinner.AddSimpleConstraintX (64f, null, FNode.Sides.Left, FNode.Sides.Left, -32);
+    this.mSpinner.AddSimpleConstraintY (64f, null, FNode.Sides.Bottom, FNode.Sides.Bottom, 32);
+    this.mDialog.AddChild (this.mSpinner);
     if (this.mScroll == null) {
       this.mScroll = new FSlicedSprite ("FTUEScroll.png", -1);
     }
-    ((FNode)this.mScroll).AddSimpleConstraintX (FPageLoading.cScrollSize.x, null, FNode.Sides.Center, FNode.Sides.Center, 0);
-    ((FNode)this.mScroll).AddSimpleConstraintY (FPageLoading.cScrollSize.y, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
-    ((FNode)this.mDialog).AddChild ((FNode)this.mScroll);
+    this.mScroll.AddSimpleConstraintX (FPageLoading.cScrollSize.x, null, FNode.Sides.Center, FNode.Sides.Center, 0);
+    this.mScroll.AddSimpleConstraintY (FPageLoading.cScrollSize.y, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
+    this.mDialog.AddChild (this.mScroll);
     // Resizes children before the label is built, so the scroll has its size when the text is laid
     // out against it.
     this.ResizeChildren ();
@@ -116,8 +116,8 @@ public class FPageLoading
       this.mScrollText.ClipAndWrap (true);
       this.mScrollText.ShrinkToFitContainer (false, 8f);
     }
-    ((FNode)this.mScrollText).AddSimpleConstraintX (FPageLoading.cScrollSize.x - 60f, (FNode)this.mScroll, FNode.Sides.Center, FNode.Sides.Center, 0);
-    ((FNode)this.mScrollText).AddSimpleConstraintY (FPageLoading.cScrollSize.y - 50f, (FNode)this.mScroll, FNode.Sides.Middle, FNode.Sides.Middle, 0);
+    this.mScrollText.AddSimpleConstraintX (FPageLoading.cScrollSize.x - 60f, this.mScroll, FNode.Sides.Center, FNode.Sides.Center, 0);
+    this.mScrollText.AddSimpleConstraintY (FPageLoading.cScrollSize.y - 50f, this.mScroll, FNode.Sides.Middle, FNode.Sides.Middle, 0);
     this.mDialog.AddChild (this.mScrollText);
     this.HandleResize ();
   }
@@ -183,16 +183,16 @@ public class FPageLoading
       this.mScrollText.CreateTextQuads ();
       float textWidth = this.mScrollText.TextWidth;
       float textHeight = this.mScrollText.TextHeight;
-      ((FNode)this.mScrollText).AddSimpleConstraintX (textWidth, null, FNode.Sides.Center, FNode.Sides.Center, 0);
-      ((FNode)this.mScrollText).AddSimpleConstraintY (textHeight, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
-      ((FNode)this.mScroll).AddSimpleConstraintX (textWidth + 100f, null, FNode.Sides.Center, FNode.Sides.Center, 0);
-      ((FNode)this.mScroll).AddSimpleConstraintY (textHeight + 50f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
+      this.mScrollText.AddSimpleConstraintX (textWidth, null, FNode.Sides.Center, FNode.Sides.Center, 0);
+      this.mScrollText.AddSimpleConstraintY (textHeight, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
+      this.mScroll.AddSimpleConstraintX (textWidth + 100f, null, FNode.Sides.Center, FNode.Sides.Center, 0);
+      this.mScroll.AddSimpleConstraintY (textHeight + 50f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0);
       this.mScroll.HandleResize ();
-      ((FNode)this.mScrollText).Visible = true;
-      ((FNode)this.mScroll).Visible = true;
+      this.mScrollText.Visible = true;
+      this.mScroll.Visible = true;
     } else {
-      ((FNode)this.mScrollText).Visible = false;
-      ((FNode)this.mScroll).Visible = false;
+      this.mScrollText.Visible = false;
+      this.mScroll.Visible = false;
     }
   }
 }
