@@ -213,7 +213,7 @@ public class FPluginRelay : MonoBehaviour
 			string salt = System.Text.Encoding.UTF8.GetString(bytes);
 			string toHash = salt + id + random;
 			
-			string faceToFaceMessage = string.Empty;
+			string grantedItemsMessage = string.Empty;
 			bool firstItem = true;
 
 			// 	<i name="itemname" amount="123" />
@@ -259,8 +259,8 @@ public class FPluginRelay : MonoBehaviour
 					{
 						pack.Apply(true, false);
 						if (!firstItem)
-							faceToFaceMessage += "\n";
-						faceToFaceMessage += pack.VisibleName;
+							grantedItemsMessage += "\n";
+						grantedItemsMessage += pack.VisibleName;
 						firstItem = false;
 					}
 				}
@@ -269,7 +269,7 @@ public class FPluginRelay : MonoBehaviour
 			if (FApp.HUD != null)
 			{
 				FApp.HUD.OpenOkDialog(FLoc.GetString("ItemLink.Title", false),
-				                      faceToFaceMessage, // message
+				                      grantedItemsMessage, // message
 				                      null, // parentPage
 				                      FPageOkDialog.Styles.Normal, // style
 				                      FUIPage.TransitionStyles.Top, // transitionStyle
