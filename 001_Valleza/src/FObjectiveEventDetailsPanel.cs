@@ -122,10 +122,10 @@ public class FObjectiveEventDetailsPanel : FObjectiveEventPanel
 
         // The item is never shorter than the configured panel height or the icon plus a border
         // above and below.
-        float minwidth = Mathf.Max(mPanelSize.y, iconSize.y + cPanelBorderY * 2.0f);
-        if(maxHeight < minwidth)
+        float minHeight = Mathf.Max(mPanelSize.y, iconSize.y + cPanelBorderY * 2.0f);
+        if(maxHeight < minHeight)
         {
-            maxHeight = minwidth;
+            maxHeight = minHeight;
         }
 
         ItemSize = new Vector2(mPanelSize.x, maxHeight);
