@@ -141,9 +141,7 @@ public class FGameObjectWrapper : IDelayedDispose
 	
 	public float GetAnimLength(string name, bool recursive)
 	{
-		float time = mGameObject.GetAnimLength(name, 1f);
-		
-		return time;
+		return mGameObject.GetAnimLength(name, 1f);
 	}
 	
 	public void SetAnimSpeed(float speed, bool recursive)
@@ -299,7 +297,7 @@ public class FGameObjectWrapper : IDelayedDispose
 		}
 	}
 	
-	public float GetCurrentAnimaitonDuration()
+	public float GetCurrentAnimationDuration()
 	{
 		FAnimRunner runner = mGameObject.GetComponent<FAnimRunner>();
 		if(runner == null)
