@@ -57,11 +57,7 @@ public class FPlayerHuman : FPlayer
 
 	public override void ApplyEquippedCards()
 	{
-		bool applyCards = true;
-
-		if (applyCards) {
-			base.ApplyEquippedCards();
-		}
+		base.ApplyEquippedCards();
 
 		string civ = Civ.Name;
 		if (FUtil.Valid(FApp.PlayerData.LastCivPlayed))
