@@ -49,11 +49,11 @@ public class FPlayerVariables
 
 	protected bool LoadXml(string filename)
 	{
-		XmlElement mRoot = FUtil.LoadXmlAsset(filename);
-		if (mRoot == null)
+		XmlElement root = FUtil.LoadXmlAsset(filename);
+		if (root == null)
 			return false;
 		
-		if(LoadXml(mRoot) == false)
+		if(LoadXml(root) == false)
 			return false;
 
 		return true;
@@ -135,10 +135,9 @@ public class FPlayerVariables
 
 	public string GetWinLootTable(int level)
 	{
-		int index = level;
-		if(mPlayerLevelInfo.Count > index)
+		if(mPlayerLevelInfo.Count > level)
 		{
-			return mPlayerLevelInfo[index].WinLoot;
+			return mPlayerLevelInfo[level].WinLoot;
 		}
 
 		return string.Empty;
@@ -149,7 +148,6 @@ public class FPlayerVariables
 	//---------------------------------------------------------------------------------
 	protected bool LoadXml(XmlElement root)
 	{
-		bool retVal = true;
 		foreach (XmlNode node in root.ChildNodes) {
 			if (node.NodeType != XmlNodeType.Element)
 				continue;
@@ -209,7 +207,7 @@ public class FPlayerVariables
 				}
 			}
 		}
-		return retVal;
+		return true;
 	}
 
 	protected void ParseCostNodes(XmlElement root)
