@@ -98,7 +98,7 @@ public class FPlayerData
 	/// </summary>
 	public string BoatFVPLevel { get; set; }
 	public DateTime LifeRegenTime { get; set; }
-	public bool IsSeafearer { get; set; }
+	public bool IsSeafarer { get; set; }
 
 	public int Gold {
 		get { return (int)Resources.GetAmount (FApp.ResourceManager.ResourceIDs.Gold); }
@@ -173,7 +173,7 @@ public class FPlayerData
 		NumCardSlotsUnlocked = root.GetAttrib ("NumCardSlotsUnlocked", 1);
 		AmbassadorSlotsUnlocked = root.GetAttrib ("AmbassadorSlotsUnlocked", 0);
 		InventoryUpgradesPurchased = root.GetAttrib ("InventoryUpgradesPurchased", 0);
-		IsSeafearer = root.GetAttrib ("IsSeafearer", false);
+		IsSeafarer = root.GetAttrib ("IsSeafearer", false);
 		LifeRegenTime = XmlConvert.ToDateTime (root.GetAttrib ("LifeRegenTime", XmlConvert.ToString (DateTime.MinValue, XmlDateTimeSerializationMode.Utc)), XmlDateTimeSerializationMode.Utc);
 		LastTributeCollectionTime = ReadTime (root, "LastTributeCollectionTime");
 		LastRewardedAdDate = ReadTime (root, "LastRewardedAdDate");
@@ -250,7 +250,7 @@ public class FPlayerData
 			"NumCardSlotsUnlocked", NumCardSlotsUnlocked,
 			"AmbassadorSlotsUnlocked", AmbassadorSlotsUnlocked,
 			"InventoryUpgradesPurchased", InventoryUpgradesPurchased,
-			"IsSeafearer", IsSeafearer,
+			"IsSeafearer", IsSeafarer,
 			"LifeRegenTime", XmlConvert.ToString (LifeRegenTime, XmlDateTimeSerializationMode.Utc),
 			"LastTributeCollectionTime", XmlConvert.ToString (LastTributeCollectionTime, XmlDateTimeSerializationMode.Utc),
 			"LastRewardedAdDate", XmlConvert.ToString (LastRewardedAdDate, XmlDateTimeSerializationMode.Utc),

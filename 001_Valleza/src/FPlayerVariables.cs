@@ -61,7 +61,7 @@ public class FPlayerVariables
 
 	public int GetBoatRechargeTime()
 	{
-		if (FApp.PlayerData != null && FApp.PlayerData.IsSeafearer)
+		if (FApp.PlayerData != null && FApp.PlayerData.IsSeafarer)
 			return 600; // Every 10 minutes
 		return FVPBoatRechargeTime;
 	}
