@@ -23,16 +23,13 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			return;
 		}
 
-		bool flag = !FApp.PlayerData.IsLevelUnlocked(mLevelName);
-		if (flag)
+		if (!FApp.PlayerData.IsLevelUnlocked(mLevelName))
 		{
 			this.mPopupBG.SetSprite("VectorBox06.png");
 			string content = this.mCampaignLevel.VisibleName(FWorld.MapSubtype.None);
-			bool flag2 = this.mPopupTitle == null;
-			if (flag2)
+			if (this.mPopupTitle == null)
 			{
-				bool flag3 = FHUD.isPhone();
-				if (flag3)
+				if (FHUD.isPhone())
 				{
 					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, content, FMapTerritory.cPopupTitlePtSize, true, 8f);
 				}
@@ -44,13 +41,11 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupTitle.Wrap = true;
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
-			float clipWidth = 0f;
-			clipWidth = cPopupSize.x * 0.9f;
+			float clipWidth = cPopupSize.x * 0.9f;
 			// Clip width is given in the label's own space, so a scaled label needs the width
 			// divided by its scale. For example, 0.9 of a 400-wide popup at scale 0.5 gives a clip
 			// width of 720. The epsilon check avoids dividing by zero when the scale is zero.
-			bool flag4 = this.mPopupTitle.LocalScale.x > FUtil.Epsilon;
-			if (flag4)
+			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
 			}
@@ -64,8 +59,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupTitle.AddSimpleConstraintX(Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f), null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupTitle.AddSimpleConstraintY(textHeight, null, FNode.Sides.Top, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupTitle);
-			bool flag5 = this.mPopupEntriesNode == null;
-			if (flag5)
+			if (this.mPopupEntriesNode == null)
 			{
 				this.mPopupEntriesNode = new FNode();
 			}
@@ -82,61 +76,54 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			string lockedText = string.Empty;
 			// The level icon and locked text are built only on the first call, so lockedText stays
 			// empty later. The existing label is reused and keeps the text it was created with.
-			bool flag6 = this.mLevelIcon == null;
-			if (flag6)
+			if (this.mLevelIcon == null)
 			{
 				int castleLevel;
 				// A castle level of int.MaxValue or a negative value means no castle level unlocks
 				// this territory. In that case an arrow icon and the prerequisite territories are
 				// shown instead of a castle icon.
 				this.mCampaignLevel.UnlocksAt(1, out castleLevel);
-				bool flag7 = castleLevel >= 2147483647 || castleLevel < 0;
-				if (flag7)
+				if (castleLevel >= int.MaxValue || castleLevel < 0)
 				{
 					this.mLevelIcon = new FSprite("MMCircleDialogArrow.png");
 					fslicedSprite.AddChild(this.mLevelIcon);
-					bool flag8 = this.mGuildAvatar == null;
-					if (flag8)
+					if (this.mExclaimMark == null)
 					{
-						this.mGuildAvatar = new FSprite("MMExclaimMark.png");
+						this.mExclaimMark = new FSprite("MMExclaimMark.png");
 					}
-					this.mGuildAvatar.AddSimpleConstraintX(16f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
-					this.mGuildAvatar.AddSimpleConstraintY(36f, null, FNode.Sides.Center, FNode.Sides.Center, 3f, FNode.ScaleControls.All);
-					this.mLevelIcon.AddChild(this.mGuildAvatar);
+					this.mExclaimMark.AddSimpleConstraintX(16f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+					this.mExclaimMark.AddSimpleConstraintY(36f, null, FNode.Sides.Center, FNode.Sides.Center, 3f, FNode.ScaleControls.All);
+					this.mLevelIcon.AddChild(this.mExclaimMark);
 					this.mLevelIcon.AddSimpleConstraintX(FActionBubble.cBubbleSize.x, null, FNode.Sides.Left, FNode.Sides.Left, 3f, FNode.ScaleControls.All);
 					this.mLevelIcon.AddSimpleConstraintY(FActionBubble.cBubbleSize.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
-					bool highlightingDebug = false;
+					bool requiredLevelIsStory = false;
 					// Every owned-level requirement replaces the highlight from the one before it,
 					// so only the last requirement keeps a visible highlight. The story-level flag
 					// also comes from that last requirement.
 					for (int i = 0; i < this.mCampaignLevel.mRequirements.Count; i++)
 					{
-						bool flag9 = this.mCampaignLevel.mRequirements[i] is FLootRequirementLevelOwned;
-						if (flag9)
+						if (this.mCampaignLevel.mRequirements[i] is FLootRequirementLevelOwned)
 						{
 							FMapTerritory territory = FApp.HUD.PageMetaMap.GetTerritory((this.mCampaignLevel.mRequirements[i] as FLootRequirementLevelOwned).LevelName);
 							// Any existing highlight is disposed first, so reopening the popup or
 							// looping over requirements leaves only one effect alive.
-							bool flag10 = this.mObjectHighlightWrapper != null;
-							if (flag10)
+							if (this.mObjectHighlightWrapper != null)
 							{
 								this.mObjectHighlightWrapper.Dispose();
 								this.mObjectHighlightWrapper = null;
 							}
 							this.mObjectHighlight = FImpactEffectManager.GetImpactEffect("ObjectHighlight");
-							bool flag11 = territory.IsActive() && this.mObjectHighlight != null;
-							if (flag11)
+							if (territory.IsActive() && this.mObjectHighlight != null)
 							{
 								this.mObjectHighlightWrapper = this.mObjectHighlight.SpawnAtPosition(territory.GetPos(), this.mObjectHighlight.Spawn.Prefab.transform.rotation);
 								// Resets the decay timer so the new highlight starts its full
 								// lifetime.
 								this.mParticleDelayDecayTime = 0f;
 							}
-							highlightingDebug = territory.IsStoryLevel();
+							requiredLevelIsStory = territory.IsStoryLevel();
 						}
 					}
-					bool flag12 = highlightingDebug;
-					if (flag12)
+					if (requiredLevelIsStory)
 					{
 						lockedText = FLoc.GetString("MetaMap.LockedFromCampaign", false);
 					}
@@ -154,11 +141,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				}
 			}
 			fslicedSprite.AddChild(this.mLevelIcon);
-			bool flag13 = this.mPopupLockedText == null;
-			if (flag13)
+			if (this.mPopupLockedText == null)
 			{
-				bool flag14 = FHUD.isPhone();
-				if (flag14)
+				if (FHUD.isPhone())
 				{
 					this.mPopupLockedText = new FLabel(FHUD.DefaultFontStyle, lockedText, 36f, true, 8f);
 				}
@@ -171,8 +156,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupLockedText.ClipAndWrap(true);
 			}
 			clipWidth = cPopupEntrySize.x - cPopupEntrySize.y * 0.8f;
-			bool flag15 = this.mPopupLockedText.LocalScale.x > FUtil.Epsilon;
-			if (flag15)
+			if (this.mPopupLockedText.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupLockedText.LocalScale.x;
 			}
@@ -189,31 +173,26 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			// Battleground data is looked up by the alternate key. If there is no level info or no
 			// buildable, the method returns early and no title, buttons or close button are added.
 			FLevelInfo levelInfo = FApp.PlayerData.GetLevelInfo(this.mCampaignLevel.AlternateKey, false);
-			bool flag16 = levelInfo == null;
-			if (flag16)
+			if (levelInfo == null)
 			{
 				return;
 			}
 			FBuildable fbuildable = null;
-			bool flag17 = !FApp.BuildManager.GetBuildable(levelInfo.AggregateBuildableType, out fbuildable);
-			if (flag17)
+			if (!FApp.BuildManager.GetBuildable(levelInfo.AggregateBuildableType, out fbuildable))
 			{
 				return;
 			}
-			float clipWidth = 0f;
 			string text;
 			string text2;
 			this.GetBuildableTitle(out text, out text2);
-			bool flag18 = this.mPopupTitle == null;
-			if (flag18)
+			if (this.mPopupTitle == null)
 			{
 				this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text, 36f, true, 8f);
 				this.mPopupTitle.ClipAndWrap(true);
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
-			clipWidth = cPopupSize.x * 0.9f;
-			bool flag19 = this.mPopupTitle.LocalScale.x > FUtil.Epsilon;
-			if (flag19)
+			float clipWidth = cPopupSize.x * 0.9f;
+			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
 			}
@@ -221,8 +200,8 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupTitle.CreateTextQuads();
 			float textWidth = this.mPopupTitle.TextWidth;
 			float textHeight = this.mPopupTitle.TextHeight;
-			float num = Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f);
-			this.mPopupTitle.AddSimpleConstraintX(num, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+			float titleWidth = Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f);
+			this.mPopupTitle.AddSimpleConstraintX(titleWidth, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupTitle.AddSimpleConstraintY(textHeight, null, FNode.Sides.Top, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupTitle);
 			FSprite fsprite = new FSprite("BattlegroundIcon", fbuildable.GetIcon());
@@ -233,8 +212,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			int battlegroundScore = levelInfo.GetBattlegroundScore(this.LevelName, FApp.PlayerData.CardsUnlocked);
 			// A score of zero or less means none has been recorded, so the buildable's default
 			// score is shown.
-			bool flag20 = battlegroundScore <= 0;
-			if (flag20)
+			if (battlegroundScore <= 0)
 			{
 				battlegroundScore = fbuildable.DefaultBattlegroundScore;
 			}
@@ -243,8 +221,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			flabel.AddSimpleConstraintX(96f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			flabel.AddSimpleConstraintY(48f, null, FNode.Sides.Bottom, FNode.Sides.Bottom, 0f, FNode.ScaleControls.All);
 			fsprite.AddChild(flabel);
-			bool flag21 = this.mPopupDescription == null;
-			if (flag21)
+			if (this.mPopupDescription == null)
 			{
 				this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, FLoc.GetString("Battleground.PopupDescriptionEdit", false), 24f, true, 8f);
 				this.mPopupDescription.Color = Color.white;
@@ -252,8 +229,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupDescription.ShrinkToFitContainer(false, 8f);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
-			bool flag22 = this.mPopupDescription.LocalScale.x > FUtil.Epsilon;
-			if (flag22)
+			if (this.mPopupDescription.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupDescription.LocalScale.x;
 			}
@@ -261,12 +237,11 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupDescription.CreateTextQuads();
 			float textWidth2 = this.mPopupDescription.TextWidth;
 			float textHeight2 = this.mPopupDescription.TextHeight;
-			float num2 = Mathf.Min(cPopupSize.x * 0.9f, textWidth2 + 20f);
-			this.mPopupDescription.AddSimpleConstraintX(num2, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+			float descriptionWidth = Mathf.Min(cPopupSize.x * 0.9f, textWidth2 + 20f);
+			this.mPopupDescription.AddSimpleConstraintX(descriptionWidth, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupDescription.AddSimpleConstraintY(textHeight2, this.mPopupTitle, FNode.Sides.Bottom, FNode.Sides.Top, -20f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupDescription);
-			bool flag23 = this.mPopupButton == null;
-			if (flag23)
+			if (this.mPopupButton == null)
 			{
 				this.mPopupButton = new FUIButton("LevelPopupActionEdit");
 				this.mPopupButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -282,7 +257,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			// The background is sized to fit the wider of the title and description, scaled by
 			// 1.15 with 81 added for the icon. For example, widths of 200 and 300 give 300 * 1.15
 			// + 81 = 426.
-			this.mPopupBG.AddSimpleConstraintX(Mathf.Max(num, num2) * 1.15f + 81f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
+			this.mPopupBG.AddSimpleConstraintX(Mathf.Max(titleWidth, descriptionWidth) * 1.15f + 81f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			// Height is title plus description plus button, with 20 added for each of the two
 			// gaps.
 			this.mPopupBG.AddSimpleConstraintY(textHeight + textHeight2 + cPopupButtonSize.y + 20f + 20f, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
@@ -295,12 +270,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 		else
 		{
 			string text3 = this.mCampaignLevel.VisibleName(FWorld.MapSubtype.None);
-			float clipWidth = 0f;
-			bool flag24 = this.mPopupTitle == null;
-			if (flag24)
+			if (this.mPopupTitle == null)
 			{
-				bool flag25 = FHUD.isPhone();
-				if (flag25)
+				if (FHUD.isPhone())
 				{
 					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, FMapTerritory.cPopupTitlePtSize, true, 8f);
 				}
@@ -312,9 +284,8 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupTitle.Wrap = true;
 				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
 			}
-			clipWidth = cPopupSize.x * 0.9f;
-			bool flag26 = this.mPopupTitle.LocalScale.x > FUtil.Epsilon;
-			if (flag26)
+			float clipWidth = cPopupSize.x * 0.9f;
+			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupTitle.LocalScale.x;
 			}
@@ -325,11 +296,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupTitle.AddSimpleConstraintX(Mathf.Min(cPopupSize.x * 0.9f, textWidth + 20f), null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			this.mPopupTitle.AddSimpleConstraintY(textHeight, null, FNode.Sides.Top, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupTitle);
-			bool flag27 = this.mPopupDescription == null;
-			if (flag27)
+			if (this.mPopupDescription == null)
 			{
-				bool flag28 = FHUD.isPhone();
-				if (flag28)
+				if (FHUD.isPhone())
 				{
 					this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, this.mCampaignLevel.IntroText(FWorld.MapSubtype.None), 36f, true, 8f);
 				}
@@ -342,8 +311,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupDescription.ShrinkToFitContainer(false, 8f);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
-			bool flag29 = this.mPopupDescription.LocalScale.x > FUtil.Epsilon;
-			if (flag29)
+			if (this.mPopupDescription.LocalScale.x > FUtil.Epsilon)
 			{
 				clipWidth /= this.mPopupDescription.LocalScale.x;
 			}
@@ -359,34 +327,30 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			Vector2 vector = new Vector2(cPopupSize.x, textHeight2 + textHeight + 20f);
 			this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
 			this.SetPopupColliderY(vector.y);
-			bool flag30 = false;
-			bool occupied = this.mCampaignLevel.Occupied;
-			if (occupied)
+			bool showReplay = false;
+			if (this.mCampaignLevel.Occupied)
 			{
-				string text4 = FUtil.GetUsernameDisplay(FServer.Player.GetLevelOccupierName(this.mCampaignLevel.AlternateKey));
+				string occupierName = FUtil.GetUsernameDisplay(FServer.Player.GetLevelOccupierName(this.mCampaignLevel.AlternateKey));
 				// When no display name is found for the occupier, the level's fake occupier name
 				// is used if one exists.
-				bool flag31 = !FUtil.Valid(text4);
-				if (flag31)
+				if (!FUtil.Valid(occupierName))
 				{
 					FLevelInfo levelInfo2 = FApp.PlayerData.GetLevelInfo(this.mLevelName, false);
-					bool flag32 = levelInfo2 != null && FUtil.Valid(levelInfo2.FakeOccupier);
-					if (flag32)
+					if (levelInfo2 != null && FUtil.Valid(levelInfo2.FakeOccupier))
 					{
-						text4 = levelInfo2.FakeOccupier;
+						occupierName = levelInfo2.FakeOccupier;
 					}
 				}
 				this.mPopupDescription.Text = FLoc.Format("MetaMapOverlay.Occupied", new object[]
 				{
-					text4
+					occupierName
 				});
 				FCandidateOpponent levelOccupier = FServer.Player.GetLevelOccupier(this.mCampaignLevel.AlternateKey);
 				// When the occupier is missing, an empty dictionary is used so that no rewards are
 				// added.
 				Dictionary<string, int> dictionary = (levelOccupier == null) ? new Dictionary<string, int>() : levelOccupier.WinLoot;
 				Vector2 vector2 = Vector2.zero;
-				bool flag33 = dictionary.Count > 0;
-				if (flag33)
+				if (dictionary.Count > 0)
 				{
 					vector2 = this.AddResourceRewardsToPopup(dictionary, this.mPopupDescription);
 				}
@@ -398,16 +362,14 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			}
 			else
 			{
-				bool owned = this.mCampaignLevel.Owned;
-				if (owned)
+				if (this.mCampaignLevel.Owned)
 				{
 					this.mPopupDescription.Text = this.mCampaignLevel.IntroText(FWorld.MapSubtype.None);
-					bool isStoryLevel = this.mCampaignLevel.IsStoryLevel;
-					if (isStoryLevel)
+					if (this.mCampaignLevel.IsStoryLevel)
 					{
 						// Owned story levels can be replayed, so this flag switches the button
 						// label to "Replay" further down.
-						flag30 = true;
+						showReplay = true;
 					}
 					// Owned territories use a fixed popup height of 235 instead of a measured one.
 					this.mPopupBG.AddSimpleConstraintY(235f, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
@@ -417,27 +379,23 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				{
 					FMatchLootCollection fmatchLootCollection = new FMatchLootCollection();
 					FWorld.MapSubtype mapSubtype = FWorld.MapSubtype.Town;
-					bool isStoryLevel2 = this.mCampaignLevel.IsStoryLevel;
-					if (isStoryLevel2)
+					if (this.mCampaignLevel.IsStoryLevel)
 					{
 						mapSubtype = FWorld.MapSubtype.Story;
 					}
 					// Expected rewards come from a dry-run result for the human player. Story
 					// levels use the Story subtype and all other levels use Town.
 					Dictionary<string, int> loot = FGameResultResolver.DetermineResult(new FLootContext(FApp.PlayerData.HumanPlayer), this.mCampaignLevel, mapSubtype, true, false, 0, 0, false, false, 0, 0, null, fmatchLootCollection);
-					Vector2 vector3 = this.AddResourceRewardsToPopup(loot, this.mPopupDescription);
-					vector += vector3;
+					vector += this.AddResourceRewardsToPopup(loot, this.mPopupDescription);
 					this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
 					this.SetPopupColliderY(vector.y);
 				}
 			}
 			// Occupied territories show two buttons: Fight (the play handler) and Forfeit (the
 			// ransom handler). The popup is widened to 1.45 times the standard width to fit both.
-			bool occupied2 = this.mCampaignLevel.Occupied;
-			if (occupied2)
+			if (this.mCampaignLevel.Occupied)
 			{
-				bool flag34 = this.mPopupButton == null;
-				if (flag34)
+				if (this.mPopupButton == null)
 				{
 					this.mPopupButton = new FUIButton("LevelPopupAction");
 					this.mPopupButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -448,8 +406,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupButton.AddSimpleConstraintX(cPopupButtonSize.x, null, FNode.Sides.Right, FNode.Sides.Right, -45f, FNode.ScaleControls.All);
 				this.mPopupButton.AddSimpleConstraintY(cPopupButtonSize.y + 10f, null, FNode.Sides.Bottom, FNode.Sides.Center, cButtonYOffset, FNode.ScaleControls.All);
 				this.mPopupBG.AddChild(this.mPopupButton);
-				bool flag35 = this.mRansomButton == null;
-				if (flag35)
+				if (this.mRansomButton == null)
 				{
 					this.mRansomButton = new FUIButton("Ransom");
 					this.mRansomButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -466,8 +423,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			}
 			else
 			{
-				bool flag36 = this.mPopupButton == null;
-				if (flag36)
+				if (this.mPopupButton == null)
 				{
 					this.mPopupButton = new FUIButton("LevelPopupAction");
 					this.mPopupButton.SetBackground(FHUD.DefaultButtonBGImage, true);
@@ -479,8 +435,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				this.mPopupButton.AddSimpleConstraintY(cPopupButtonSize.y + 10f, null, FNode.Sides.Bottom, FNode.Sides.Center, cButtonYOffset, FNode.ScaleControls.All);
 				// The label is set again on every call because a reused button may hold text from
 				// an earlier state.
-				bool flag37 = flag30;
-				if (flag37)
+				if (showReplay)
 				{
 					this.mPopupButton.SetText(FLoc.GetString("ReplayButton", false));
 				}
@@ -497,8 +452,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 		}
 		// The close button is shared by every branch that reaches this point and is pinned to the
 		// top-right corner.
-		bool flag38 = this.mCloseButton == null;
-		if (flag38)
+		if (this.mCloseButton == null)
 		{
 			this.mCloseButton = new FUIButton("CloseButton");
 			this.mCloseButton.SetBackground("Crossmark.png", false);
