@@ -15,7 +15,7 @@ public class StealingData
     public float AttackerVictoryMinOfCapacity { get; set; }
     public float AttackerDefeat { get; set; }
     public float AttackerDefeatMinOfCapacity { get; set; }
-    public float DefenderVictory { get; set; }
+    public float DefenderDefeat { get; set; }
     public float RepellerVictory { get; set; }
     #endregion
     #region Methods
@@ -93,11 +93,11 @@ public class StealingData
 
             switch (element.Name)
             {
-                // The value under the Defender's Defeat element is stored as DefenderVictory and
+                // The value under the Defender's Defeat element is stored as DefenderDefeat and
                 // is what GetStealAmount uses when the defender loses.
                 case "Defeat":
                     {
-                        DefenderVictory = amount;
+                        DefenderDefeat = amount;
                     }
                     break;
             }
@@ -267,7 +267,7 @@ public class FResourceTypeStealing
         }
         return 0f;
     }
-    public float GetDefenderVictory(int castleLevel)
+    public float GetDefenderDefeat(int castleLevel)
     {
         if (float.IsNaN(castleLevel))
         {
@@ -276,7 +276,7 @@ public class FResourceTypeStealing
         StealingData steal = null;
         if ((mCastleLevelValues != null) && mCastleLevelValues.TryGetValue(castleLevel.ToString(), out steal))
         {
-            return steal.DefenderVictory;
+            return steal.DefenderDefeat;
         }
         return 0f;
     }
@@ -453,7 +453,7 @@ public class FResourceType
         }
         // Uses the value read from the Defender element's Defeat child, scaled by the defender's
         // quantity, e.g. 0.1 * 400 = 40.
-        return (mStealing.GetDefenderVictory(castleLevel) * quantity);
+        return (mStealing.GetDefenderDefeat(castleLevel) * quantity);
     }
     /// <summary>
     /// Amount that a winning repeller recovers, as the level's fraction of quantity.
