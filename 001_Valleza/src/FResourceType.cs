@@ -436,14 +436,12 @@ public class FResourceType
             {
                 // Victorious attacker takes a share of the defender's stock plus a share of
                 // capacity, e.g. 0.2 * 500 quantity + 0.05 * 1000 capacity = 150.
-                float victory_amt = (mStealing.GetAttackerVictory(castleLevel) * quantity) +
+                return (mStealing.GetAttackerVictory(castleLevel) * quantity) +
                                     (mStealing.GetAttackerVictoryMinOfCapacity(castleLevel) * capacity);
-                return victory_amt;
             }
             // On defeat the same rule applies with the defeat share of quantity and capacity.
-            float defeat_amt = (mStealing.GetAttackerDefeat(castleLevel) * quantity) +
+            return (mStealing.GetAttackerDefeat(castleLevel) * quantity) +
                                (mStealing.GetAttackerDefeatMinOfCapacity(castleLevel) * capacity);
-            return defeat_amt;
         }
         // A winning defender gets nothing here; only losing defenders give up resources.
         if (wasVictorious)
