@@ -258,7 +258,7 @@ public class FResourceBucket
     /// </summary>
     public int GetHighestAmountResourceID()
     {
-        int resetTypeID = -1;
+        int highestID = -1;
         float amount = 0.0f;
 
         for (int i = 0; i < this.mResources.Count; ++i)
@@ -267,12 +267,12 @@ public class FResourceBucket
             // all-zero bucket returns -1.
             if (this.mResources[i].Amount > amount)
             {
-                resetTypeID = i;
+                highestID = i;
                 amount = this.mResources[i].Amount;
             }
         }
 
-        return resetTypeID;
+        return highestID;
     }
 
     public static float GetAmount(FResourceBucket bucket, string name)
@@ -507,14 +507,14 @@ public class FResourceBucket
 
         for (int i=0; i<mResources.Count; ++i)
         {
-            float available = b.GetAmount(i);
+            float required = b.GetAmount(i);
             // Cost entries below Epsilon are skipped, so only the resources that are actually
             // required get compared.
-            if (available < FUtil.Epsilon) {
+            if (required < FUtil.Epsilon) {
                 continue;
             }
 
-            if (this.GetAmount(i) < available) {
+            if (this.GetAmount(i) < required) {
                 return false;
             }
         }
@@ -568,13 +568,13 @@ public class FResourceBucket
         FResourceBucket g = new FResourceBucket();
 
         // Start from the maximum values of the player's base resources.
-        FResourceBucket avg = FApp.PlayerVariables.PlayerResources;
+        FResourceBucket baseResources = FApp.PlayerVariables.PlayerResources;
 
         int n = this.NumberResources;
         int i;
         float max;
         for (i=0; i<n; ++i) {
-            max = avg.GetMaximum(i);
+            max = baseResources.GetMaximum(i);
             g.SetMaximum(i, max);
         }
 
