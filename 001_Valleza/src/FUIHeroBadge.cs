@@ -575,7 +575,7 @@ public class FUIHeroBadge : FNode, IHeroSquadEntryResponder
 
         // Add squad members and training units.
         int squadEntryIndex2 = 0;
-        int unitIndex = 0;
+        int trainActionIndex = 0;
         // This starts at 1 because the unit at index 0 is skipped. Squad members fill the first
         // entries, and the train actions fill the entries after them.
         int unitTypeUnitReferenceIndex = 1;
@@ -603,18 +603,18 @@ public class FUIHeroBadge : FNode, IHeroSquadEntryResponder
             else
             {
                 // Once the listed members run out, later entries show the queued train actions in
-                // order. unitIndex only moves forward when a train action has at least one type.
+                // order. trainActionIndex only moves forward when a train action has at least one type.
                 // An entry with no member and no train action is still placed on stage and set
                 // with a null type and training index -1.
-                FSquadActionTrain trainAction = mHero.AI.GetActionByType(FSquadAction.Types.Train, unitIndex, true) as FSquadActionTrain;
+                FSquadActionTrain trainAction = mHero.AI.GetActionByType(FSquadAction.Types.Train, trainActionIndex, true) as FSquadActionTrain;
                 if ((trainAction != null) &&
                     (trainAction.TrainTypes != null) &&
                     (trainAction.TrainTypes.Count > 0))
                 {
                     squadMemberUnitType = trainAction.TrainTypes[0];
-                    squadMemberTrainingIndex = unitIndex;
+                    squadMemberTrainingIndex = trainActionIndex;
 
-                    unitIndex++;
+                    trainActionIndex++;
                 }
             }
 
