@@ -10,7 +10,7 @@ public class
     protected FNode mVisual;
     protected FLabel mName;
     protected FAvailableAmbassador mAmbassador;
-    private Action<FAvailableAmbassador> bux = null;
+    private Action<FAvailableAmbassador> mSelectedAmbassadorEvent = null;
 
     public FAmbassadorSlot()
     {
@@ -21,12 +21,12 @@ public class
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         add
         {
-            bux += value;
+            mSelectedAmbassadorEvent += value;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         remove
         {
-            bux -= value;
+            mSelectedAmbassadorEvent -= value;
         }
     }
 
@@ -42,7 +42,7 @@ public class
         mAmbassador = ambassador;
         // The listener and ambassador are stored before validation, so a slot that returns false
         // still reports a tap with whatever ambassador it was given.
-        bux = theEvent;
+        mSelectedAmbassadorEvent = theEvent;
         if (null == ambassador)
         {
             return false;
@@ -156,9 +156,9 @@ public class
 
     protected void HandleSlotButton(FUIButton button, FTouch touch)
     {
-        if (null != bux)
+        if (null != mSelectedAmbassadorEvent)
         {
-            bux(mAmbassador);
+            mSelectedAmbassadorEvent(mAmbassador);
         }
 
         // The picker page closes after every tap, even when no listener is set.
