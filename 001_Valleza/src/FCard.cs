@@ -328,7 +328,7 @@ public class FCard
     /// Card-specific failures are only read when the default level reports none. This indexes
     /// mCardLevels[level] directly.
     /// </summary>
-    public string GetFailedReqirement(int level, FPlayer player)
+    public string GetFailedRequirement(int level, FPlayer player)
     {
         string requirementString = string.Empty;
 

@@ -88,7 +88,7 @@ namespace Valleza.Tests.Definitions
 			knight.Apply (player);
 			knight.Apply (player);
 			Assert.Equal (5f, player.Modifiers ["Knight.Damage"]);
-			Assert.Equal ("Own The Meadow first\n", knight.GetFailedReqirement (2, player));
+			Assert.Equal ("Own The Meadow first\n", knight.GetFailedRequirement (2, player));
 			Assert.False (knight.CanUpgrade (2, player));
 		}
 
