@@ -371,26 +371,26 @@ public class FCard
         }
 
         // If no level in range passes, this allows one point of XP.
-        int maxAllowdIncrease = 1;
+        int maxAllowedIncrease = 1;
         for (int i = curLevel; i <= finalIndex; ++i)
         {
             if (mCardLevels[i] != null
                 && CheckCardLevelRequirements(i, player))
             {
-                maxAllowdIncrease = mCardLevels[i].XP - curXP;
+                maxAllowedIncrease = mCardLevels[i].XP - curXP;
             }
         }
 
-        if (maxAllowdIncrease > count)
+        if (maxAllowedIncrease > count)
         {
-            maxAllowdIncrease = count;
+            maxAllowedIncrease = count;
         }
 
-        if (maxAllowdIncrease < 0)
+        if (maxAllowedIncrease < 0)
         {
-            maxAllowdIncrease = 0;
+            maxAllowedIncrease = 0;
         }
-        return maxAllowdIncrease;
+        return maxAllowedIncrease;
     }
 
     /// <summary>
