@@ -40,8 +40,7 @@ public class FCard
     {
         get
         {
-            FItemType itemType = mItemType;
-            return itemType;
+            return mItemType;
         }
         set
         {
