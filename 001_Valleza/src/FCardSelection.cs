@@ -59,7 +59,7 @@ public class FCardSelection : FNode
 			// Centres the row: with 4 slots of width w the first centre is -2w + w/2 = -1.5w,
 			// before the extra half-width step below.
 			float panelX = -(FPlayer.cDefaultNumCards * 0.5f) * width + width * 0.5f;
-			bool showRuleSet = mPlayer.IsHuman;
+			bool showLevel = mPlayer.IsHuman;
 			float yOffset = 20;
 			// Shifts one more half slot left so the ambassador card plus the equipped slots sit
 			// centred together.
@@ -107,7 +107,7 @@ public class FCardSelection : FNode
 				}
 				
 				FCardDisplay display = new FCardDisplay(mPlayer,false,false);
-				display.Init(mCardClickedFunc,mCardDoubleClickedFunc,i, card, locked,showRuleSet);
+				display.Init(mCardClickedFunc,mCardDoubleClickedFunc,i, card, locked,showLevel);
 				display.AddSimpleConstraintX(FCardDisplay.cDisplaySize.x,null, FNode.Sides.kCenter,FNode.Sides.kCenter, panelX, FNode.ScaleControls.kScaleParent);
 				display.AddSimpleConstraintY(FCardDisplay.cDisplaySize.y, null, FNode.Sides.kMiddle, FNode.Sides.kMiddle, -yOffset, FNode.ScaleControls.kScaleParent);
 				
