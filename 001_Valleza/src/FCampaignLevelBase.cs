@@ -438,12 +438,10 @@ public abstract class FCampaignLevelBase
         if (!LoadLevel(GetFilename()))
             return false;
 
-        UpgradeData data;
         // Fills in, in place, every negative cost, time or amount and every empty smith loot table
         // from the manager's defaults. Values of 0 or more from the XML are kept as they are.
-        foreach( var datum in PossibleUpgrades )
+        foreach( UpgradeData data in PossibleUpgrades )
         {
-            data = datum;
             switch (data.Type)
             {
                 case LevelUpgradeType.GoldMine:
