@@ -561,7 +561,7 @@ public abstract class FCampaignLevelBase
                 {
                     int lvlWins = 0;
 
-                    // FAT-827: Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
+                    // Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
                     if (IsBattlegroundLevel)
                     {
                         // Battleground levels index the tiers by building level rather than by win
@@ -636,7 +636,7 @@ public abstract class FCampaignLevelBase
                 {
                     int lvlWins = 0;
 
-                    // FAT-827: Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
+                    // Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
                     if (IsBattlegroundLevel)
                     {
                         lvlWins = playerData.GetLevelInfo(AlternateKey, false).BuildableLevel;
