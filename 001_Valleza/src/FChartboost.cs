@@ -48,8 +48,7 @@ public class FChartboost
 
 	public static bool HasCachedMoreApps()
 	{
-		bool hasCachedMoreApps = false;
-		return hasCachedMoreApps;
+		return false;
 	}
 	
 	public static void SetOkToShowInterstitials(bool ok)
