@@ -45,8 +45,7 @@ public class FEffect
 		    return null;
 		}
 		
-		FEffect effect = constructor.Invoke(null) as FEffect;
-		return effect;
+		return constructor.Invoke(null) as FEffect;
 	}
 	
 	public static void AddConstructorInfo(string name, Type type)
