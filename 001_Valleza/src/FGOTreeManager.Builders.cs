@@ -176,9 +176,7 @@ public partial class FGOTreeManager
             }
         }
 
-        string choice = FCustomizationManager.GetCustomizationChoice(itemType, category, true);
-
-        return choice;
+        return FCustomizationManager.GetCustomizationChoice(itemType, category, true);
     }
 
     public static void TransformColor1(Color color, GameObject root = null)
