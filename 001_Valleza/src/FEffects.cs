@@ -197,7 +197,7 @@ public class FEffectUnlockUnit : FEffect
 		string achievementName = "Unlock" + UnitName;
 		if (!FAchievementManager.IsComplete(achievementName))
 		{
-			FAchievementManager.SetProgress(achievementName, 100);
+			FAchievementManager.SetProgress(achievementName, FAchievement.cMaxProgress);
 		}
 		
 		return true;
