@@ -23,7 +23,7 @@ public class FFPSGraph : MonoBehaviour
     /// Holds 100 samples, matching cFrameHistory; at 4 units each the graph is 400 wide, matching
     /// cWidth.
     /// </summary>
-    protected CircularBuffer<float> mFrameTimes = new CircularBuffer<float>(100, true);
+    protected CircularBuffer<float> mFrameTimes = new CircularBuffer<float>(cFrameHistory, true);
     private FLineNode mGraph;
     protected float mLastTime;
 
