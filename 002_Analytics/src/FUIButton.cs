@@ -460,7 +460,7 @@ public class FUIButton : FNode
     {
       // Font, point size and border are only used when the label is first created. Later calls
       // only update the text and the color.
-      mLabel = new FLabel(Name + "ButtonLabel", font, text, pointSize, true, 8f);
+      mLabel = new FLabel(Name + "ButtonLabel", font, text, pointSize, true, FLabel.cMinPointSize);
     }
     else
     {
