@@ -37,7 +37,7 @@ public class FSkeletonRemap
 		FSkeletonRemapInfo list = new FSkeletonRemapInfo();
 		
 		// Duplicate the source mesh
-		list.RemapMesh = (Mesh)GameObject.Instantiate(source.sharedMesh);
+		list.RemapMesh = GameObject.Instantiate(source.sharedMesh);
 		
         // Find the destination bone matching the source root bone
         list.RootBone = FUtil.FindBone(source.rootBone.name, dest.bones);
