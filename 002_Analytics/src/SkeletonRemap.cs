@@ -34,13 +34,13 @@ public class FSkeletonRemap
 	/// </summary>
 	public static FSkeletonRemapInfo CreateSkeletonRemap(SkinnedMeshRenderer source, SkinnedMeshRenderer dest)
 	{
-		FSkeletonRemapInfo list = new FSkeletonRemapInfo();
+		FSkeletonRemapInfo remapInfo = new FSkeletonRemapInfo();
 		
 		// Duplicate the source mesh
-		list.RemapMesh = GameObject.Instantiate(source.sharedMesh);
+		remapInfo.RemapMesh = GameObject.Instantiate(source.sharedMesh);
 		
         // Find the destination bone matching the source root bone
-        list.RootBone = FUtil.FindBone(source.rootBone.name, dest.bones);
+        remapInfo.RootBone = FUtil.FindBone(source.rootBone.name, dest.bones);
 
 		// Holds one entry per source bone in the same order, so the mesh's bone weights still
 		// index the right bone.
@@ -75,8 +75,8 @@ public class FSkeletonRemap
         }
 
 		// Store the new bones
-		list.BoneList = newBones;
+		remapInfo.BoneList = newBones;
 		
-		return list;
+		return remapInfo;
 	}
 }
