@@ -1518,15 +1518,15 @@ public static class FUtil {
         UnityEngine.Vector3 p = worldPos-a;
         float pdote1 = UnityEngine.Vector3.Dot(p, e1);
         float pdote2 = UnityEngine.Vector3.Dot(p, e2);
-        float recipD = e1dote2*e1dote2 - e1dote1*e2dote2;
+        float denominator = e1dote2*e1dote2 - e1dote1*e2dote2;
         
-        float u = (e1dote2*pdote2 - e2dote2*pdote1) / recipD;
+        float u = (e1dote2*pdote2 - e2dote2*pdote1) / denominator;
         
         if (u < 0 || u > 1) {
             return false;
         }
         
-        float v = (e1dote2*pdote1 - e1dote1*pdote2) / recipD;
+        float v = (e1dote2*pdote1 - e1dote1*pdote2) / denominator;
         
         if (v < 0 || u+v > 1) {
             return false;
