@@ -83,8 +83,7 @@ public static class FUtil {
 			UnityEngine.AndroidJavaObject intBuffer = intBufferClass.CallStatic<UnityEngine.AndroidJavaObject> ("allocate", 1);
 			int GL_MAX_TEXTURE_SIZE = glClass.GetStatic<int>("GL_MAX_TEXTURE_SIZE");
 			glClass.CallStatic ("glGetIntegerv", GL_MAX_TEXTURE_SIZE, intBuffer);
-			int texSize = intBuffer.Call<int> ("get", 0);
-			return texSize;
+			return intBuffer.Call<int> ("get", 0);
 		}
 #else
 		return 4096;
@@ -914,9 +913,7 @@ public static class FUtil {
 			float b = root.GetAttrib("B", 1.0f);
 			float a = root.GetAttrib("A", 1.0f);
 			
-			UnityEngine.Color result = new UnityEngine.Color(r, g, b, a);
-			
-			return result;
+			return new UnityEngine.Color(r, g, b, a);
 		}
 	}
 
