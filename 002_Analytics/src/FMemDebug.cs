@@ -22,11 +22,11 @@ public class FMemDebug
 	{
 		Texture2D[] textures = Resources.FindObjectsOfTypeAll(typeof(Texture2D)) as Texture2D[];
 
-		int totalSize = 0;
+		int totalPixels = 0;
 		foreach (Texture2D texture in textures)
 		{
 			// Counts pixels, not bytes; a 256x256 texture adds 65536.
-			totalSize += texture.width * texture.height;
+			totalPixels += texture.width * texture.height;
 		}
 	}
 
