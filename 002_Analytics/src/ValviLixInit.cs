@@ -12,7 +12,7 @@ using ValviLix.External.Analytics;
 public class ValviLixInit : MonoSingleton<ValviLixInit>
 {
 	private const int START_SCHEDULER_DELAY = 15;
-	private const int REOCCURING_SCHEDULER_FREQUENCY = 15; // seconds
+	private const int RECURRING_SCHEDULER_FREQUENCY = 15; // seconds
 	private const int MAX_QUEUE_SIZE_IN_BYTES = 10 * 1024 * 1024; // 10MB
 	private const int BUFFER_SWAP_FREQUENCY = 5; // seconds
 
@@ -67,8 +67,8 @@ public class ValviLixInit : MonoSingleton<ValviLixInit>
 		ValviLixDispatcher = new ValviLix.External.Analytics.Dispatcher (valviLixSender, valviLixQueue, valviLixScheduler, new JsonFxAnalyticsRecordSerializer ());
 
 		// The first dispatch comes after 15 seconds, then every 15 seconds.
-		playFabScheduler.Schedule (PlayFabDispatcher, START_SCHEDULER_DELAY, REOCCURING_SCHEDULER_FREQUENCY);
-		valviLixScheduler.Schedule (ValviLixDispatcher, START_SCHEDULER_DELAY, REOCCURING_SCHEDULER_FREQUENCY);
+		playFabScheduler.Schedule (PlayFabDispatcher, START_SCHEDULER_DELAY, RECURRING_SCHEDULER_FREQUENCY);
+		valviLixScheduler.Schedule (ValviLixDispatcher, START_SCHEDULER_DELAY, RECURRING_SCHEDULER_FREQUENCY);
 
 		nextBufferSwapRunTime = Time.time + BUFFER_SWAP_FREQUENCY;
 

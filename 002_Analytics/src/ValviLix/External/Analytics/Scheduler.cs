@@ -9,17 +9,17 @@ namespace ValviLix.External.Analytics
 		/// A value of -1 means nothing is scheduled yet.
 		/// </summary>
 		private float timeOfNextDispatch = -1f;
-		private float reoccuringFrequency = -1f;
+		private float recurringFrequency = -1f;
 
 		void Start ()
 		{
 		}
 
-		public void Schedule (ITask task, int initialDelay, int reoccuringFrequency)
+		public void Schedule (ITask task, int initialDelay, int recurringFrequency)
 		{
 			this.task = task;
 			this.timeOfNextDispatch = Time.time + initialDelay;
-			this.reoccuringFrequency = reoccuringFrequency;
+			this.recurringFrequency = recurringFrequency;
 		}
 
 		/// <summary>
@@ -35,9 +35,9 @@ namespace ValviLix.External.Analytics
 		{
 			// Uses Time.time, so dispatches pause while timeScale is zero.
 			if (this.timeOfNextDispatch != -1f && Time.time > this.timeOfNextDispatch) {
-				LogEmitter.Debug ("Invoking dispatcher. Scheduled next invocation in " + this.reoccuringFrequency + " seconds");
+				LogEmitter.Debug ("Invoking dispatcher. Scheduled next invocation in " + this.recurringFrequency + " seconds");
 				// The next time is set before Run, so a task can reschedule itself.
-				this.timeOfNextDispatch = Time.time + this.reoccuringFrequency;
+				this.timeOfNextDispatch = Time.time + this.recurringFrequency;
 				task.Run ();
 			}
 		}
