@@ -69,9 +69,7 @@ public class FRandom
         float pct = ((float)mMT.NextUInt32()) / ((float)uint.MaxValue);
 
         // Scale to the requested range
-        float ret = min + (max - min) * pct;
-
-        return ret;
+        return min + (max - min) * pct;
     }
 
     // [min, max]
@@ -79,16 +77,12 @@ public class FRandom
     {
         double pct = mMT.NextDouble(true);
 
-        double ret = min + (max - min) * pct;
-
-        return ret;
+        return min + (max - min) * pct;
     }
 
     public Vector3 RangeVector3(float min, float max)
     {
-        Vector3 ret = new Vector3(RangeFloat(min, max), RangeFloat(min, max), RangeFloat(min, max));
-
-        return ret;
+        return new Vector3(RangeFloat(min, max), RangeFloat(min, max), RangeFloat(min, max));
     }
 
     // Copies the current random number generator (MT) state so it can be restored later.
