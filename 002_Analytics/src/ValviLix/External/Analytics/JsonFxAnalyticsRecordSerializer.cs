@@ -23,7 +23,6 @@ namespace ValviLix.External.Analytics
 		{
 			Dictionary<string,object> recordResult = null;
 			TempContainer tmp = null;
-			IAnalyticsRecord returnRecord = null;
 
 			// Any parse or conversion failure returns null instead of throwing. Input whose top
 			// level is not a JSON object also fails.
@@ -36,7 +35,7 @@ namespace ValviLix.External.Analytics
 			} catch (Exception) {
 			}
 
-			return returnRecord;
+			return null;
 		}
 
 		/// <summary>
