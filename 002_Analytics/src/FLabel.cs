@@ -79,9 +79,9 @@ public class FLabel : FFacetElementNode {
         mFontStyleName = fontStyleName;
         mText = text;
 
-        float pointSizeDifference = 1.0f;
+        float scaleMultiplier = 1.0f;
 
-        mFont = Futile.AtlasManager.GetFontWithStyleAndSize(mFontStyleName, Mathf.RoundToInt(pointSize), out pointSizeDifference);
+        mFont = Futile.AtlasManager.GetFontWithStyleAndSize(mFontStyleName, Mathf.RoundToInt(pointSize), out scaleMultiplier);
         mTextParams = textParams;
 
         Init(FFacetType.Quad, mFont.element, 0);
