@@ -269,12 +269,6 @@ public class FAssetBundleManager : MonoBehaviour {
 			return null;
 		}
 		
-		T asset = obj as T;
-		
-		if(asset == null) {
-			return null;
-		}
-		
-		return asset;
+		return obj as T;
 	}
 }
