@@ -438,12 +438,10 @@ public abstract class FCampaignLevelBase
         if (!LoadLevel(GetFilename()))
             return false;
 
-        UpgradeData data;
         // Fills in, in place, every negative cost, time or amount and every empty smith loot table
         // from the manager's defaults. Values of 0 or more from the XML are kept as they are.
-        foreach( var datum in PossibleUpgrades )
+        foreach( UpgradeData data in PossibleUpgrades )
         {
-            data = datum;
             switch (data.Type)
             {
                 case LevelUpgradeType.GoldMine:
@@ -563,7 +561,7 @@ public abstract class FCampaignLevelBase
                 {
                     int lvlWins = 0;
 
-                    // FAT-827: Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
+                    // Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
                     if (IsBattlegroundLevel)
                     {
                         // Battleground levels index the tiers by building level rather than by win
@@ -638,7 +636,7 @@ public abstract class FCampaignLevelBase
                 {
                     int lvlWins = 0;
 
-                    // FAT-827: Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
+                    // Change buildings to remain level 1 until player owns the level and is actively in the process of upgrading it.
                     if (IsBattlegroundLevel)
                     {
                         lvlWins = playerData.GetLevelInfo(AlternateKey, false).BuildableLevel;

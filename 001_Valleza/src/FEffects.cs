@@ -45,8 +45,7 @@ public class FEffect
 		    return null;
 		}
 		
-		FEffect effect = constructor.Invoke(null) as FEffect;
-		return effect;
+		return constructor.Invoke(null) as FEffect;
 	}
 	
 	public static void AddConstructorInfo(string name, Type type)
@@ -198,7 +197,7 @@ public class FEffectUnlockUnit : FEffect
 		string achievementName = "Unlock" + UnitName;
 		if (!FAchievementManager.IsComplete(achievementName))
 		{
-			FAchievementManager.SetProgress(achievementName, 100);
+			FAchievementManager.SetProgress(achievementName, FAchievement.cMaxProgress);
 		}
 		
 		return true;
