@@ -129,7 +129,7 @@ public class
 
         if (null == mName)
         {
-            mName = new FLabel(FHUD.DefaultFontStyle, string.Empty, 32f, true, 8f);
+            mName = new FLabel(FHUD.DefaultFontStyle, string.Empty, 32f, true, FLabel.cMinPointSize);
             mName.Color = Color.black;
             mName.Justify(FNode.Sides.Left, FNode.Sides.CenterY);
         }

@@ -150,7 +150,7 @@ public partial class FMapTerritory
 	{
 		string title = mCampaignLevel.VisibleName (FWorld.MapSubtype.None);
 		if (mPopupTitle == null) {
-			mPopupTitle = new FLabel (FHUD.DefaultTitleFontStyle, title, 36f, true, 8f);
+			mPopupTitle = new FLabel (FHUD.DefaultTitleFontStyle, title, 36f, true, FLabel.cMinPointSize);
 		}
 		mPopupTitle.Text = title;
 		mPopupTitle.AddSimpleConstraintX (cPopupSize.x * 0.9f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
@@ -158,7 +158,7 @@ public partial class FMapTerritory
 		mPopupNodeBox.AddChild (mPopupTitle);
 		string owned = FLoc.GetString ("MetaMap.Owned", false);
 		if (mPopupDescription == null) {
-			mPopupDescription = new FLabel (FHUD.DefaultFontStyle, owned, 24f, true, 8f);
+			mPopupDescription = new FLabel (FHUD.DefaultFontStyle, owned, 24f, true, FLabel.cMinPointSize);
 		}
 		mPopupDescription.Text = owned;
 		mPopupDescription.AddSimpleConstraintX (cPopupSize.x * 0.9f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
@@ -192,7 +192,7 @@ public partial class FMapTerritory
 	{
 		FNode relativeTo = under;
 		foreach (KeyValuePair<string, int> reward in loot) {
-			FLabel row = new FLabel (FHUD.DefaultFontStyle, reward.Key + " x" + reward.Value, 24f, true, 8f);
+			FLabel row = new FLabel (FHUD.DefaultFontStyle, reward.Key + " x" + reward.Value, 24f, true, FLabel.cMinPointSize);
 			row.AddSimpleConstraintX (cPopupEntrySize.x, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			row.AddSimpleConstraintY (cPopupRewardHeight, relativeTo, FNode.Sides.Top, FNode.Sides.Bottom, 0f, FNode.ScaleControls.All);
 			mPopupNodeBox.AddChild (row);

@@ -31,15 +31,15 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			{
 				if (FHUD.isPhone())
 				{
-					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, content, FMapTerritory.cPopupTitlePtSize, true, 8f);
+					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, content, FMapTerritory.cPopupTitlePtSize, true, FLabel.cMinPointSize);
 				}
 				else
 				{
-					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, content, 36f, true, 8f);
+					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, content, 36f, true, FLabel.cMinPointSize);
 				}
 				this.mPopupTitle.Color = Color.white;
 				this.mPopupTitle.Wrap = true;
-				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
+				this.mPopupTitle.ShrinkToFitContainer(false, FLabel.cMinPointSize);
 			}
 			float clipWidth = cPopupSize.x * 0.9f;
 			// Clip width is given in the label's own space, so a scaled label needs the width
@@ -145,11 +145,11 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			{
 				if (FHUD.isPhone())
 				{
-					this.mPopupLockedText = new FLabel(FHUD.DefaultFontStyle, lockedText, 36f, true, 8f);
+					this.mPopupLockedText = new FLabel(FHUD.DefaultFontStyle, lockedText, 36f, true, FLabel.cMinPointSize);
 				}
 				else
 				{
-					this.mPopupLockedText = new FLabel(FHUD.DefaultFontStyle, lockedText, 24f, true, 8f);
+					this.mPopupLockedText = new FLabel(FHUD.DefaultFontStyle, lockedText, 24f, true, FLabel.cMinPointSize);
 				}
 				this.mPopupLockedText.Color = Color.white;
 				this.mPopupLockedText.Justify(FNode.Sides.Left, FNode.Sides.Center);
@@ -187,9 +187,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.GetBuildableTitle(out text, out text2);
 			if (this.mPopupTitle == null)
 			{
-				this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text, 36f, true, 8f);
+				this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text, 36f, true, FLabel.cMinPointSize);
 				this.mPopupTitle.ClipAndWrap(true);
-				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
+				this.mPopupTitle.ShrinkToFitContainer(false, FLabel.cMinPointSize);
 			}
 			float clipWidth = cPopupSize.x * 0.9f;
 			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
@@ -216,17 +216,17 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			{
 				battlegroundScore = fbuildable.DefaultBattlegroundScore;
 			}
-			FLabel flabel = new FLabel("BattlegroundRating", FHUD.DefaultStrokeTitleFontStyle, battlegroundScore.ToString(), 24f, true, 8f);
+			FLabel flabel = new FLabel("BattlegroundRating", FHUD.DefaultStrokeTitleFontStyle, battlegroundScore.ToString(), 24f, true, FLabel.cMinPointSize);
 			flabel.Justify(FNode.Sides.Middle, FNode.Sides.Bottom);
 			flabel.AddSimpleConstraintX(96f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			flabel.AddSimpleConstraintY(48f, null, FNode.Sides.Bottom, FNode.Sides.Bottom, 0f, FNode.ScaleControls.All);
 			fsprite.AddChild(flabel);
 			if (this.mPopupDescription == null)
 			{
-				this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, FLoc.GetString("Battleground.PopupDescriptionEdit", false), 24f, true, 8f);
+				this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, FLoc.GetString("Battleground.PopupDescriptionEdit", false), 24f, true, FLabel.cMinPointSize);
 				this.mPopupDescription.Color = Color.white;
 				this.mPopupDescription.ClipAndWrap(true);
-				this.mPopupDescription.ShrinkToFitContainer(false, 8f);
+				this.mPopupDescription.ShrinkToFitContainer(false, FLabel.cMinPointSize);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
 			if (this.mPopupDescription.LocalScale.x > FUtil.Epsilon)
@@ -274,15 +274,15 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			{
 				if (FHUD.isPhone())
 				{
-					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, FMapTerritory.cPopupTitlePtSize, true, 8f);
+					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, FMapTerritory.cPopupTitlePtSize, true, FLabel.cMinPointSize);
 				}
 				else
 				{
-					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, 36f, true, 8f);
+					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, 36f, true, FLabel.cMinPointSize);
 				}
 				this.mPopupTitle.Color = Color.white;
 				this.mPopupTitle.Wrap = true;
-				this.mPopupTitle.ShrinkToFitContainer(false, 8f);
+				this.mPopupTitle.ShrinkToFitContainer(false, FLabel.cMinPointSize);
 			}
 			float clipWidth = cPopupSize.x * 0.9f;
 			if (this.mPopupTitle.LocalScale.x > FUtil.Epsilon)
@@ -300,15 +300,15 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			{
 				if (FHUD.isPhone())
 				{
-					this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, this.mCampaignLevel.IntroText(FWorld.MapSubtype.None), 36f, true, 8f);
+					this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, this.mCampaignLevel.IntroText(FWorld.MapSubtype.None), 36f, true, FLabel.cMinPointSize);
 				}
 				else
 				{
-					this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, this.mCampaignLevel.IntroText(FWorld.MapSubtype.None), 24f, true, 8f);
+					this.mPopupDescription = new FLabel(FHUD.DefaultFontStyle, this.mCampaignLevel.IntroText(FWorld.MapSubtype.None), 24f, true, FLabel.cMinPointSize);
 				}
 				this.mPopupDescription.Color = Color.white;
 				this.mPopupDescription.ClipAndWrap(true);
-				this.mPopupDescription.ShrinkToFitContainer(false, 8f);
+				this.mPopupDescription.ShrinkToFitContainer(false, FLabel.cMinPointSize);
 			}
 			clipWidth = cPopupSize.x * 0.9f;
 			if (this.mPopupDescription.LocalScale.x > FUtil.Epsilon)

@@ -114,7 +114,7 @@ public class FPageLoading
       this.mScrollText = new FLabel ("RandomTip", FHUD.DefaultFontStyle, "Tip Goes Here", !FHUD.isPhone () ? 24f : 36f);
       this.mScrollText.Color = UnityEngine.Color.black;
       this.mScrollText.ClipAndWrap (true);
-      this.mScrollText.ShrinkToFitContainer (false, 8f);
+      this.mScrollText.ShrinkToFitContainer (false, FLabel.cMinPointSize);
     }
     this.mScrollText.AddSimpleConstraintX (FPageLoading.cScrollSize.x - 60f, this.mScroll, FNode.Sides.Center, FNode.Sides.Center, 0);
     this.mScrollText.AddSimpleConstraintY (FPageLoading.cScrollSize.y - 50f, this.mScroll, FNode.Sides.Middle, FNode.Sides.Middle, 0);

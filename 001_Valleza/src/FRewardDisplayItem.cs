@@ -48,7 +48,7 @@ public class FRewardDisplayItem : FUIScrollListItem
 		}
 		if (this.mRewardText == null)
 		{
-			this.mRewardText = new FLabel("text", FHUD.DefaultTitleFontStyle, text, 24f, true, 8f);
+			this.mRewardText = new FLabel("text", FHUD.DefaultTitleFontStyle, text, 24f, true, FLabel.cMinPointSize);
 			this.mRewardText.Justify(FNode.Sides.Left, FNode.Sides.CenterY);
 		}
 		this.mRewardText.AddSimpleConstraintX(size.x - size.y - 30f, this.mRewardIcon, FNode.Sides.Right, FNode.Sides.Left, 10f, FNode.ScaleControls.NotScaled);
