@@ -182,12 +182,12 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			{
 				return;
 			}
-			string text;
-			string text2;
-			this.GetBuildableTitle(out text, out text2);
+			string title;
+			string subtitle;
+			this.GetBuildableTitle(out title, out subtitle);
 			if (this.mPopupTitle == null)
 			{
-				this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text, 36f, true, FLabel.cMinPointSize);
+				this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, title, 36f, true, FLabel.cMinPointSize);
 				this.mPopupTitle.ClipAndWrap(true);
 				this.mPopupTitle.ShrinkToFitContainer(false, FLabel.cMinPointSize);
 			}
@@ -236,10 +236,10 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupDescription.TextParams.ClipWidth = clipWidth;
 			this.mPopupDescription.CreateTextQuads();
 			float textWidth2 = this.mPopupDescription.TextWidth;
-			float textHeight2 = this.mPopupDescription.TextHeight;
+			float descriptionHeight = this.mPopupDescription.TextHeight;
 			float descriptionWidth = Mathf.Min(cPopupSize.x * 0.9f, textWidth2 + 20f);
 			this.mPopupDescription.AddSimpleConstraintX(descriptionWidth, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
-			this.mPopupDescription.AddSimpleConstraintY(textHeight2, this.mPopupTitle, FNode.Sides.Bottom, FNode.Sides.Top, -20f, FNode.ScaleControls.All);
+			this.mPopupDescription.AddSimpleConstraintY(descriptionHeight, this.mPopupTitle, FNode.Sides.Bottom, FNode.Sides.Top, -20f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupDescription);
 			if (this.mPopupButton == null)
 			{
@@ -260,7 +260,7 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupBG.AddSimpleConstraintX(Mathf.Max(titleWidth, descriptionWidth) * 1.15f + 81f, null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
 			// Height is title plus description plus button, with 20 added for each of the two
 			// gaps.
-			this.mPopupBG.AddSimpleConstraintY(textHeight + textHeight2 + cPopupButtonSize.y + 20f + 20f, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
+			this.mPopupBG.AddSimpleConstraintY(textHeight + descriptionHeight + cPopupButtonSize.y + 20f + 20f, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
 		}
 		else if (!this.mCampaignLevel.IsStoryLevel && this.mCampaignLevel.Owned)
 		{
@@ -269,16 +269,16 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 		}
 		else
 		{
-			string text3 = this.mCampaignLevel.VisibleName(FWorld.MapSubtype.None);
+			string title = this.mCampaignLevel.VisibleName(FWorld.MapSubtype.None);
 			if (this.mPopupTitle == null)
 			{
 				if (FHUD.isPhone())
 				{
-					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, FMapTerritory.cPopupTitlePtSize, true, FLabel.cMinPointSize);
+					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, title, FMapTerritory.cPopupTitlePtSize, true, FLabel.cMinPointSize);
 				}
 				else
 				{
-					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, text3, 36f, true, FLabel.cMinPointSize);
+					this.mPopupTitle = new FLabel(FHUD.DefaultTitleFontStyle, title, 36f, true, FLabel.cMinPointSize);
 				}
 				this.mPopupTitle.Color = Color.white;
 				this.mPopupTitle.Wrap = true;
@@ -318,15 +318,15 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 			this.mPopupDescription.TextParams.ClipWidth = clipWidth;
 			this.mPopupDescription.CreateTextQuads();
 			float textWidth2 = this.mPopupDescription.TextWidth;
-			float textHeight2 = this.mPopupDescription.TextHeight;
+			float descriptionHeight = this.mPopupDescription.TextHeight;
 			this.mPopupDescription.AddSimpleConstraintX(Mathf.Min(cPopupSize.x * 0.9f, textWidth2 + 20f), null, FNode.Sides.Middle, FNode.Sides.Middle, 0f, FNode.ScaleControls.All);
-			this.mPopupDescription.AddSimpleConstraintY(textHeight2, this.mPopupTitle, FNode.Sides.Bottom, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
+			this.mPopupDescription.AddSimpleConstraintY(descriptionHeight, this.mPopupTitle, FNode.Sides.Bottom, FNode.Sides.Top, -10f, FNode.ScaleControls.All);
 			this.mPopupNodeBox.AddChild(this.mPopupDescription);
 			// The base height is title plus description plus 20. Rewards and buttons add to this
 			// height further down.
-			Vector2 vector = new Vector2(cPopupSize.x, textHeight2 + textHeight + 20f);
-			this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
-			this.SetPopupColliderY(vector.y);
+			Vector2 popupSize = new Vector2(cPopupSize.x, descriptionHeight + textHeight + 20f);
+			this.mPopupBG.AddSimpleConstraintY(popupSize.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
+			this.SetPopupColliderY(popupSize.y);
 			bool showReplay = false;
 			if (this.mCampaignLevel.Occupied)
 			{
@@ -349,16 +349,16 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				// When the occupier is missing, an empty dictionary is used so that no rewards are
 				// added.
 				Dictionary<string, int> dictionary = (levelOccupier == null) ? new Dictionary<string, int>() : levelOccupier.WinLoot;
-				Vector2 vector2 = Vector2.zero;
+				Vector2 rewardsSize = Vector2.zero;
 				if (dictionary.Count > 0)
 				{
-					vector2 = this.AddResourceRewardsToPopup(dictionary, this.mPopupDescription);
+					rewardsSize = this.AddResourceRewardsToPopup(dictionary, this.mPopupDescription);
 				}
 				// The background and collider grow by the height of the rewards block added under
 				// the description.
-				vector += vector2;
-				this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
-				this.SetPopupColliderY(vector.y);
+				popupSize += rewardsSize;
+				this.mPopupBG.AddSimpleConstraintY(popupSize.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
+				this.SetPopupColliderY(popupSize.y);
 			}
 			else
 			{
@@ -386,9 +386,9 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 					// Expected rewards come from a dry-run result for the human player. Story
 					// levels use the Story subtype and all other levels use Town.
 					Dictionary<string, int> loot = FGameResultResolver.DetermineResult(new FLootContext(FApp.PlayerData.HumanPlayer), this.mCampaignLevel, mapSubtype, true, false, 0, 0, false, false, 0, 0, null, fmatchLootCollection);
-					vector += this.AddResourceRewardsToPopup(loot, this.mPopupDescription);
-					this.mPopupBG.AddSimpleConstraintY(vector.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
-					this.SetPopupColliderY(vector.y);
+					popupSize += this.AddResourceRewardsToPopup(loot, this.mPopupDescription);
+					this.mPopupBG.AddSimpleConstraintY(popupSize.y, null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
+					this.SetPopupColliderY(popupSize.y);
 				}
 			}
 			// Occupied territories show two buttons: Fight (the play handler) and Forfeit (the
@@ -445,8 +445,8 @@ public partial class FMapTerritory : FUIButton, IAnimTagResponder
 				}
 				// Only the background grows by the button height; the collider keeps the height
 				// without the button.
-				this.mPopupBG.AddSimpleConstraintY(vector.y + (cPopupButtonSize.y + 10f), null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
-				this.SetPopupColliderY(vector.y);
+				this.mPopupBG.AddSimpleConstraintY(popupSize.y + (cPopupButtonSize.y + 10f), null, FNode.Sides.Center, FNode.Sides.Center, 0f, FNode.ScaleControls.All);
+				this.SetPopupColliderY(popupSize.y);
 				this.mPopupBG.AddChild(this.mPopupButton);
 			}
 		}
