@@ -81,16 +81,16 @@ public class
 
         if (null == mLevel)
         {
-            // The level text is set only when the badge is first created, so a later Initialize
-            // with another ambassador keeps the first star level.
-            int starLevel = card.GetLevelForXP(ambassador.XP);
             mLevel = new FUIVisualText("AmbassadorLevel");
             mLevel.SetBackground("CardStar.png");
-            mLevel.SetText(starLevel.ToString(), FHUD.DefaultStrokeFontStyle, levelHeight);
-            mLevel.SetTextColor(Color.white);
-            mLevel.JustifyText(levelWidth, levelHeight + 4, FNode.Sides.CenterX, FNode.Sides.CenterX, -1f,
-                FNode.Sides.CenterY, FNode.Sides.CenterY, 0f);
         }
+
+        // The level text is set on every Initialize, so a reused badge shows this ambassador's star level.
+        int starLevel = card.GetLevelForXP(ambassador.XP);
+        mLevel.SetText(starLevel.ToString(), FHUD.DefaultStrokeFontStyle, levelHeight);
+        mLevel.SetTextColor(Color.white);
+        mLevel.JustifyText(levelWidth, levelHeight + 4, FNode.Sides.CenterX, FNode.Sides.CenterX, -1f,
+            FNode.Sides.CenterY, FNode.Sides.CenterY, 0f);
 
         mLevel.AddSimpleConstraintX(levelWidth, null, FNode.Sides.Left, FNode.Sides.Left, 20f,
             FNode.ScaleControls.Uniform);

@@ -56,8 +56,14 @@ public class FInventorySlotItem : FUIScrollListItem
         UpdateRecipe();
 
         float size = 72f;
-        // Child widgets are created once and reused when a pooled slot is initialized again. Only
-        // the constraints are reapplied, so the display keeps its first recipe's name and icon.
+        // Child widgets are created once and reused when a pooled slot is initialized again, with
+        // their constraints reapplied; the recipe display is built again for the new recipe.
+        if (mRecipeDisplay != null)
+        {
+            RemoveChild(mRecipeDisplay);
+            mRecipeDisplay = null;
+        }
+
         if (mRecipeDisplay == null)
         {
             mRecipeDisplay = new FRecipeDisplay();
@@ -84,6 +90,7 @@ public class FInventorySlotItem : FUIScrollListItem
             mLabel.ClipAndWrap(true);
             mLabel.JustificationY = FNode.Sides.TOP;
         }
+        mLabel.Text = recipe.DisplayName;
         mLabel.AddSimpleConstraintX(slotSize.x, null, FNode.Sides.CENTER_X, FNode.Sides.CENTER_X, 0.0f, FNode.ScaleControls.IMAGE);
         mLabel.AddSimpleConstraintY(slotSize.y - slotSize.x + 7f, null, FNode.Sides.BOTTOM, FNode.Sides.BOTTOM, 5.0f, FNode.ScaleControls.IMAGE);
         AddChild(mLabel);

@@ -68,7 +68,7 @@ public class FProfileManager
         public bool IsDefault               { get { return (mName == FProfileManager.sDefaultProfileName); } }
         public bool IsDeletable             { get { return !Active && !IsDefault; } }
         /// <summary>
-        /// Only a profile never updated and never loaded from XML keeps DateTime.MinValue.
+        /// Only a profile never updated keeps DateTime.MinValue, through a save and a load.
         /// </summary>
         public bool Empty                   { get { return (mSaveTime == DateTime.MinValue); } }
         
@@ -125,9 +125,8 @@ public class FProfileManager
 
             // Writes this profile's own cached regen time.
             profileXml.AddChild( "LifeRegenTime", XmlConvert.ToString( mLifeRegenTime, XmlDateTimeSerializationMode.Local ) );
-            // SaveTime is stamped with the current time on every Save, for every profile, so after
-            // one save no loaded profile reports Empty.
-            profileXml.AddChild( "SaveTime", XmlConvert.ToString( System.DateTime.Now, XmlDateTimeSerializationMode.Local ) );
+            // Writes this profile's own save time, stamped when it was last updated.
+            profileXml.AddChild( "SaveTime", XmlConvert.ToString( mSaveTime, XmlDateTimeSerializationMode.Local ) );
 
             profileXml.AddChild( "Filename", mFilename );
 

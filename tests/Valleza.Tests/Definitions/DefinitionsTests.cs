@@ -201,6 +201,8 @@ namespace Valleza.Tests.Definitions
 			Assert.Contains ("Name=\"" + added + "\"", File.ReadAllText (Path.Combine (folder, "PlayerProfiles.xml")));
 			// Each profile keeps its own regen time, not the active player's.
 			Assert.DoesNotContain ("2026-01-02", File.ReadAllText (Path.Combine (folder, "PlayerProfiles.xml")));
+			// Its save time is its own too: the added profile, never updated, stays Empty.
+			Assert.Contains ("<SaveTime>0001-01-01", File.ReadAllText (Path.Combine (folder, "PlayerProfiles.xml")));
 
 			FProfileManager.ActiveProfile = FProfileManager.Profiles [added];
 			Assert.Equal ("PlayerData_" + added + ".xml", FApp.PlayerData.Filename);

@@ -163,6 +163,15 @@ namespace Valleza.Tests.HUD
 
 			Assert.Same (ambassador, picked);
 			Assert.False (picker.On);
+
+			// A slot initialized again shows the new ambassador's star level.
+			FAvailableAmbassador novice = FAvailableAmbassador.CreateFromServer (new Valleza.Shared.Data.AvailableAmbassador {
+				Player = new Valleza.Shared.Data.PlayerInfo { PlayFabId = "P2", Username = "Percival" },
+				CardName = "Knight",
+				XP = 0,
+			});
+			Assert.True (slot.Initialize (novice, new Vector2 (500, 120), a => picked = a));
+			Assert.Equal ("0", Field<FLabel> (Field<FUIVisualText> (slot, "mLevel"), "mLabel").Text);
 		}
 
 		[Fact]
@@ -389,6 +398,14 @@ namespace Valleza.Tests.HUD
 			Assert.Equal (new List<FInventorySlotItem> { null, vault, slot }, slots);
 			slots.Sort (FInventorySlotItem.CompareAlpha);
 			Assert.Equal (new List<FInventorySlotItem> { null, vault, slot }, slots);
+
+			// A pooled slot initialized again shows the new recipe's name, icon and border.
+			FRecipe copper = new FRecipe ("Copper", FRecipe.RecipeRarity.Rare);
+			vault.Initialize (copper, new Vector2 (100, 140), false);
+			FRecipeDisplay display = Field<FRecipeDisplay> (vault, "mRecipeDisplay");
+			Assert.Equal (copper.DisplayName, Field<FLabel> (vault, "mLabel").Text);
+			Assert.Equal ("RecipeCopper.png", display.Icon.Element.Name);
+			Assert.Equal ("RecipeBorder.png", display.Border.Element.Name);
 		}
 
 		static FPageGameOver FinishMeadow (bool win)
